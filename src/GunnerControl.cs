@@ -1,0 +1,19 @@
+using UnityEngine;
+
+/// <summary>
+/// Attached to objects but holds no behaviour.
+/// </summary>
+public class GunnerControl : MonoBehaviour
+{
+    // Start is called before the first frame update
+    void Start()
+    {
+
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+
+    }
+}

@@ -1,0 +1,27 @@
+using MissileBehaviours.Triggers;
+using UnityEngine;
+using System;
+
+/// <summary>
+/// Fires when y position is less than zero. If attached to a missile and a new target is set, the missile will start monitoring the ground
+/// again.
+/// </summary>
+public class OnGroundCollision : TriggerBase
+{
+    private bool isTriggerFired = false;
+    /// <summary>
+    /// isTriggerFired stays false in this class, so this fires on every LateUpdate while below
+    /// DroneSettings.groundLevel.
+    /// </summary>
+    void LateUpdate()
+    {
+        if(isTriggerFired)
+        {
+            return;
+        }
+        if (transform.position.y < DroneSettings.groundLevel)
+        {
+            FireTrigger(this, EventArgs.Empty);
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+
+/// <summary>
+/// Holds no state or behaviour of its own.
+/// </summary>
+public class Sheilds : MonoBehaviour
+{
+}
