@@ -3,6 +3,7 @@ using UnityEngine.XR;
 using Sfs2X.Entities;
 using Sfs2X;
 using Sfs2X.Entities.Data;
+using Sfs2X.Core;
 using System.Collections.Generic;
 using Sfs2X.Requests;
 using Mapbox.VectorTile.ExtensionMethods;

@@ -73,10 +73,10 @@ public class CameraTiltControl : MonoBehaviour
         trigger_tiltDown.triggers.Add(CreateEntry(EventTriggerType.Deselect, TiltDownDeselected));
 
         tiltReset.GetComponent<Button>().onClick.AddListener(OnResetTilt);
-        VRotorsInputManager.WestButton += CheckGamepadStatus;
-        VRotorsInputManager.ClickPresed += ClickPresed;
-        VRotorsInputManager.ClickReleased += ClickReleased;
-        VRotorsInputManager.leftStickCamera += joystickCamera;
+        RalveLixInputManager.WestButton += CheckGamepadStatus;
+        RalveLixInputManager.ClickPresed += ClickPresed;
+        RalveLixInputManager.ClickReleased += ClickReleased;
+        RalveLixInputManager.leftStickCamera += joystickCamera;
         SmartfoxManager.screenAngle += UpdateScreenAngle;
     }
 
@@ -98,10 +98,10 @@ public class CameraTiltControl : MonoBehaviour
 
     private void OnDestroy()
     {
-        VRotorsInputManager.ClickPresed -= ClickPresed;
-        VRotorsInputManager.ClickReleased -= ClickReleased;
-        VRotorsInputManager.leftStickCamera -= joystickCamera;
-        VRotorsInputManager.WestButton -= CheckGamepadStatus;
+        RalveLixInputManager.ClickPresed -= ClickPresed;
+        RalveLixInputManager.ClickReleased -= ClickReleased;
+        RalveLixInputManager.leftStickCamera -= joystickCamera;
+        RalveLixInputManager.WestButton -= CheckGamepadStatus;
         SmartfoxManager.screenAngle -= UpdateScreenAngle;
     }
 
@@ -109,7 +109,7 @@ public class CameraTiltControl : MonoBehaviour
     {
         // The gamepad sprites show whenever the left stick is not in movement mode, which is when
         // it drives the camera instead.
-        gamepadActive = !VRotorsInputManager.leftStickMovementEnable;
+        gamepadActive = !RalveLixInputManager.leftStickMovementEnable;
         if (gamepadActive)
         {
             tiltUp.GetComponent<Image>().sprite = tiltUpGamepadSprite;

@@ -90,7 +90,7 @@ public class CockpitObjectLoader : MonoBehaviour
 
 
         // The menu network variable is fetched here so button clicks can push menu state later.
-        menuNetwork = NetworkVariables.Instance.GetVariableInstance<JsonMenu>();
+        menuNetwork = (JsonMenu)NetworkVariables.Instance.GetVariableInstance<JsonMenu>();
     }
 
     public void Load()

@@ -8,10 +8,12 @@ using Sfs2X.Entities.Data;
 using Sfs2X.Util;
 using TMPro;
 using UnityEngine.Networking;
+using UnityEngine.UI;
 
 public enum ItemType {
     DRONE,
-    CAMERA
+    CAMERA,
+    GIMBAL
 }
 
 public class CameraInfo

@@ -315,7 +315,7 @@ public class DroneManager : MonoBehaviour
             {
                 //40075560/360= 111291   (1/111291)/0.0000274895 = 0.3640002491
                 //40008550/360= 111134    (1/111134)/0.0000274895  = 0.36468222453
-                float lonScale = Mathf.Cos(DroneSettings.mapData.centerLatitude * Mathf.Deg2Rad);
+                float lonScale = Mathf.Cos((float)(DroneSettings.mapData.centerLatitude * Mathf.Deg2Rad));
                 // 364173 converts degrees to scene units. By the ratios above, one metre (1/111291
                 // of a degree) comes to roughly 0.364 units.
                 float newX = (float)((SmartfoxManager.instance.current_longitude - DroneSettings.mapData.centerLongitude) * lonScale) * 364173;

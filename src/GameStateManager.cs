@@ -139,7 +139,7 @@ public class GameStateManager : MonoBehaviour
 	private IEnumerator AllowHaptics()
 	{
 		yield return new WaitForSeconds(1f);
-		HapticManager.AllowHapticswithMic();
+		HapticsManager.AllowHapticswithMic();
 	}
 
 
@@ -353,7 +353,7 @@ public class GameStateManager : MonoBehaviour
 					{
 						// Stick input and drone sound are turned on only after the cockpit is
 						// fully visible.
-						VRotorsInputManager.leftStickMovementEnable = true;
+						RalveLixInputManager.leftStickMovementEnable = true;
 						droneSound.SetActive(true);
 						isMissionCompleted = false;
 					}
@@ -823,7 +823,7 @@ public class GameStateManager : MonoBehaviour
 					objOut.PutInt("mId", DroneSettings.missionData.missionId);
 					objOut.PutInt("lId", 1);
 					objOut.PutInt("rId", DroneSettings.roomID);
-					SmartfoxManager.instance.SendExtentionResponce("$Unity.mset", objOut);
+					SmartfoxManager.instance.SendExtentionResponce("$Unity.mset", objOut, false);
 				}
 
 				if (MainMenu.directCockpitflag)
@@ -834,7 +834,7 @@ public class GameStateManager : MonoBehaviour
 						objOut.PutInt("mId", DroneSettings.missionData.missionId);
 						objOut.PutInt("lId", 1);
 						objOut.PutInt("rId", DroneSettings.roomID);
-						SmartfoxManager.instance.SendExtentionResponce("$Unity.mset", objOut);
+						SmartfoxManager.instance.SendExtentionResponce("$Unity.mset", objOut, false);
 						SmartfoxManager.instance.SendPublicMessage("CrewReady");
 
 					}

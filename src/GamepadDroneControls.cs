@@ -10,14 +10,14 @@ public class GamepadDroneControls : MonoBehaviour
     public Vector2 right;
     void Start()
     {
-        VRotorsInputManager.leftStickMovement += LeftStick;
-        VRotorsInputManager.rightStick        += RightStick;
+        RalveLixInputManager.leftStickMovement += LeftStick;
+        RalveLixInputManager.rightStick        += RightStick;
 
     }
     void OnDestroy()
     {
-        VRotorsInputManager.leftStickMovement -= LeftStick;
-        VRotorsInputManager.rightStick -= RightStick;
+        RalveLixInputManager.leftStickMovement -= LeftStick;
+        RalveLixInputManager.rightStick -= RightStick;
     }
     /// <summary>
     /// Inputs with magnitude of 0.15 or less count as zero so a resting stick does not drift, e.g.

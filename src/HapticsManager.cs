@@ -174,6 +174,14 @@ public class HapticsManager : MonoBehaviour
     {
     }
 
+    /// <summary>
+    /// Lets haptics keep playing while the microphone records. Only iOS silences haptics during
+    /// recording, so on other platforms there is nothing to change.
+    /// </summary>
+    public static void AllowHapticswithMic()
+    {
+    }
+
     #region Haptics
     private IEnumerator UpdateLeftHaptics()
     {

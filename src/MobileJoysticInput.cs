@@ -25,8 +25,8 @@ public class MobileJoysticInput : MonoBehaviour
 
     void Start()
     {
-        VRotorsInputManager.leftStickMovement += LeftStick;
-        VRotorsInputManager.rightStick += RightStick;
+        RalveLixInputManager.leftStickMovement += LeftStick;
+        RalveLixInputManager.rightStick += RightStick;
         SmartfoxManager.onControlChanged += OnControlChanged;
 
         // Applies the current control state at start instead of waiting for the first change
@@ -51,8 +51,8 @@ public class MobileJoysticInput : MonoBehaviour
 
     private void OnDestroy()
     {
-        VRotorsInputManager.leftStickMovement -= LeftStick;
-        VRotorsInputManager.rightStick -= RightStick;
+        RalveLixInputManager.leftStickMovement -= LeftStick;
+        RalveLixInputManager.rightStick -= RightStick;
         SmartfoxManager.onControlChanged -= OnControlChanged;
     }
 

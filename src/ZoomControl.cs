@@ -78,8 +78,8 @@ public class ZoomControl : MonoBehaviour
         // Observers get no gamepad hooks, so they cannot zoom with the controller.
         if(!DroneSettings.isObserver)
         {
-            VRotorsInputManager.WestButton+=CheckGamepadStatus;
-            VRotorsInputManager.ClickPresed+=ClickPresed;
+            RalveLixInputManager.WestButton+=CheckGamepadStatus;
+            RalveLixInputManager.ClickPresed+=ClickPresed;
         }
         
     }
@@ -91,8 +91,8 @@ public class ZoomControl : MonoBehaviour
             SmartfoxManager.instance.zoomLevel-=UpdateZoomLevel;
             if(!DroneSettings.isObserver)
             {
-                VRotorsInputManager.WestButton-=CheckGamepadStatus;
-                VRotorsInputManager.ClickPresed-=ClickPresed;
+                RalveLixInputManager.WestButton-=CheckGamepadStatus;
+                RalveLixInputManager.ClickPresed-=ClickPresed;
             }
         }
         
@@ -282,7 +282,7 @@ public class ZoomControl : MonoBehaviour
     private void CheckGamepadStatus()
     {
         // The gamepad sprites are shown while left-stick movement is disabled.
-        gamepadActive=!VRotorsInputManager.leftStickMovementEnable;
+        gamepadActive=!RalveLixInputManager.leftStickMovementEnable;
         if(gamepadActive)
         {
             zoomInObject.GetComponent<Image>().sprite=ZoomInGamepadSprite;

@@ -1,0 +1,44 @@
+using UnityEngine;
+using UnityEngine.UI;
+using TMPro;
+
+namespace JsonUI
+{
+    /// <summary>
+    /// Menu button that the server defines by id and text. A click flips its clicked state and
+    /// reports it through OnItemUpdated; a state from the server is shown without reporting.
+    /// </summary>
+    public class ButtonItem : MenuItem
+    {
+        [SerializeField] Button button = default;
+        [SerializeField] TMP_Text buttonText = default;
+        [SerializeField] GameObject clickedObject = default;
+
+        public bool isClicked { get; private set; }
+
+        void Awake()
+        {
+            button.onClick.AddListener(OnClicked);
+        }
+
+        /// <summary>
+        /// Sets the label; called again on every update from the server.
+        /// </summary>
+        public void Load(string text)
+        {
+            buttonText.text = text;
+        }
+
+        public void SetButtonState(bool clicked)
+        {
+            isClicked = clicked;
+            clickedObject.SetActive(clicked);
+        }
+
+        public void OnClicked()
+        {
+            SetButtonState(!isClicked);
+            NotifyUpade();
+        }
+    }
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Colour of the warning message box.
+/// </summary>
+public enum MessageBoxType
+{
+    GREEN,
+    YELLOW,
+    RED
+}

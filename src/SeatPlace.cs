@@ -1,0 +1,9 @@
+/// <summary>
+/// Where the local user sits in the cockpit.
+/// </summary>
+public enum SeatPlace
+{
+    LEFT,
+    RIGHT,
+    BACK
+}
