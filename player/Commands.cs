@@ -45,15 +45,16 @@ namespace StandInPlayer
             Console.Out.Flush();
         }
 
-        // call <Component>.<method> [arg]
+        // call <Component>.<method> [arg]; call <Class>.<static method> [arg] for a plain class of the program
         private void Call(string rest)
         {
             SplitTarget(rest, out string typeName, out string member, out string arg);
-            Component target = FindActive(typeName);
-            if (target == null) return;
+            Type plain = SceneTable.Resolve(typeName);
+            Component target = plain != null && !typeof(Component).IsAssignableFrom(plain) ? null : FindActive(typeName);
+            if (target == null && (plain == null || typeof(Component).IsAssignableFrom(plain))) return;
             bool hasArg = arg.Length > 0;
             MethodInfo method = null;
-            for (Type t = target.GetType(); t != null && method == null; t = t.BaseType)
+            for (Type t = target != null ? target.GetType() : plain; t != null && method == null; t = t.BaseType)
             {
                 method = t.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
                     .Where(m => m.Name == member && !m.IsGenericMethodDefinition)
@@ -85,6 +86,11 @@ namespace StandInPlayer
             if (field == null)
             {
                 Console.Error.WriteLine("set: " + typeName + "." + member + " is empty");
+                return;
+            }
+            if (field is ITypeable typeable)
+            {
+                typeable.Type(text);
                 return;
             }
             PropertyInfo textProperty = field.GetType().GetProperty("text", BindingFlags.Instance | BindingFlags.Public);

@@ -186,9 +186,9 @@ public class ARMarkerManager : MonoBehaviour
                         float lat = dataDict["info"][i]["markerLatitude"].n;
                         float lon = dataDict["info"][i]["markerLongitude"].n;
                         float alt = dataDict["info"][i]["markerAltitude"].n;
-                        // The name and altitude read above are not passed on, and each marker is
-                        // placed at arAltitude.
-                        AddMaker(lon, lat);
+                        // The altitude read above is not passed on, and each marker is placed at
+                        // arAltitude.
+                        AddMaker(lon, lat, name);
                     }
 
                 }

@@ -58,7 +58,8 @@ public class AutoFlight : MonoBehaviour
     {
         RoomVariable roomVar = NetworkManager.Instance.GetRoomVariable("missionsteps");
 
-        OnRoomVarUpdate(roomVar);
+        if (roomVar != null)
+            OnRoomVarUpdate(roomVar);
     }
 
 

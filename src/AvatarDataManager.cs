@@ -37,8 +37,9 @@ public class AvatarDataManager
     }
 
     /// <summary>
-    /// Applies a packet from another user: their voice level drives the voice display of the seat
-    /// they sit in. Packets from unknown users and from the local user are ignored.
+    /// Applies a packet from another user: their avatar takes the head and hand poses, and their
+    /// voice level drives the voice display of the seat they sit in. Packets from unknown users and
+    /// from the local user are ignored.
     /// </summary>
     public void GetRemotePackets(ISFSObject sfso)
     {
@@ -61,6 +62,17 @@ public class AvatarDataManager
             return;
         }
 
+        CustomAvatar avatar = user.RemoteCustomAvatar;
+        if (avatar != null)
+        {
+            if (avatar.head != null && sfso.ContainsKey("h"))
+            {
+                avatar.head.localEulerAngles = ToVector(sfso.GetFloatArray("h"), 0);
+            }
+            ApplyPose(avatar.handRight, sfso, "rh");
+            ApplyPose(avatar.handLeft, sfso, "lh");
+        }
+
         float voice = sfso.ContainsKey("v") ? sfso.GetFloat("v") : 0f;
         if (user.isLeft)
         {
@@ -70,6 +82,22 @@ public class AvatarDataManager
         {
             GameStateManager.instace.UpdateRemoteVoiceRight(voice);
         }
+    }
+
+    private static void ApplyPose(Transform hand, ISFSObject sfso, string key)
+    {
+        if (hand == null || !sfso.ContainsKey(key))
+        {
+            return;
+        }
+        float[] pose = sfso.GetFloatArray(key);
+        hand.localPosition = ToVector(pose, 0);
+        hand.localEulerAngles = ToVector(pose, 3);
+    }
+
+    private static Vector3 ToVector(float[] values, int start)
+    {
+        return new Vector3(values[start], values[start + 1], values[start + 2]);
     }
 
     private static float[] ToArray(Vector3 v)

@@ -45,6 +45,14 @@ public class CockpitObjectsController : MonoBehaviour
         cameraTrans = Camera.main.transform;
     }
 
+    void OnDestroy()
+    {
+        if (networkVar != null)
+        {
+            networkVar.OnUpdate -= OnNetworkVarUpdate;
+        }
+    }
+
     IEnumerator CreateObject()
     {
         AsyncOperationHandle<GameObject> handle = Addressables.LoadAssetAsync<GameObject>("cholera");

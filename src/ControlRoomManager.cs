@@ -396,8 +396,8 @@ public class ControlRoomManager : MonoBehaviour
             serialNumber++;
             item.snText.text = serialNumber.ToString() ?? "";
             item.sn = serialNumber;
-            // A t value of 1 marks a camera-type room; it is still stored in the drone table.
-            item.type = type == 1 ? ItemType.CAMERA : ItemType.DRONE;
+            // A t value of 1 marks a gimbal room; it is stored in the drone table.
+            item.type = type == 1 ? ItemType.GIMBAL : ItemType.DRONE;
             item.id.text = "";
             item.roomId = roomId;
             items.Add(serialNumber, item);
@@ -419,7 +419,7 @@ public class ControlRoomManager : MonoBehaviour
             info.item = item;
             // The signal starts at 100 until the first wifi report arrives.
             info.wifiSingal = 100;
-            info.type = type == 1 ? ItemType.CAMERA : ItemType.DRONE;
+            info.type = type == 1 ? ItemType.GIMBAL : ItemType.DRONE;
             drones.Add(roomId, info);
 
 

@@ -158,6 +158,7 @@ public class CrewCockpitController3D : MonoBehaviour
         p1.PutUtfString("seat", seat);
         p1.PutInt("sId", SmartfoxManager.instance.myID);
         p1.PutUtfString("name", DroneSettings.pilotName);
+        p1.PutInt("avatarId", DroneSettings.AvatarId);
 
         Network.NetworkManager.Instance.SendPublicMessage("crewseatupdate", p1);
 

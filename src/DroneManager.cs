@@ -464,6 +464,7 @@ public class DroneManager : MonoBehaviour
         // Position starts at zero until the first DroneUpdate for this id arrives.
         RemoteDroneData data = new RemoteDroneData(name, 0, 0,0, 0);
         data.id = id;
+        data.sequence = seq;
         data.virtualDrone = vdc;
         drones.Add(id, data);
 

@@ -713,8 +713,8 @@ public class GameStateManager : MonoBehaviour
 			Debug.Log(resultString);
 
 			Debug.Log("loading Map result  " + resultData["success"].n.ToString());
-			// Any success value other than 1 leaves isMapLoaded false, so cockpit and mission room
-			// loading keep waiting.
+			// Any success value other than 1 leaves isMapLoaded false, so the load is tried again
+			// below.
 			if ((int)resultData["success"].n == 1)
 			{
 				MapData mapData = new MapData();
@@ -845,6 +845,12 @@ public class GameStateManager : MonoBehaviour
 		else
 		{
 			Debug.Log("loading Map failed");
+		}
+		// A failed load is tried again while the loading screen waits for the map.
+		if (!isMapLoaded && IsLoading())
+		{
+			yield return new WaitForSeconds(1f);
+			StartCoroutine(LoadMap());
 		}
 	}
 

@@ -1,13 +1,16 @@
 using System;
+using Sfs2X.Core;
 using Sfs2X.Entities.Data;
 using Sfs2X.Entities.Variables;
 using Sfs2X.Requests;
+using UnityEngine;
 
 /// <summary>
 /// Crew seat state of the local user: whether they sit in the pilot cockpit, plus the events for
-/// seat offers and hand-raise changes.
+/// seat offers and hand-raise changes. In a scene it listens for the server's seat offer, the
+/// extension response "cockpitSeatUpdate" {availableSeat}.
 /// </summary>
-public static class HandRaiseController
+public class HandRaiseController : MonoBehaviour
 {
     /// <summary>
     /// Raised with the server's seat offer; "availableSeat" is "LEFT", "RIGHT" or anything else
@@ -24,6 +27,21 @@ public static class HandRaiseController
     /// True while the local user sits in a pilot seat rather than in the crew cabin.
     /// </summary>
     public static bool isPilotCockpit;
+
+    void Awake()
+    {
+        Network.NetworkManager.Instance.AddExtensionListener("cockpitSeatUpdate", OnCockpitSeatUpdate);
+    }
+
+    private void OnDestroy()
+    {
+        Network.NetworkManager.Instance.RemoveExtensionListener("cockpitSeatUpdate", OnCockpitSeatUpdate);
+    }
+
+    private void OnCockpitSeatUpdate(BaseEvent evt)
+    {
+        onCockpitSeatUpdate?.Invoke((ISFSObject)evt.Params["params"]);
+    }
 
     /// <summary>
     /// Publishes the local user's mode after a seat change: the "us" user variable gets the new

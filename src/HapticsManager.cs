@@ -86,18 +86,13 @@ public class HapticsManager : MonoBehaviour
         rightDuration -= Time.deltaTime;
 
 
-        if (leftDuration < 0)
+        // A pulse is due videoLag seconds after receipt. For example, with a lag of 0.3 s, a pulse
+        // received at 10.0 s plays from 10.3 s.
+        if (leftDuration < 0 && (leftData.Count == 0 || Time.time - leftData.Peek().timeStamp >= DroneSettings.videoLag))
         {
             if (leftData.Count > 0)
             {
-                var e = leftData.Peek();
-                // A pulse is due videoLag seconds after receipt. For example, with a lag of 0.3 s,
-                // a pulse received at 10.0 s plays from 10.3 s.
-                if (Time.time - e.timeStamp < DroneSettings.videoLag)
-                {
-                    return;
-                }
-                e = leftData.Dequeue();
+                var e = leftData.Dequeue();
 
                 if (Gamepad.current != null)
                 {

@@ -26,7 +26,7 @@ public class LoadObjectsMission3D : MonoBehaviour
                 Instantiate(observerCrewPrefab);
             }
         }
-        else if (DroneSettings.isCrew)
+        if (DroneSettings.isCrew)
         {
             // crewHelpB records that the help was shown, so crew see it only on the first visit on
             // this device.

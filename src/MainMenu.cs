@@ -449,6 +449,8 @@ public class MainMenu : MonoBehaviour {
 		double.TryParse(resultData["info"]["sectorInfo"]["bottom_right_lat"].str,out ControlRoomManager.bottomrightLat);
 		int.TryParse(resultData["info"]["sectorInfo"]["zoom_level"].str,out ControlRoomManager.zoomLevel);
 		ControlRoomManager.CameraListInfo = resultData["info"]["cameraInfo"];
+		ConfigLoader.configurl = resultData["info"]["uiconf"].str;
+		ConfigLoader.Load();
 		DroneSettings.userType = UserType.PILOT;
 		DroneSettings.micEnabled = true;
 		DroneSettings.isObserver = false;

@@ -127,8 +127,7 @@ public class MissionMenu : MonoBehaviour
     }
     public void RightUserUpdate(int userID, string name, int avatarId)
     {
-        // Guards on leftPilotName, not rightPilotName, before writing the right name.
-        if (leftPilotName != null)
+        if (rightPilotName != null)
         {
             rightPilotName.text = DroneSettings.rightpilotName;
         }

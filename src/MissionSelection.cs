@@ -198,7 +198,6 @@ public class MissionSelection : MonoBehaviour
                     string scanMode = "";
                     int scanModeIndex = 0;
                     int missionIndex = 0;
-                    bool found = false;
 
                     if (selectedObject != null)
                     {
@@ -256,12 +255,9 @@ public class MissionSelection : MonoBehaviour
                                     OnmissionSelect(scanModeIndex, missionIndex);
                                     LoadMarkers(scanMode, missionIndex);
                                     EventManager.Instance.Dispatch<CockpitTitleChangeEvent>(new CockpitTitleChangeEvent() { title = missionData["mission_name"].str });
-                                    found = true;
-                                    break;
                                 }
 
                             }
-                            if (found) break;
                         }
                     }                    
                 }
@@ -378,7 +374,7 @@ public class MissionSelection : MonoBehaviour
     /// Static, so the marker ids and the loaded-row guard outlive this component.
     /// </summary>
     static List<int> markersAdded = new List<int>();
-    static int markersLoadedFormission = -1;
+    static string markersLoadedFormission = "";
     private void LoadMarkers(string scaneMode, int missionIndex)
     {
         if (!DroneSettings.isMainPilot)
@@ -386,12 +382,11 @@ public class MissionSelection : MonoBehaviour
             return;
         }
 
-        // The guard compares only the row index; the scan mode is not part of it.
-        if(markersLoadedFormission == missionIndex)
+        if(markersLoadedFormission == scaneMode + missionIndex)
         {
             return;
         }
-        markersLoadedFormission = missionIndex;
+        markersLoadedFormission = scaneMode + missionIndex;
 
         // Markers from the previous mission are removed before new ones are added.
         foreach (int id in markersAdded)

@@ -10,8 +10,7 @@ public class OnGroundCollision : TriggerBase
 {
     private bool isTriggerFired = false;
     /// <summary>
-    /// isTriggerFired stays false in this class, so this fires on every LateUpdate while below
-    /// DroneSettings.groundLevel.
+    /// Fires once, on the first LateUpdate below DroneSettings.groundLevel.
     /// </summary>
     void LateUpdate()
     {
@@ -22,6 +21,7 @@ public class OnGroundCollision : TriggerBase
         if (transform.position.y < DroneSettings.groundLevel)
         {
             FireTrigger(this, EventArgs.Empty);
+            isTriggerFired = true;
         }
     }
 }

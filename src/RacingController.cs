@@ -53,9 +53,9 @@ public class RacingController : MonoBehaviour
         droneMissionState = GameStateManager.instace.droneMissionState;
 
         sheildFrontCollect.UpdateFill(droneMissionState.shieldFrontValue);
-        sheildBackCollect.UpdateFill (droneMissionState.shieldFrontValue);
-        sheildLeftCollect.UpdateFill (droneMissionState.shieldFrontValue);
-        sheildRightCollect.UpdateFill(droneMissionState.shieldFrontValue);
+        sheildBackCollect.UpdateFill (droneMissionState.shieldBackValue);
+        sheildLeftCollect.UpdateFill (droneMissionState.shieldLeftValue);
+        sheildRightCollect.UpdateFill(droneMissionState.shieldRightValue);
 
         EventManager.Instance.AddListener<SessionTimeOutEvent>(OnTimeOut);
       
@@ -424,9 +424,10 @@ public class RacingController : MonoBehaviour
         // all at 0.5 gives 200.
         int shieldScore = (int)((droneMissionState.shieldFrontValue + droneMissionState.shieldBackValue + droneMissionState.shieldLeftValue + droneMissionState.shieldRightValue) * 100);
         // Elapsed time is the limit minus the remaining server time.
-        int missionTime = DroneSettings.missionData.missionTimeLimit - TimeDisplay.serverTimer;
+        int missionTime = 0;
         if(DroneSettings.missionData != null)
         {
+            missionTime = DroneSettings.missionData.missionTimeLimit - TimeDisplay.serverTimer;
             if(missionTime > DroneSettings.missionData.missionTimeLimit)
             {
                 missionTime = DroneSettings.missionData.missionTimeLimit;

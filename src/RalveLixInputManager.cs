@@ -30,14 +30,14 @@ public static class RalveLixInputManager
     public static event Action<Vector2> rightStickAim;
 
     /// <summary>
-    /// True while the sticks fly the drone; false while they move the camera and the cursor. The
-    /// west button switches it, and entering the cockpit turns it on.
+    /// True while the sticks fly the drone; false while they move the camera and the cursor. It
+    /// starts on (the gamepad cursor starts hidden), and the west button switches it.
     /// </summary>
-    public static bool leftStickMovementEnable;
+    public static bool leftStickMovementEnable = true;
 
     private static Vector2 lastLeft;
     private static Vector2 lastRight;
-    private static bool lastMovementEnable;
+    private static bool lastMovementEnable = true;
     private static int lastFrame = -1;
 
     /// <summary>

@@ -98,7 +98,7 @@ public class ScanSettings : MonoBehaviour
         SmartfoxPublicMessages.OnSettingSubTabSync += OnSubTabSync;
     }
 
-    void OnEnabled()
+    void OnEnable()
     {
         ScanSettingsUpdated();
     }
@@ -233,10 +233,10 @@ public class ScanSettings : MonoBehaviour
     {
         angularRate.SetValue(av);
         imageCapturefrequency.SetValue(cf);
-        speed.SetValue(speedValue);
+        speed.SetValue(DroneSettings.isMetricUnits ? (int)(speedValue * 0.3048f) : speedValue);
         autoImageStart = autoimageValue;
         autoImageStartText.text = autoImageStart == 1 ? "ON" : "OFF";
-        waypointPhotoDistance.SetValue(waypointValue);
+        waypointPhotoDistance.SetValue(DroneSettings.isMetricUnits ? (int)(waypointValue * 0.3048f) : waypointValue);
         panoramaMode = pMode;
 
         int index = 0;

@@ -116,13 +116,7 @@ public class SenseGloveHandLink : MonoBehaviour
         {
             fingerForces[i] = array.GetInt(i);
 
-            fingerGlowValue[i] = fingerForces[i] / 100;
-        }
-
-        // This overwrites the scaled glow values with the raw forces.
-        for (int i = 0; i < fingerForces.Length; i++)
-        {
-            fingerGlowValue[i] = fingerForces[i];
+            fingerGlowValue[i] = fingerForces[i] / 100f;
         }
 
         // Force and glow share the same duration.
@@ -167,10 +161,12 @@ public class SenseGloveHandLink : MonoBehaviour
     {
         ISFSObject data = new SFSObject();
         data.PutBool("isLeftHand", false);
-        int[] ffbCmd = new int[5];
-        data.PutIntArray("ffb", ffbCmd);
-        int[] buzz = new int[5];
-        data.PutIntArray("buzz", buzz);
+        ISFSArray ffbCmd = new SFSArray();
+        for (int i = 0; i < 5; i++) ffbCmd.AddInt(0);
+        data.PutSFSArray("ffb", ffbCmd);
+        ISFSArray buzz = new SFSArray();
+        for (int i = 0; i < 5; i++) buzz.AddInt(0);
+        data.PutSFSArray("buzz", buzz);
         SmartfoxManager.instance.SendPublicMessage("sghaptics", data);
     }
 

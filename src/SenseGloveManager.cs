@@ -24,11 +24,18 @@ public class SenseGloveManager : MonoBehaviour
     public float[][] encoderReadingsRight;
     public float[] flexionRight;
 
-    /// <summary>
-    /// Only the right hand is set up here; the left glove field is never assigned in this class.
-    /// </summary>
     void Awake()
     {
+        if (leftHand != null)
+        {
+            leftHand.Setup();
+            leftHand.HandModelEnabled = false;
+            if (leftHand.IsConnected())
+            {
+                leftHand.HandModelEnabled = true;
+                leftSenseGlove = GetSeseGlove(false);
+            }
+        }
         if (rightHand != null)
         {
             rightHand.Setup();
@@ -43,9 +50,7 @@ public class SenseGloveManager : MonoBehaviour
 
     SenseGlove GetSeseGlove(bool right)
     {
-        // The side argument is not passed on, so the first glove found is returned for either
-        // hand.
-        if (SenseGlove.GetSenseGlove(out SenseGlove lGlove))
+        if (SenseGlove.GetSenseGlove(right, out SenseGlove lGlove))
         {
             return lGlove;
         }
@@ -135,8 +140,7 @@ public class SenseGloveManager : MonoBehaviour
             {
                 normalized[j] = tempFlex[j + 1];
             }
-            // The left key carries the raw flexion array rather than the packed values.
-            data.PutFloatArray("fingersLeft", tempFlex);
+            data.PutFloatArray("fingersLeft", normalized);
         }
 
         if (rightSenseGlove != null)

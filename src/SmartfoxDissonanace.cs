@@ -20,6 +20,7 @@ using Dissonance.Audio.Codecs;
 public class SmartfoxDissonanace : MonoBehaviour
 {
     [Tooltip("IP address or domain name of the SmartFoxServer 2X instance")]
+    [SerializeField]
     private string Host = "203.0.113.10";
     [Tooltip("TCP port listened by the SmartFoxServer 2X instance; used for regular socket connection in all builds except WebGL")]
     private int TcpPort = 9933;
@@ -36,6 +37,7 @@ public class SmartfoxDissonanace : MonoBehaviour
     public Text cmdText;
     public Text cmdSentText;
     public SmartfoxDissonanceNetwork voipNetwork;
+    public SmartfoxCommsNetwork commsNetwork;
     public string passcode;
     public bool isLeft = false;
     public bool readyStatus = false;
@@ -661,7 +663,7 @@ public class SmartfoxDissonanace : MonoBehaviour
 
             if (sfs.MySelf.Id == userId)
                 return;
-            voipNetwork.OnReceiveEvent(code, voiceData.Bytes, userId);
+            commsNetwork.OnReceiveEvent(code, voiceData.Bytes, userId);
         }
         else if(cmd == "$Udp.av")
         {

@@ -898,11 +898,13 @@ public class SmartfoxManager : MonoBehaviour
     {
         ISFSObject sfso = new SFSObject();
         sfso.PutBool("isLeftHand", false);
-        int[] ffb = new int[5];
-        sfso.PutIntArray("ffb", ffb);
+        ISFSArray ffb = new SFSArray();
+        for (int i = 0; i < 5; i++) ffb.AddInt(0);
+        sfso.PutSFSArray("ffb", ffb);
         sfso.PutDouble("ffbDuration", 1.0);
-        int[] buzz = new int[5];
-        sfso.PutIntArray("buzz", buzz);
+        ISFSArray buzz = new SFSArray();
+        for (int i = 0; i < 5; i++) buzz.AddInt(0);
+        sfso.PutSFSArray("buzz", buzz);
         sfso.PutDouble("buzzDuration", 1.0);
         instance.SendPublicMessage("sghaptics", sfso);
 
@@ -1191,6 +1193,7 @@ public void SendTiltReset(){
 	{
 		GameStatusVar();
 		storagedetails();
+        RefPoint();
         boundary_settings();
         extra_settings();
         leftpilotavatarDummy();
@@ -1592,7 +1595,7 @@ public void SendTiltReset(){
                     ISFSObject data = userVariable.GetSFSObjectValue();
 
                     bool public_observer = (data.GetBool("ob"));
-                    if ((sfso.GetUtfString("name") == "admin") || public_observer)
+                    if ((data.GetUtfString("name") == "admin") || public_observer)
                     {
                         pilotPosition = new Vector3(0, 0, -1);
                     }
@@ -1802,6 +1805,7 @@ public void SendTiltReset(){
         else if (cmd == "NOTREADY")
         {
             readyStatus = false;
+            OnReactivateMset();
         }
         else if (cmd == "READY")
         {
@@ -1877,7 +1881,11 @@ public void SendTiltReset(){
         publicDic["confirm_landing"] = sfsPublicMessages.CofirmLanding;
         publicDic["returnhome"] = sfsPublicMessages.ReturnHome;
         publicDic["boundarysettingsSync"] = sfsPublicMessages.BoundarySettingsSync;
+        publicDic["extrasettingsSync"] = sfsPublicMessages.ExtraSettingsSync;
         publicDic["CrewReady"] = sfsPublicMessages.CrewReady;
+        publicDic["t1"] = TakeoffCommand;
+        publicDic["sim_position"] = SimlationPosition;
+        publicDic["sim_end"] = Endsession;
     }
     public SmartfoxPublicMessages sfsPublicMessages = new SmartfoxPublicMessages();
     public void OnGimbalGPS(BaseEvent evt)
@@ -1938,6 +1946,7 @@ public void SendTiltReset(){
             roomId = msgData.GetInt("roomId");
         }
         screenAngle(roll, tilt + DroneSettings.magnetic_declination, yaw, roomId);
+        droneRotation?.Invoke(roll, tilt + DroneSettings.magnetic_declination, yaw);
         if (msgData.ContainsKey("y"))
         {
             actualpan = (float)msgData.GetDouble("y");

@@ -388,8 +388,9 @@ public class SmartfoxPublicMessages
     /// <param name="enable"></param>
     public void SendShootPhotoMulti(bool enable)
     {
-
-        SmartfoxManager.instance.sfs.Send(new PublicMessageRequest("camera_interval_shoot"));
+        ISFSObject dataObj = new SFSObject();
+        dataObj.PutBool("s", enable);
+        SmartfoxManager.instance.sfs.Send(new PublicMessageRequest("camera_interval_shoot", dataObj));
     }
 
     public void OnShootPhotoMulti(BaseEvent evt)

@@ -68,7 +68,7 @@ public class TakeoffLanding : MonoBehaviour, ISelectHandler, IDeselectHandler, I
         if(buttonIMage == null){
             buttonIMage = GetComponent<Image>();
         }
-        if(DroneSettings.userType == UserType.MAIN_PILOT){
+        if(DroneSettings.isMainPilot){
             EnableButton();
         } else if (DroneSettings.isObserver)
         {
@@ -118,7 +118,7 @@ public class TakeoffLanding : MonoBehaviour, ISelectHandler, IDeselectHandler, I
         {
             return;
         }
-    if(DroneSettings.userType == UserType.MAIN_PILOT)
+    if(DroneSettings.isMainPilot)
         {
            
             SoundManager.instance.PlayButtonClick();

@@ -59,13 +59,4 @@ public class UIMic : MonoBehaviour
         bool on = DroneSettings.micEnabled && DroneSettings.canSpeak;
         micImage.sprite = on ? micOnSprite : micOffSprite;
     }
-
-    /// <summary>
-    /// Button click: turns the local mic on or off.
-    /// </summary>
-    public void OnMicClicked()
-    {
-        DroneSettings.micEnabled = !DroneSettings.micEnabled;
-        UpdateMicIcon();
-    }
 }

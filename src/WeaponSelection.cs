@@ -70,11 +70,10 @@ public class WeaponSelection : MonoBehaviour
         if (missileloding)
         {
             missileLoadingTime += Time.deltaTime;
-            // Missile reload progress is divided by the flare loading time, so both weapons reload
-            // over the same duration. For example, with a loading time of 4 and 1 second elapsed,
-            // the slider shows 0.25.
-            missileSalvoSlider.value = missileLoadingTime / ClientARObjectManager.instance.flareLoadingTime;
-            if (missileLoadingTime >= ClientARObjectManager.instance.flareLoadingTime)
+            // Reload progress over the missile loading time. For example, with a loading time of 4
+            // and 1 second elapsed, the slider shows 0.25.
+            missileSalvoSlider.value = missileLoadingTime / ClientARObjectManager.instance.missileLoadingTime;
+            if (missileLoadingTime >= ClientARObjectManager.instance.missileLoadingTime)
             {
                 missileloding = false;
                 missileSolvo = ClientARObjectManager.instance.missileSalvo;

@@ -23,6 +23,10 @@ namespace Enterprise
         TMP_Text radiusText;
         TMP_Text mediaCountText;
 
+        void Start()
+        {
+            Load();
+        }
 
         /// <summary>
         /// Must run before any message handler fires; handlers use the buttons without null checks.

@@ -8,9 +8,9 @@ namespace JsonUI
     /// Menu button that the server defines by id and text. A click flips its clicked state and
     /// reports it through OnItemUpdated; a state from the server is shown without reporting.
     /// </summary>
+    [RequireComponent(typeof(Button))]
     public class ButtonItem : MenuItem
     {
-        [SerializeField] Button button = default;
         [SerializeField] TMP_Text buttonText = default;
         [SerializeField] GameObject clickedObject = default;
 
@@ -18,7 +18,7 @@ namespace JsonUI
 
         void Awake()
         {
-            button.onClick.AddListener(OnClicked);
+            GetComponent<Button>().onClick.AddListener(OnClicked);
         }
 
         /// <summary>

@@ -69,6 +69,7 @@ namespace Network
             onRobotTelemetry(data);
             if(data.ContainsKey("currentConfig")){
                 ISFSObject curConfig = data.GetSFSObject("currentConfig");
+                roboTargetAngles(curConfig);
                 ISFSArray leftAngles = curConfig.GetSFSArray("leftArm");
                 // A missing arm array is still reported, as null, so joint listeners must accept
                 // null.

@@ -29,6 +29,9 @@ namespace TwitchChat
 
 		[SerializeField] GameObject uiRoot;
 
+		[SerializeField] string ircHost = "irc.chat.twitch.tv";
+		[SerializeField] int ircPort = 6667;
+
 		private Dictionary<string, Texture> emojiTextureChache = new Dictionary<string, Texture>();
 		private Queue<ChatMessage> messages = new Queue<ChatMessage>();
 
@@ -98,7 +101,7 @@ namespace TwitchChat
 
 			// Uses plain-text IRC on port 6667. Any earlier connection is closed above first, so
 			// only one socket is ever live.
-			twitchClient = new TcpClient("irc.chat.twitch.tv", 6667);
+			twitchClient = new TcpClient(ircHost, ircPort);
 			networkStream = twitchClient.GetStream();
 
 			reader = new StreamReader(networkStream);

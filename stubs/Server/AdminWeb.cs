@@ -17,11 +17,15 @@ namespace GameServer
         private readonly string dataDir;
         private readonly ConcurrentDictionary<string, string> replies = new ConcurrentDictionary<string, string>();
         private readonly ConcurrentDictionary<string, JsonNode> savedPresets = new ConcurrentDictionary<string, JsonNode>();
+        private readonly Action<TcpClient> otherProtocol;
         private volatile bool stopped;
 
-        public AdminWeb(int port, string dataDir)
+        /// <summary>otherProtocol gets the connections that do not start with an HTTP request (SmartFox clients
+        /// given the server's one address).</summary>
+        public AdminWeb(int port, string dataDir, Action<TcpClient> otherProtocol = null)
         {
             this.dataDir = dataDir;
+            this.otherProtocol = otherProtocol;
             listener = new TcpListener(IPAddress.Loopback, port);
             listener.Start();
             Port = ((IPEndPoint)listener.LocalEndpoint).Port;
@@ -56,7 +60,15 @@ namespace GameServer
                 {
                     return;
                 }
-                ThreadPool.QueueUserWorkItem(_ => Serve(client));
+                ThreadPool.QueueUserWorkItem(_ =>
+                {
+                    if (otherProtocol != null && !StartsLikeHttp(client))
+                    {
+                        otherProtocol(client);
+                        return;
+                    }
+                    Serve(client);
+                });
             }
         }
 
@@ -106,6 +118,31 @@ namespace GameServer
                 {
                     // The client went away.
                 }
+            }
+        }
+
+        // An HTTP request starts with a method name; a SmartFox frame with its length (four bytes, the last 0).
+        private static bool StartsLikeHttp(TcpClient client)
+        {
+            byte[] first = new byte[4];
+            try
+            {
+                client.Client.ReceiveTimeout = 5000;
+                DateTime end = DateTime.UtcNow.AddSeconds(5);
+                int n = 0;
+                while (n < 4 && DateTime.UtcNow < end)
+                {
+                    int got = client.Client.Receive(first, 0, 4, SocketFlags.Peek);
+                    if (got == 0) break;
+                    n = got;
+                    if (n < 4) Thread.Sleep(1);
+                }
+                client.Client.ReceiveTimeout = 0;
+                return n < 4 || first[3] != 0;
+            }
+            catch (SocketException)
+            {
+                return true;
             }
         }
 

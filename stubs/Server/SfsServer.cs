@@ -109,14 +109,20 @@ namespace GameServer
                 {
                     return;
                 }
-                client.NoDelay = true;
-                var s = new Session { Client = client, Stream = client.GetStream() };
-                lock (gate)
-                {
-                    sessions.Add(s);
-                }
-                new Thread(() => ReadLoop(s)) { IsBackground = true, Name = "SFS session" }.Start();
+                Adopt(client);
             }
+        }
+
+        /// <summary>Serves a client connection accepted elsewhere (the web port passes on what is not HTTP).</summary>
+        public void Adopt(TcpClient client)
+        {
+            client.NoDelay = true;
+            var s = new Session { Client = client, Stream = client.GetStream() };
+            lock (gate)
+            {
+                sessions.Add(s);
+            }
+            new Thread(() => ReadLoop(s)) { IsBackground = true, Name = "SFS session" }.Start();
         }
 
         private void ReadLoop(Session s)

@@ -1,4 +1,4 @@
-// Stand-in game server: starts the SmartFox side and the admin web API on 127.0.0.1 (port 0 picks a free port).
+// Stand-in game server: starts the SmartFox side and the admin web API on 127.0.0.1 (port 0 picks a free port); the web port takes SmartFox clients too.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -9,6 +9,7 @@ namespace GameServer
     {
         private readonly SfsServer sfs;
         private readonly AdminWeb web;
+        private IrcServer irc;
 
         private StandInServer(SfsServer sfs, AdminWeb web)
         {
@@ -17,13 +18,16 @@ namespace GameServer
         }
 
         /// <summary>Starts both sides; dataDir defaults to the ServerData folder next to the program.</summary>
-        public static StandInServer Start(int sfsPort = 9933, int httpPort = 80, string dataDir = null)
+        /// <summary>The chat (IRC) side listens on ircPort, by default 6667, or a free port when sfsPort is 0.</summary>
+        public static StandInServer Start(int sfsPort = 9933, int httpPort = 80, string dataDir = null, int? ircPort = null)
         {
             dataDir ??= Path.Combine(AppContext.BaseDirectory, "ServerData");
             var sfs = new SfsServer(sfsPort);
             try
             {
-                return new StandInServer(sfs, new AdminWeb(httpPort, dataDir));
+                var server = new StandInServer(sfs, new AdminWeb(httpPort, dataDir, sfs.Adopt));
+                server.irc = new IrcServer(ircPort ?? (sfsPort == 0 ? 0 : 6667));
+                return server;
             }
             catch
             {
@@ -35,6 +39,14 @@ namespace GameServer
         public int SfsPort => sfs.Port;
 
         public int HttpPort => web.Port;
+
+        public int IrcPort => irc.Port;
+
+        /// <summary>Every line the chat clients sent, as "nick: line", oldest first.</summary>
+        public List<string> IrcReceived => irc.Received;
+
+        /// <summary>The chat server pings its clients ("PING :tmi.twitch.tv").</summary>
+        public void IrcPing() => irc.Ping();
 
         /// <summary>For DroneSettings.baseUrl: "http://127.0.0.1:PORT/".</summary>
         public string BaseUrl => web.BaseUrl;
@@ -55,6 +67,7 @@ namespace GameServer
         {
             sfs.Dispose();
             web.Dispose();
+            irc?.Dispose();
         }
     }
 }

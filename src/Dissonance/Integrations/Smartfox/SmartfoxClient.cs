@@ -6,7 +6,7 @@ namespace Dissonance.Integrations.Smartfox
 {
     /// <summary>
     /// Dissonance client side. It receives packets tagged EventCodeToClient and sends its own
-    /// packets with that same code.
+    /// packets tagged EventCodeToServer.
     /// </summary>
     public class SmartfoxClient
         : BaseClient<SmartfoxServer, SmartfoxClient, int>,
@@ -60,14 +60,14 @@ namespace Dissonance.Integrations.Smartfox
 
             UnityEngine.Debug.Log("Client  SendReliable ");
             // Transmit packet to the server, in a reliable fashion
-            _network.Send(_network.EventCodeToClient, packet, true);
+            _network.Send(_network.EventCodeToServer, packet, true);
         }
 
         protected override void SendUnreliable(ArraySegment<byte> packet)
         {
             UnityEngine.Debug.Log("Client  SendUnreliable ");
             // Transmit packet to the server, in an unreliable fashion
-            _network.Send(_network.EventCodeToClient, packet, false);
+            _network.Send(_network.EventCodeToServer, packet, false);
         }
     }
 }

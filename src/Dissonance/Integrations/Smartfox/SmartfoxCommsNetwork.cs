@@ -174,8 +174,7 @@ namespace Dissonance.Integrations.Smartfox
         internal void Send(int eventCode, ArraySegment<byte> data, bool reliable)
         {
 
-            // Passes the whole backing array. The segment's offset and count are not forwarded.
-            SmartfoxDissonanace.instance.SendAudioData(eventCode,data.Array,reliable);
+            SmartfoxDissonanace.instance.SendAudioData(eventCode,data.ToArray(),reliable);
         }
         #endregion
 

@@ -25,6 +25,7 @@ namespace Dissonance.Integrations.Smartfox
         private uint channelSession;
         private string remotePlayerName;
         private bool startedSpeak;
+        private string speakingPlayerName;
 
         private List<RemoteChannel> channelsList;
 
@@ -181,8 +182,7 @@ namespace Dissonance.Integrations.Smartfox
             PackUInt32(channelSession, buf, ref offset);
             PackUInt32(squence, buf, ref offset);
             PackLong(ts, buf, ref offset);
-            // Copies from index 0 of the array, ignoring the segment offset.
-            Buffer.BlockCopy(data.Array, 0, buf, offset, data.Count);
+            Buffer.BlockCopy(data.Array, data.Offset, buf, offset, data.Count);
 
             SmartfoxManager.instance.SendAudioData((int)squence, buf, false);
 
@@ -245,7 +245,7 @@ namespace Dissonance.Integrations.Smartfox
             // current speech before starting the next.
             if (startedSpeak && channelSession != receiver.ChannelSession)
             {
-                PlayerStoppedSpeaking(_playerName);
+                PlayerStoppedSpeaking(speakingPlayerName);
                 startedSpeak = false;
             }
 
@@ -254,6 +254,7 @@ namespace Dissonance.Integrations.Smartfox
                 startedSpeak = true;
                 //new channel
                 receiver.ChannelSession = channelSession;
+                speakingPlayerName = _playerName;
                 PlayerStartedSpeaking(_playerName);
             }
             Buffer.BlockCopy(data, offset, voice, 0, voice.Length);

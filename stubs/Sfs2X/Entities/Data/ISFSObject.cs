@@ -16,6 +16,7 @@ namespace Sfs2X.Entities.Data
         string GetUtfString(string key);
         ByteArray GetByteArray(string key);
         int[] GetIntArray(string key);
+        float[] GetFloatArray(string key);
         ISFSObject GetSFSObject(string key);
         ISFSArray GetSFSArray(string key);
 

@@ -47,6 +47,7 @@ namespace Sfs2X.Entities.Data
         public string GetUtfString(string key) => (string)Get(key);
         public ByteArray GetByteArray(string key) => (ByteArray)Get(key);
         public int[] GetIntArray(string key) => (int[])Get(key);
+        public float[] GetFloatArray(string key) => (float[])Get(key);
         public ISFSObject GetSFSObject(string key) => (ISFSObject)Get(key);
         public ISFSArray GetSFSArray(string key) => (ISFSArray)Get(key);
 

@@ -1,0 +1,319 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using GameServer;
+using Sfs2X;
+using Sfs2X.Core;
+using Sfs2X.Entities;
+using Sfs2X.Entities.Data;
+using Sfs2X.Entities.Variables;
+using Sfs2X.Requests;
+using Sfs2X.Util;
+using StandInPlayer;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>Tests that go from the program's start to a joined session: the menu, the passcode, the room,
+    /// and a second SmartFox client (DroneClient) playing the drone, the admin side or a crew member.</summary>
+    public abstract class SessionTest : GameTest
+    {
+        private readonly Commands player = new Commands();
+        private readonly List<DroneClient> drones = new List<DroneClient>();
+
+        protected SessionTest()
+        {
+            string log = Environment.GetEnvironmentVariable("GAMETEST_LOG");
+            if (!string.IsNullOrEmpty(log)) Application.logMessageReceivedThreaded += (text, stack, type) => File.AppendAllText(log, type + ": " + text + (type == LogType.Log ? "" : "\n" + stack) + "\n");
+        }
+
+        /// <summary>One player input line, as typed at the player's prompt ("call MainMenu.OnSubmitClicked",
+        /// "set MainMenu.passcodeInput 1001", "key I"). Fails when the player reports the line cannot be done.</summary>
+        protected void Do(string line)
+        {
+            TextWriter old = Console.Error;
+            StringWriter complaint = new StringWriter();
+            Console.SetError(complaint);
+            try
+            {
+                player.Execute(line);
+            }
+            finally
+            {
+                Console.SetError(old);
+            }
+            Assert.True(complaint.ToString().Length == 0, "'" + line + "': " + complaint);
+        }
+
+        /// <summary>What the player's `show` prints (the whole screen, or one component's object).</summary>
+        protected static string Show(string component = "") => Commands.Show(component);
+
+        /// <summary>Runs frames until the given scene is the active one (and its first frame ran).</summary>
+        protected static bool RunUntilScene(string scene, float seconds = 20f)
+        {
+            bool reached = RunUntil(() => ActiveScene == scene, seconds);
+            if (reached) Engine.Frame();
+            return reached;
+        }
+
+        /// <summary>The program from its start to the menu scene: the private server started and stored, the first
+        /// scene (terms accepted before; a test may start the server itself first, to set its replies), the server settings popup closed (it opens at start while a private server
+        /// is stored), Loading.LoadNext (what Loading does after its 3 s), the splash, MenuPC.</summary>
+        protected void OpenMenu()
+        {
+            if (Server == null) UsePrivateServer();
+            PlayerPrefs.SetInt("pv", 1);
+            SceneManager.LoadScene(SceneTable.FirstScene);
+            Engine.RunFrames(2);
+            Do("call ServerSettingsPopup.CloseClicked");
+            Do("call Loading.LoadNext");
+            Assert.True(RunUntilScene("MenuPC", 5f), "the menu did not load; scene " + ActiveScene);
+        }
+
+        /// <summary>OpenMenu, then the version check passed and the resource test closed: the main menu shows.</summary>
+        protected void OpenMainMenu()
+        {
+            OpenMenu();
+            MainMenu menu = Find<MainMenu>();
+            Assert.True(RunUntil(() => !menu.versionCheckObject.activeSelf, 10f), "version check: " + menu.connectingStatus.text);
+            Do("call MainMenu.ResourceTestDoneClicked");
+        }
+
+        /// <summary>The program at its passcode entry: OpenMainMenu, then "enter code" clicked.</summary>
+        protected void StartAtMenu()
+        {
+            OpenMainMenu();
+            Do("call MainMenu.EnterCodeClicked");
+        }
+
+        /// <summary>Types the code into the passcode field and presses submit, as the player does.</summary>
+        protected void EnterPasscode(string code)
+        {
+            Do("set MainMenu.passcodeInput " + code);
+            Do("call MainMenu.OnSubmitClicked");
+        }
+
+        /// <summary>What the server knows of the program's own SmartFox user (null when not logged in).</summary>
+        protected ServerUser ProgramUser => SmartfoxManager.instance == null ? null : Server.Users.FirstOrDefault(u => u.Id == SmartfoxManager.instance.myID);
+
+        /// <summary>True once the program's SmartfoxManager is in its room.</summary>
+        protected static bool Joined => SmartfoxManager.instance != null && SmartfoxManager.instance.myRoom != null;
+
+        /// <summary>From the start to the scene the session leads to: menu, passcode, joined room, then the
+        /// mission scene (or the cockpit when the room says so). Returns the drone client already in the room.</summary>
+        protected DroneClient JoinMission(string code = "1001", string scene = "mission")
+        {
+            StartAtMenu();
+            DroneClient drone = Drone(RoomOf(code));
+            EnterPasscode(code);
+            Assert.True(RunUntil(() => Joined, 10f), "no room joined; status: " + Find<MainMenu>()?.connectingStatus.text);
+            Assert.True(RunUntilScene(scene), "scene " + scene + " not reached; now " + ActiveScene);
+            return drone;
+        }
+
+        /// <summary>Like JoinMission, but the drone first sets room variable isCockpit = true (plus any given
+        /// variables), so that GameStateManager loads the cockpit straight from the code entry.</summary>
+        protected DroneClient JoinCockpit(string code = "1001", params RoomVariable[] roomVars)
+        {
+            StartAtMenu();
+            DroneClient drone = Drone(RoomOf(code));
+            SFSRoomVariable cockpit = new SFSRoomVariable("isCockpit", true) { IsPersistent = true };
+            drone.SetRoomVariables(new RoomVariable[] { cockpit }.Concat(roomVars).ToArray());
+            EnterPasscode(code);
+            Assert.True(RunUntil(() => Joined, 10f), "no room joined; status: " + Find<MainMenu>()?.connectingStatus.text);
+            Assert.True(SmartfoxManager.instance.IsCockpit);
+            Assert.True(RunUntilScene("cockpit"), "cockpit not reached; now " + ActiveScene);
+            return drone;
+        }
+
+        /// <summary>A second SmartFox client, logged into zone "Drone" and in the given room (pumped each frame); named
+        /// "drone", "drone2" … unless a name is given (names are unique per zone).</summary>
+        protected DroneClient Drone(int roomId, string name = null, ISFSObject us = null)
+        {
+            name = name ?? (drones.Count == 0 ? "drone" : "drone" + (drones.Count + 1));
+            DroneClient drone = new DroneClient(Server, roomId, name, us);
+            drones.Add(drone);
+            return drone;
+        }
+
+        /// <summary>The room id the data file gives for a passcode (checkpasscode.json).</summary>
+        protected static int RoomOf(string code)
+        {
+            switch (code)
+            {
+                case "1005": return 103;
+                case "1006": return 104;
+                case "2001": return 102;
+                default: return 101;
+            }
+        }
+
+        public override void Dispose()
+        {
+            foreach (DroneClient d in drones) d.Dispose();
+            base.Dispose();
+        }
+    }
+
+    /// <summary>What a DroneClient got: a public message, an extension response, a room or user variable
+    /// update, a user entering or leaving. Cmd is the message, command or variable name.</summary>
+    public sealed class Received
+    {
+        public string Kind;
+        public string Cmd;
+        public ISFSObject Data;
+        public int SenderId;
+        /// <summary>For a variable update: the variable as it is now (null when deleted).</summary>
+        public BaseVariable Variable;
+        public override string ToString() => Kind + " " + Cmd + " from " + SenderId + " " + Data?.ToJson();
+    }
+
+    /// <summary>A second SmartFox client (thread-safe mode) playing the drone (or admin, or crew): logs into zone
+    /// "Drone", joins a room, sends what the drone sends, and records what it receives. Its events are pumped on
+    /// every engine frame (by a kept object) and on demand.</summary>
+    public sealed class DroneClient : IDisposable
+    {
+        public const string Public = "pub";
+        public const string Extension = "ext";
+        public const string RoomVar = "rvar";
+        public const string UserVar = "uvar";
+        public const string Enter = "enter";
+        public const string Exit = "exit";
+
+        public readonly SmartFox Sfs = new SmartFox { ThreadSafeMode = true };
+        private readonly List<Received> received = new List<Received>();
+        private readonly GameObject pump;
+
+        public DroneClient(StandInServer server, int roomId, string name = "drone", ISFSObject us = null)
+        {
+            Sfs.AddEventListener(SFSEvent.PUBLIC_MESSAGE, e => Record(Public, (string)e.Params["message"], e.Params["data"] as ISFSObject, ((User)e.Params["sender"]).Id));
+            Sfs.AddEventListener(SFSEvent.EXTENSION_RESPONSE, e => Record(Extension, (string)e.Params["cmd"], e.Params["params"] as ISFSObject, 0));
+            Sfs.AddEventListener(SFSEvent.ROOM_VARIABLES_UPDATE, e =>
+            {
+                Room room = (Room)e.Params["room"];
+                foreach (string n in (ArrayList)e.Params["changedVars"]) Record(RoomVar, n, null, 0, room.GetVariable(n) as BaseVariable);
+            });
+            Sfs.AddEventListener(SFSEvent.USER_VARIABLES_UPDATE, e =>
+            {
+                User user = (User)e.Params["user"];
+                foreach (string n in (ArrayList)e.Params["changedVars"]) Record(UserVar, n, null, user.Id, user.GetVariable(n) as BaseVariable);
+            });
+            Sfs.AddEventListener(SFSEvent.USER_ENTER_ROOM, e => Record(Enter, ((User)e.Params["user"]).Name, null, ((User)e.Params["user"]).Id));
+            Sfs.AddEventListener(SFSEvent.USER_EXIT_ROOM, e => Record(Exit, ((User)e.Params["user"]).Name, null, ((User)e.Params["user"]).Id));
+            bool connected = false, loggedIn = false;
+            Sfs.AddEventListener(SFSEvent.CONNECTION, e => connected = (bool)e.Params["success"]);
+            Sfs.AddEventListener(SFSEvent.LOGIN, e => loggedIn = true);
+            Sfs.AddEventListener(SFSEvent.ROOM_JOIN, e => Room = (Room)e.Params["room"]);
+
+            Sfs.Connect(new ConfigData { Host = server.Host, Zone = "Drone" });
+            Assert.True(PumpUntil(() => connected, 5f), "drone client: no connection");
+            Sfs.Send(new LoginRequest(name, "", "Drone", new SFSObject()));
+            Assert.True(PumpUntil(() => loggedIn, 5f), "drone client: no login");
+            if (us != null)
+            {
+                Sfs.Send(new SetUserVariablesRequest(new List<UserVariable> { new SFSUserVariable("us", us) }));
+            }
+            Sfs.Send(new JoinRoomRequest(roomId));
+            Assert.True(PumpUntil(() => Room != null, 5f), "drone client: room " + roomId + " not joined");
+
+            pump = new GameObject("DroneClient " + name);
+            UnityEngine.Object.DontDestroyOnLoad(pump);
+            pump.AddComponent<DroneClientPump>().Client = this;
+        }
+
+        public Room Room { get; private set; }
+
+        public int Id => Sfs.MySelf.Id;
+
+        /// <summary>A user in the drone's room as the drone sees it (with its user variables), or null.</summary>
+        public User UserInRoom(int id) => Room?.GetUserById(id);
+
+        /// <summary>Everything received so far (from others), oldest first.</summary>
+        public List<Received> Received
+        {
+            get { lock (received) return received.ToList(); }
+        }
+
+        public void Clear()
+        {
+            lock (received) received.Clear();
+        }
+
+        /// <summary>Handles what arrived (also done on every engine frame).</summary>
+        public void Pump() => Sfs.ProcessEvents();
+
+        /// <summary>The first thing received (of the given kind, by default any) named cmd, or null.</summary>
+        public Received Get(string cmd, string kind = null) => Received.FirstOrDefault(r => r.Cmd == cmd && (kind == null || r.Kind == kind));
+
+        public List<Received> All(string cmd, string kind = null) => Received.Where(r => r.Cmd == cmd && (kind == null || r.Kind == kind)).ToList();
+
+        /// <summary>Runs engine frames until the program's message/command/variable named cmd arrives; returns it, or null.</summary>
+        public Received WaitFor(string cmd, float seconds = 10f, string kind = null)
+        {
+            Received found = null;
+            Engine.RunUntil(() =>
+            {
+                Pump();
+                found = Get(cmd, kind);
+                return found != null;
+            }, seconds);
+            return found;
+        }
+
+        /// <summary>A public message to the room, as the drone sends (the program gets PUBLIC_MESSAGE cmd/data).</summary>
+        public void SendPublic(string cmd, ISFSObject data = null) => Sfs.Send(new PublicMessageRequest(cmd, data ?? new SFSObject()));
+
+        /// <summary>An extension request; the server passes it to the others in the room as an extension response.</summary>
+        public void SendExtension(string cmd, ISFSObject data = null) => Sfs.Send(new ExtensionRequest(cmd, data ?? new SFSObject()));
+
+        /// <summary>Sets room variables of the drone's room (everyone there gets ROOM_VARIABLES_UPDATE).</summary>
+        public void SetRoomVariables(params RoomVariable[] vars)
+        {
+            Sfs.Send(new SetRoomVariablesRequest(vars));
+            foreach (RoomVariable v in vars) WaitFor(v.Name, 5f, RoomVar);
+        }
+
+        public void SetRoomVariable(string name, object value) => SetRoomVariables(new SFSRoomVariable(name, value));
+
+        public void Dispose()
+        {
+            if (pump) UnityEngine.Object.Destroy(pump);
+            Sfs.RemoveAllEventListeners();
+            Sfs.Disconnect();
+        }
+
+        private void Record(string kind, string cmd, ISFSObject data, int sender, BaseVariable variable = null)
+        {
+            if (kind == Public && sender == Sfs.MySelf?.Id) return;
+            lock (received) received.Add(new Received { Kind = kind, Cmd = cmd, Data = data, SenderId = sender, Variable = variable });
+        }
+
+        private bool PumpUntil(Func<bool> done, float seconds)
+        {
+            DateTime end = DateTime.UtcNow.AddSeconds(seconds);
+            while (DateTime.UtcNow < end)
+            {
+                Pump();
+                if (done()) return true;
+                System.Threading.Thread.Sleep(2);
+            }
+            return false;
+        }
+    }
+
+    /// <summary>Pumps a DroneClient's events on every frame.</summary>
+    public sealed class DroneClientPump : MonoBehaviour
+    {
+        public DroneClient Client;
+
+        private void Update()
+        {
+            Client?.Pump();
+        }
+    }
+}
