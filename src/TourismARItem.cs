@@ -13,17 +13,35 @@ public class TourismARItem : MonoBehaviour
     [SerializeField] private RawImage placeImage;
 
     private int id;
+    private string pendingImageUrl;
 
     /// <summary>
-    /// Shows the description at once; the picture follows when its download finishes.
+    /// Shows the description at once; the picture follows when its download finishes. Places are
+    /// made under the AR root while it is hidden, and a hidden object cannot run the download, so it
+    /// starts when the place is first shown.
     /// </summary>
     public void Load(string description, string imageUrl, int id)
     {
         this.id = id;
         descriptionText.text = description;
-        if (!string.IsNullOrEmpty(imageUrl))
+        pendingImageUrl = imageUrl;
+        if (isActiveAndEnabled)
         {
-            StartCoroutine(LoadImage(imageUrl));
+            LoadPendingImage();
+        }
+    }
+
+    void OnEnable()
+    {
+        LoadPendingImage();
+    }
+
+    void LoadPendingImage()
+    {
+        if (!string.IsNullOrEmpty(pendingImageUrl))
+        {
+            StartCoroutine(LoadImage(pendingImageUrl));
+            pendingImageUrl = null;
         }
     }
 

@@ -52,7 +52,7 @@ namespace JsonUI
 
         void initItem(Toggle toggle, string option)
         {
-            toggle.GetComponentInChildren<TMP_Text>().text = option;
+            toggle.GetComponentInChildren<TMP_Text>(true).text = option;
             toggle.onValueChanged.AddListener((bool value) =>
             {
                 CheckSelectedOptions();

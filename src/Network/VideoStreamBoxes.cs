@@ -54,11 +54,10 @@ namespace Network
                 stream.PutBool("lookAt", true);
 
                 ISFSArray transform = new SFSArray();
-                // Array order is x, then the loop value, then 0.5, as the labels beside each value
-                // show.
-                transform.AddDouble(-7.5); //x
-                transform.AddDouble(y); //z
-                transform.AddDouble(0.5); //y
+                // The given position, with the loop value added to its second coordinate.
+                transform.AddDouble(postion[0]); //x
+                transform.AddDouble(postion[1] + y); //z
+                transform.AddDouble(postion[2]); //y
 
 
                 stream.PutSFSArray("position", transform);

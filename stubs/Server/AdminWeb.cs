@@ -17,6 +17,7 @@ namespace GameServer
         private readonly string dataDir;
         private readonly ConcurrentDictionary<string, string> replies = new ConcurrentDictionary<string, string>();
         private readonly ConcurrentDictionary<string, JsonNode> savedPresets = new ConcurrentDictionary<string, JsonNode>();
+        private readonly ConcurrentQueue<string> requested = new ConcurrentQueue<string>();
         private readonly Action<TcpClient> otherProtocol;
         private volatile bool stopped;
 
@@ -35,6 +36,8 @@ namespace GameServer
         public int Port { get; }
 
         public string BaseUrl => "http://127.0.0.1:" + Port + "/";
+
+        public List<string> Requested => new List<string>(requested);
 
         public void SetReply(string action, string json)
         {
@@ -162,6 +165,7 @@ namespace GameServer
 
         private (int, string, byte[]) Route(string method, string target, string body)
         {
+            requested.Enqueue(target);
             int q = target.IndexOf('?');
             string path = q < 0 ? target : target.Substring(0, q);
             Dictionary<string, string> query = ParseQuery(q < 0 ? "" : target.Substring(q + 1));

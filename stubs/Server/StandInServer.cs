@@ -54,6 +54,9 @@ namespace GameServer
         /// <summary>For DroneSettings.host: "127.0.0.1:PORT" (the SmartFox client takes a port given in the host).</summary>
         public string Host => "127.0.0.1:" + SfsPort;
 
+        /// <summary>Every HTTP request target (path and query) received, oldest first.</summary>
+        public List<string> WebRequests => web.Requested;
+
         /// <summary>The users logged in now.</summary>
         public List<ServerUser> Users => sfs.Users;
 

@@ -257,6 +257,7 @@ namespace Game.Tests
             DroneClient pilot = JoinCockpit("1003");
             Assert.True(DroneSettings.isObserver);
             ISFSObject preview = new SFSObject();
+            foreach (string key in new[] { "ci", "pe", "sl" }) preview.PutInt(key, 0);
             preview.PutInt("tm", 3);
             pilot.SetRoomVariables(new SFSRoomVariable("preview", preview) { IsPersistent = true });
 
@@ -275,7 +276,274 @@ namespace Game.Tests
             AssertNoErrors();
         }
 
+        [Fact]
+        public void ExtraSettingsAreMirroredSavedAndAppliedFromTheRoom()
+        {
+            DroneClient drone = JoinCockpit("1001");
+            ExtraSettings extra = Find<ExtraSettings>();
+            Assert.True(RunUntil(() => Show("ExtraSettings").Contains("General"), 5f), "categories not loaded");
+            Assert.Contains(Server.WebRequests, r => r.Contains("action=getPilotCategories"));
+
+            Choose(extra.hoverTimeDropdown, 2);
+            Assert.Equal(2, drone.WaitFor("extrasettingsSync").Data.GetInt("dhi"));
+
+            ISFSObject other = new SFSObject();
+            other.PutInt("cati", 1);
+            other.PutInt("dhi", 3);
+            other.PutInt("dri", 4);
+            other.PutInt("rai", 1);
+            drone.SendPublic("extrasettingsSync", other);
+            Assert.True(RunUntil(() => extra.hoverTimeDropdown.Value == 3, 5f), "the crew's edit is not shown");
+            Assert.Equal(1, extra.imageCategoryDropdown.Value);
+            Assert.Equal(4, extra.returnHomeTimeDropdown.Value);
+            Assert.Equal(1, extra.returnHomeAltitudeDropdown.Value);
+
+            Choose(extra.imageCategoryDropdown, 0);
+            extra.OnSave();
+            ISFSObject saved = drone.WaitFor("extrasettings").Data;
+            Assert.Equal(1, saved.GetInt("cat"));
+            Assert.Equal(40, saved.GetInt("dh"));
+            Assert.Equal(50, saved.GetInt("dr"));
+            Assert.Equal(150, saved.GetInt("ra"));
+            Assert.True(RunUntil(() => Server.WebRequests.Any(r => r.Contains("action=setCategoryForImage&pilotId=11&pilotCatId=1")), 5f));
+
+            ISFSObject room = new SFSObject();
+            room.PutInt("cat", 2);
+            room.PutInt("dh", 90);
+            room.PutInt("dr", 120);
+            room.PutInt("ra", 400);
+            drone.SetRoomVariables(new SFSRoomVariable("extra_settings", room) { IsPersistent = true });
+            Assert.True(RunUntil(() => extra.hoverTimeDropdown.Value == 6, 5f));
+            Assert.Equal(7, extra.returnHomeTimeDropdown.Value);
+            Assert.Equal(6, extra.returnHomeAltitudeDropdown.Value);
+            Assert.Equal(1, extra.imageCategoryDropdown.Value);
+            AssertNoErrors();
+        }
+
+        [Fact]
+        public void BoundarySettingsPreviewSaveAndApplyFromTheRoom()
+        {
+            DroneClient drone = JoinCockpit("1001");
+            BoundaySettings boundary = Find<BoundaySettings>();
+
+            Choose(boundary.mapScaleDropdown, 2);
+            Assert.Equal(2, drone.WaitFor("boundarysettingsSync").Data.GetInt("msi"));
+
+            ISFSObject other = new SFSObject();
+            other.PutInt("wdi", 3);
+            other.PutInt("maxai", 4);
+            other.PutInt("minai", 8);
+            other.PutInt("tai", 2);
+            other.PutInt("msi", 1);
+            drone.SendPublic("boundarysettingsSync", other);
+            Assert.True(RunUntil(() => boundary.boundaryWidthDropdown.Value == 3, 5f));
+            Assert.Contains("750 ft", Show("BoundaySettings"));
+
+            boundary.OnSave();
+            ISFSObject saved = drone.WaitFor("boundarysettings").Data;
+            Assert.Equal(750, saved.GetInt("wd"));
+            Assert.Equal(200, saved.GetInt("maxa"));
+            Assert.Equal(0, saved.GetInt("mina"));
+            Assert.Equal(100, saved.GetInt("ta"));
+            Assert.Equal(1.25, saved.GetDouble("ms"));
+
+            ISFSObject room = new SFSObject();
+            room.PutInt("wd", 1000);
+            room.PutInt("maxa", 250);
+            room.PutInt("mina", -50);
+            room.PutInt("ta", 75);
+            room.PutDouble("ms", 2.0);
+            drone.SetRoomVariables(new SFSRoomVariable("boundary_settings", room) { IsPersistent = true });
+            Assert.True(RunUntil(() => boundary.boundaryWidthDropdown.Value == 4, 5f));
+            Assert.Equal(6, boundary.maxAltitudeDropdown.Value);
+            Assert.Equal(6, boundary.minAltitudeDropdown.Value);
+            Assert.Equal(1, boundary.takeOffDropdown.Value);
+            Assert.Equal(3, boundary.mapScaleDropdown.Value);
+            AssertNoErrors();
+        }
+
+        [Fact]
+        public void ScreenPointersAreSharedAndTheScreenLockHoldsTheView()
+        {
+            DroneClient drone = JoinCockpit("1001");
+            ScreenPointers pointers = Find<ScreenPointers>();
+            ISFSObject remote = new SFSObject();
+            remote.PutDouble("x", 0.5);
+            remote.PutDouble("y", -0.5);
+            remote.PutInt("isLeft", 0);
+            drone.SendPublic("spointer", remote);
+            Assert.True(RunUntil(() => pointers.rightPointer.gameObject.activeSelf && pointers.rightPointer.anchoredPosition.x > 20f, 5f));
+            Assert.True(pointers.rightPointer.anchoredPosition.y < -20f);
+
+            Transform hand = XRManager.Instance.rightHand;
+            hand.position = new Vector3(0.2f, 0.1f, -5f);
+            hand.rotation = Quaternion.identity;
+            ISFSObject aimed = drone.WaitFor("spointer").Data;
+            Assert.Equal(0.2 / 50, aimed.GetDouble("x"), 3);
+            Assert.Equal(0.1 / 50, aimed.GetDouble("y"), 3);
+            Assert.Equal(1, aimed.GetInt("isLeft"));
+
+            GameObject header = Field(Find<ScreenRotation>(), "headerObject").gameObject;
+            Do("call ScreenRotation.ScreenLockClicked");
+            Assert.True(drone.WaitFor("ScreenLock").Data.GetBool("lock"));
+            drone.SendPublic("pt_cur", Tilt(-20));
+            Assert.False(RunUntil(() => !header.activeSelf, 1f), "a locked screen followed the drone");
+            ISFSObject unlock = new SFSObject();
+            unlock.PutBool("lock", false);
+            drone.SendPublic("ScreenLock", unlock);
+            drone.SendPublic("pt_cur", Tilt(-25));
+            Assert.True(RunUntil(() => !header.activeSelf, 5f), "the unlocked screen did not follow the drone");
+            AssertNoErrors();
+        }
+
+        [Fact]
+        public void StreamVolumeVibrationFocusLocationAndScreenModeSettings()
+        {
+            DroneClient drone = JoinCockpit("1001");
+            SourceVideoStreamOnOff stream = Find<SourceVideoStreamOnOff>();
+            Click(Field(stream, "button"));
+            Assert.Equal(0, drone.WaitFor("start_stop_stream").Data.GetInt("s"));
+            Assert.Equal("OFF", Field(stream, "buttonText").GetComponent<TMPro.TMP_Text>().text);
+            drone.SendPublic("start_stop_stream", Int("s", 1));
+            Assert.True(RunUntil(() => Field(stream, "buttonText").GetComponent<TMPro.TMP_Text>().text == "ON", 5f));
+
+            UnityEngine.UI.Slider volume = Find<VideoVolume>().sliderObject.GetComponent<UnityEngine.UI.Slider>();
+            Drag(volume, 0.4f);
+            Assert.Equal(0.4f, drone.WaitFor("video_volume").Data.GetFloat("val"), 3);
+            drone.SendPublic("video_volume", Float("val", 0.7f));
+            Assert.True(RunUntil(() => Mathf.Abs(volume.value - 0.7f) < 0.001f, 5f));
+            Assert.Equal(0.7f, VideoVolume.videoVolume, 3);
+
+            UnityEngine.UI.Slider vibration = Find<VibrationSettings>().sliderObject.GetComponent<UnityEngine.UI.Slider>();
+            Drag(vibration, 0.5f);
+            Assert.Equal(0.5f, drone.WaitFor("vibration_setting").Data.GetFloat("val"), 3);
+            drone.SendPublic("vibration_setting", Float("val", 0.2f));
+            Assert.True(RunUntil(() => Mathf.Abs(vibration.value - 0.2f) < 0.001f, 5f));
+            Assert.Equal(0.2f, VibrationSettings.vibrationStrenth, 3);
+
+            VideoFocusSetting focus = Find<VideoFocusSetting>();
+            Click(Field(focus, "button"));
+            Assert.Equal("ON", Field(focus, "buttonText").GetComponent<TMPro.TMP_Text>().text);
+
+            Do("call ShareGPSButton.OnShateGPSClicked");
+            Assert.True(DroneSettings.isShareLocation);
+            Assert.Equal(1, PlayerPrefs.GetInt("location", 0));
+
+            ScreenModeChange mode = Find<ScreenModeChange>();
+            bool changed = false;
+            ScreenModeChange.onChange += on => changed = true;
+            drone.SetRoomVariable("control", 0);
+            Assert.True(RunUntil(() => mode.GetComponent<UnityEngine.UI.Button>().interactable, 5f));
+            bool before = ScreenModeChange.isOn;
+            Click(mode.transform);
+            Assert.NotEqual(before, ScreenModeChange.isOn);
+            Assert.True(changed);
+            drone.SetRoomVariable("control", 1);
+            Assert.True(RunUntil(() => !mode.GetComponent<UnityEngine.UI.Button>().interactable, 5f));
+            Assert.False(ScreenModeChange.isOn);
+            AssertNoErrors();
+        }
+
+        [Fact]
+        public void AClickOnTheVideoShowsTheAddressThereToTheCrew()
+        {
+            DroneClient drone = JoinCockpit("1001");
+            TakeOffAndAim(drone);
+            Press(XRDevices.Connect("right controller", UnityEngine.XR.InputDeviceCharacteristics.Right));
+
+            ISFSObject shared = drone.WaitFor("locAdres").Data;
+            Assert.Equal("1 Valley Road", shared.GetUtfString("add"));
+            Assert.Contains(Server.WebRequests, r => r.Contains("action=getLatLngAddress&lat=46.9"));
+            AddressLabel label = Find<LocationAddress>().addressLabel;
+            Assert.True(label.gameObject.activeSelf);
+            Assert.Equal("1 Valley Road", label.addressText.text);
+            Assert.Equal(shared.GetFloat("x"), label.transform.localPosition.x, 3);
+
+            ISFSObject crew = new SFSObject();
+            crew.PutFloat("x", 10f);
+            crew.PutFloat("y", 0f);
+            crew.PutFloat("z", 20f);
+            crew.PutUtfString("add", "2 Hill Street");
+            drone.SendPublic("locAdres", crew);
+            Assert.True(RunUntil(() => label.addressText.text == "2 Hill Street", 5f));
+            Assert.Equal(new Vector3(10f, 0f, 20f), label.transform.localPosition);
+            AssertNoErrors();
+        }
+
         // ---------------- helpers ----------------
+
+        /// <summary>The drone has taken off (its game state) and flies 20 m up; the user's right hand points at the video.</summary>
+        private static void TakeOffAndAim(DroneClient drone)
+        {
+            Assert.NotNull(drone.Get("$Unity.gamestate"));
+            ISFSObject state = new SFSObject();
+            state.PutInt("rc", 0);
+            foreach (string shield in new[] { "fs", "bs", "ls", "rs" }) state.PutFloat(shield, 100f);
+            state.PutBool("cmds", true);
+            state.PutBool("tf", true);
+            state.PutSFSArray("drones", new SFSArray());
+            drone.SendExtension("gameState", state);
+            // The drone reports its position a few times a second, as it does in flight.
+            double next = 0, alt = 20;
+            Assert.True(RunUntil(() =>
+            {
+                if (Engine.RealSeconds >= next)
+                {
+                    ISFSObject xy = new SFSObject();
+                    xy.PutDouble("lng", 7.44);
+                    xy.PutDouble("lat", 46.955);
+                    xy.PutDouble("alt", alt += 0.1);
+                    xy.PutInt("rId", 101);
+                    drone.SendExtension("xy", xy);
+                    next = Engine.RealSeconds + 0.2;
+                }
+                return SmartfoxManager.instance.isTakeOff && GameStateManager.instace.mainDrone.position.y > 10f;
+            }, 5f), "the drone is not up");
+            Transform hand = XRManager.Instance.rightHand;
+            hand.position = new Vector3(0.2f, 0.1f, -5f);
+            hand.rotation = Quaternion.identity;
+        }
+
+        /// <summary>The controller's trigger is pulled and let go.</summary>
+        private static void Press(UnityEngine.XR.InputDevice controller)
+        {
+            XRDevices.SetFeature(controller, UnityEngine.XR.CommonUsages.trigger, 1f);
+            Engine.Frame();
+            Engine.Frame();
+            XRDevices.SetFeature(controller, UnityEngine.XR.CommonUsages.trigger, 0f);
+            Engine.Frame();
+        }
+
+        /// <summary>The user presses the slider, drags it to the value and lets go.</summary>
+        private static void Drag(UnityEngine.UI.Slider slider, float value)
+        {
+            ExecuteEvents.Execute(slider.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerDownHandler);
+            slider.value = value;
+            ExecuteEvents.Execute(slider.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerUpHandler);
+        }
+
+        private static ISFSObject Tilt(double t)
+        {
+            ISFSObject o = new SFSObject();
+            o.PutDouble("p", 0);
+            o.PutDouble("t", t);
+            o.PutDouble("r", 0);
+            return o;
+        }
+
+        private static ISFSObject Float(string key, float value)
+        {
+            ISFSObject o = new SFSObject();
+            o.PutFloat(key, value);
+            return o;
+        }
+
+        /// <summary>The user opens the dropdown and picks an option.</summary>
+        private static void Choose(BoundaryDropDown dropdown, int option)
+        {
+            ExecuteEvents.Execute(dropdown.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerDownHandler);
+            dropdown.GetComponent<UnityEngine.UI.Dropdown>().value = option;
+        }
 
         /// <summary>As JoinCockpit, with something the drone does once the program is in the room, before the cockpit loads.</summary>
         private DroneClient JoinCockpitWith(System.Action<DroneClient> once)

@@ -152,7 +152,7 @@ namespace Game.Tests
             scan.PutInt("roomId", 201);
             admin.SendPublic("scanmission", scan);
             LineRenderer line = null;
-            Assert.True(RunUntil(() => (line = Find<LineRenderer>()) != null, 5f), "scan route not drawn");
+            Assert.True(RunUntil(() => (line = Find<MapMarkersMapbox>().GetComponentInChildren<LineRenderer>()) != null, 5f), "scan route not drawn");
             Assert.Equal(2, line.positionCount);
             Assert.Equal(map.GeoToWorldPosition(new Vector2d(46.958, 7.443), false).x, line.GetPosition(1).x, 3);
 

@@ -115,7 +115,7 @@ namespace Game.Tests
         [Fact]
         public void ACrewMembersSeatShowsTheirAvatarWhichFollowsTheirPoseUntilTheyLeaveIt()
         {
-            JoinMission("1001");
+            JoinCockpit("1001");
             DroneClient crew = Drone(RoomOf("1001"), "crew", CrewInfo("Crew Two"));
 
             // the local pose goes out to the crew
@@ -133,7 +133,8 @@ namespace Game.Tests
             Assert.True(RunUntil(() => AvatarManager.Instance.GetRemoteUser(crew.Id) != null, 5f));
             CustomAvatar avatar = AvatarManager.Instance.GetRemoteUser(crew.Id).RemoteCustomAvatar;
             Assert.StartsWith("remoteCustomAvatarPrefab2", avatar.name);
-            Assert.True(avatar.gameObject.activeInHierarchy);
+            // shown once the cockpit has faded in
+            Assert.True(RunUntil(() => avatar.gameObject.activeInHierarchy, 5f));
             Assert.Same(Field<GameObject>(AvatarManager.Instance, "avatarRoot").transform, avatar.transform.parent);
             Assert.Equal(new Vector3(0.72f, 0.43f, -0.302f), avatar.transform.localPosition);
             Assert.Equal("Crew Two", DroneSettings.rightpilotName);

@@ -151,6 +151,9 @@ namespace Game.Tests
             Assert.True(RunUntil(() => DroneSettings.canControl, 5f), "the copilot did not get control");
             PilotControlUserChange toggle = Find<PilotControlUserChange>();
             Assert.Equal("imageOff", SpriteOf(toggle));
+            Image stick = Part<Image>(Find<MobileJoysticInput>(), "leftJoystickImage");
+            Assert.Equal("coPilotLeftSprite", stick.sprite.name);
+            Assert.True(stick.raycastTarget);
 
             Gamepads.SetStick(pad.leftStick, new Vector2(-0.4f, 0f));
             Received multi = WaitForMatch(drone, "multi", d => d.GetInt("yaw") == -40);
@@ -345,12 +348,15 @@ namespace Game.Tests
             DroneClient drone = JoinCockpit("1001");
             CompassVideoCalibration settings = Find<CompassVideoCalibration>();
 
+            float lag = DroneSettings.videoLag;
+            int altitude = DroneSettings.arAltitude;
             Do("call CompassVideoCalibration.VideoLagIncrease");
-            Assert.Equal(DroneSettings.videoLag, drone.WaitFor("compass_lag", 5f, Pub).Data.GetDouble("video_lag"), 3);
-            Assert.Equal(DroneSettings.videoLag.ToString(), Part<Text>(settings, "videoLagText").text);
+            Assert.Equal(lag + 0.1, drone.WaitFor("compass_lag", 5f, Pub).Data.GetDouble("video_lag"), 3);
+            Assert.Equal((lag + 0.1f).ToString(), Part<Text>(settings, "videoLagText").text);
             drone.Clear();
             Do("call CompassVideoCalibration.AltitudeIncrease");
-            Assert.Equal(DroneSettings.arAltitude, drone.WaitFor("compass_lag", 5f, Pub).Data.GetInt("arAlt"));
+            Assert.Equal(altitude + 1, drone.WaitFor("compass_lag", 5f, Pub).Data.GetInt("arAlt"));
+            Assert.Equal((altitude + 1) + " ft", Part<Text>(settings, "altitudeText").text);
             drone.Clear();
             Do("call CompassVideoCalibration.OnUnitsChange");
             Assert.True(drone.WaitFor("compass_lag", 5f, Pub).Data.GetBool("units"));

@@ -19,11 +19,13 @@ namespace Game.Tests
         public void SplashLoadsTheMenuAfterOneSecond()
         {
             UsePrivateServer();
+            PlayerPrefs.SetInt("pv", 1);
+            StartProgram();
+            Assert.True(RunUntil(() => ActiveScene == "LoadingScene", 6f));
             Stopwatch clock = Stopwatch.StartNew();
-            SceneManager.LoadScene("LoadingScene");
 
             Assert.True(RunUntil(() => ActiveScene == "MenuPC", 5f));
-            Assert.True(clock.Elapsed.TotalSeconds >= 1.0);
+            Assert.True(clock.Elapsed.TotalSeconds >= 0.95);
             Assert.NotNull(Find<MainMenu>());
             AssertNoErrors();
         }

@@ -11,20 +11,12 @@ using UnityEngine.InputSystem;
 using UnityEngine.UI;
 using UnityEngine.StandIn;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace Game.Tests
 {
     /// <summary>Race mode (passcode 1006, gameMode "0"): rings and the race, shields, weapons, leaderboards.</summary>
     public class RaceTests : SessionTest
     {
-        private readonly ITestOutputHelper output;
-
-        public RaceTests(ITestOutputHelper output)
-        {
-            this.output = output;
-        }
-
         [Fact]
         public void LeaderboardsLoadInTheMissionRoomAndTheTabIsMirrored()
         {
@@ -33,13 +25,13 @@ namespace Game.Tests
             LastRaceDisplay lastRace = Find<LastRaceDisplay>();
             Assert.True(RunUntil(() => Rows<LeaderBoardItem>(boards.leaderBoardParent).Length == 2 && Rows<LeaderBoardItem>(boards.leaderBoardRecentParent).Length == 2
                 && Rows<LeaderBoardPilotItem>(boards.leaderBoardPilotParent).Length == 1 && Rows<LeaderBoardPilotItem>(boards.leaderBoardPilotRecentParent).Length == 1
-                && Rows<LastRaceItem>(ListParent(lastRace)).Length == 1, 10f), "boards not filled");
+                && Rows<LastRaceItem>(Part<Transform>(lastRace, "listParent")).Length == 1, 10f), "boards not filled");
 
             LeaderBoardItem first = Rows<LeaderBoardItem>(boards.leaderBoardParent)[0];
             Assert.Equal(new[] { "1", "Racer", "2:05", "80" }, new[] { first.rank.text, first.nickName.text, first.time.text, first.score.text });
             LeaderBoardPilotItem race = Rows<LeaderBoardPilotItem>(boards.leaderBoardPilotParent)[0];
             Assert.Equal(new[] { "Valley Run", "2:05", "80" }, new[] { race.race.text, race.time.text, race.score.text });
-            LastRaceItem last = Rows<LastRaceItem>(ListParent(lastRace))[0];
+            LastRaceItem last = Rows<LastRaceItem>(Part<Transform>(lastRace, "listParent"))[0];
             Assert.Equal(new[] { "1", "Racer", "3", "2:05" }, new[] { last.rank.text, last.nickName.text, last.rings.text, last.time.text });
 
             // The pilot opens the history tab: the crew and observers are told (state 2).
@@ -65,17 +57,24 @@ namespace Game.Tests
             StartAtMenu();
             string good = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "ServerData", "getleftpilotsraceleaderboard.json"));
             Server.SetReply("getleftpilotsraceleaderboard", "{\"success\":0}");
-            // Once the first failed answer has reached the program, the server answers again.
-            Engine.Logged += (type, text) =>
+            // Once the first failed answer has reached the program (it logs each answer), the server answers again.
+            Action<LogType, string> recover = (type, text) =>
             {
                 if (text.Contains("getleftpilotsraceleaderboard")) Server.SetReply("getleftpilotsraceleaderboard", good);
             };
-            DroneClient crew = Drone(RoomOf("1006"));
-            EnterPasscode("1006");
-            Assert.True(RunUntilScene("mission"), "mission not reached; now " + ActiveScene);
-            LoadLeaderBoard boards = Find<LoadLeaderBoard>();
-            Assert.True(RunUntil(() => Rows<LeaderBoardItem>(boards.leaderBoardParent).Length == 2, 10f), "the leaderboard was not loaded again");
-            AssertNoErrors();
+            Engine.Logged += recover;
+            try
+            {
+                EnterPasscode("1006");
+                Assert.True(RunUntilScene("mission"), "mission not reached; now " + ActiveScene);
+                LoadLeaderBoard boards = Find<LoadLeaderBoard>();
+                Assert.True(RunUntil(() => Rows<LeaderBoardItem>(boards.leaderBoardParent).Length == 2, 10f), "the leaderboard was not loaded again");
+                AssertNoErrors();
+            }
+            finally
+            {
+                Engine.Logged -= recover;
+            }
         }
 
         [Fact]
@@ -113,6 +112,11 @@ namespace Game.Tests
             Assert.True(RunReporting(drone, () => position.positionText.text.StartsWith("2/") && rival.transform.localPosition.magnitude < 1000f, 5f),
                 "place: " + position.positionText.text + ", rival label at " + rival.transform.localPosition);
             Assert.Equal("Clip2ndPlace", SoundManager.instance.voiceSource.clip.name);
+
+            // A watcher's reaction button goes to the admin side (front shield).
+            Do("call RaceInteractiveEvents.ShieldFrontClicked");
+            Received reaction = drone.WaitFor("$Admin.TwitchEmo", 5f, DroneClient.Extension);
+            Assert.Equal("sf", reaction.Data.GetSFSObject("requestData").GetUtfString("ret"));
 
             // The last ring ends the race: results shown, sent to the room and to the server.
             rings[2].SendMessage("OnTriggerEnter", body);
@@ -257,10 +261,50 @@ namespace Game.Tests
             }
         }
 
+        [Fact]
+        public void PilotCockpitUIDoesTheRaceJobsInItsOwnSceneEachMessageOnce()
+        {
+            // The race pilot in the mission room; the all-in-one cockpit screen is its scene's only race component.
+            DroneClient drone = JoinMission("1006");
+            UnityEngine.SceneManagement.SceneManager.LoadScene("PilotCockpit");
+            Assert.True(RunUntilScene("PilotCockpit", 5f));
+            PilotCockpitUI cockpit = PilotCockpitUI.instance;
+            Assert.NotNull(cockpit);
+
+            // The main pilot's first preset goes to the room once the presets are loaded.
+            Assert.NotNull(drone.WaitFor("preset_change", 5f, DroneClient.Public));
+
+            // Shields: the shared state shows, and the main pilot's repair is sent once per step.
+            drone.SendPublic("DroneState", Shields(1, 0.5, 1, 1));
+            Transform back = cockpit.transform.Find("sheildBackCollect");
+            Assert.True(RunUntil(() => Math.Abs(back.GetComponentInChildren<UnityEngine.UI.Image>().fillAmount - 0.5f) < 0.02f, 5f));
+            Assert.True(RunUntil(() => drone.All("DroneState", DroneClient.Public).Count >= 2, 4f), "no repair sent");
+
+            // The pilot picks the flare; the time runs out: failed, with results shown.
+            Do("call PilotCockpitUI.OnFlareSelected");
+            Assert.Equal(2, drone.WaitFor("SelectedWeapon", 5f, DroneClient.Public).Data.GetInt("Selected"));
+            ISFSObject timer = new SFSObject();
+            timer.PutInt("seconds", 0);
+            drone.SendExtension("timer", timer);
+            Assert.Equal(2, drone.WaitFor("emission", 5f, DroneClient.Public).Data.GetInt("status"));
+            Assert.Equal(2, drone.WaitFor("$Unity.endofmission", 5f, DroneClient.Extension).Data.GetInt("mSc"));
+            Assert.Equal("FAILED - TIMEOUT", cockpit.raceEndResults.status.text);
+            Engine.RunFor(0.5f);
+
+            // Nothing went out twice.
+            foreach (string message in new[] { "preset_change", "SelectedWeapon", "emission", "$Unity.endofmission" })
+            {
+                Assert.True(drone.All(message).Count == 1, message + " sent " + drone.All(message).Count + " times");
+            }
+            List<double> repaired = drone.All("DroneState", DroneClient.Public).Select(r => r.Data.GetDouble("bs")).ToList();
+            Assert.Equal(repaired.Count, repaired.Distinct().Count());
+            AssertNoErrors();
+        }
+
         // ---- the race session ----
 
-        /// <summary>Code 1006 (race pilot) straight into the cockpit; the drone answers the program's game state
-        /// request with the given state and flies above the AR objects' altitude.</summary>
+        /// <summary>A race code (1006 pilot, or 1007 copilot with RaceCopilotCode) straight into the cockpit of room 104;
+        /// the drone answers the program's game state request with the given state and flies above the AR objects' altitude.</summary>
         private DroneClient JoinRace(ISFSObject gameState, string code = "1006", Action atMenu = null)
         {
             // What a fresh program run starts with (these settings are kept in statics).
@@ -414,6 +458,7 @@ namespace Game.Tests
             return (Collision)Activator.CreateInstance(typeof(Collision), BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { other }, null);
         }
 
+        /// <summary>A scene part a component holds in a serialized field (an object named after the field).</summary>
         private static T Part<T>(Component owner, string field) where T : Component
         {
             return owner.transform.Find(field).GetComponent<T>();
@@ -440,11 +485,6 @@ namespace Game.Tests
         private static T[] Rows<T>(Transform parent) where T : Component
         {
             return Enumerable.Range(0, parent.childCount).Select(i => parent.GetChild(i).GetComponent<T>()).Where(c => c != null).ToArray();
-        }
-
-        private static Transform ListParent(LastRaceDisplay display)
-        {
-            return (Transform)typeof(LastRaceDisplay).GetField("listParent", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(display);
         }
     }
 }

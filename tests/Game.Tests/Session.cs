@@ -26,6 +26,7 @@ namespace Game.Tests
         private readonly Commands player = new Commands();
         private readonly List<DroneClient> drones = new List<DroneClient>();
 
+        // GAMETEST_LOG=<file>: the program's log lines (with the stacks of errors) are appended to that file.
         protected SessionTest()
         {
             string log = Environment.GetEnvironmentVariable("GAMETEST_LOG");
@@ -61,9 +62,10 @@ namespace Game.Tests
             return reached;
         }
 
-        /// <summary>The program from its start to the menu scene: the private server started and stored, the first
-        /// scene (terms accepted before; a test may start the server itself first, to set its replies), the server settings popup closed (it opens at start while a private server
-        /// is stored), Loading.LoadNext (what Loading does after its 3 s), the splash, MenuPC.</summary>
+        /// <summary>The program from its start to the menu scene: the private server started and stored (unless the
+        /// test started it first, e.g. to set its replies), the first scene with the terms accepted before, the server
+        /// settings popup closed (it opens at start while a private server is stored), Loading.LoadNext (what Loading
+        /// does after its 3 s), the splash, MenuPC.</summary>
         protected void OpenMenu()
         {
             if (Server == null) UsePrivateServer();

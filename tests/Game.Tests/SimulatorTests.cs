@@ -50,7 +50,10 @@ namespace Game.Tests
 
                 Do("call MissionMenu.StartSimulator");
                 Assert.True(RunUntilScene("cockpit"), ActiveScene);
-                Assert.NotNull(CockpitLoader.simulationManager);
+                SimulationManager simulation = CockpitLoader.simulationManager;
+                Assert.NotNull(simulation);
+                Assert.True(RunUntil(() => simulation.environmentObject != null, 5f), "no environment loaded");
+                Assert.Equal("Missile_park_environment(Clone)", simulation.environmentObject.name);
 
                 TakeoffLanding button = Find<TakeoffLanding>();
                 Do("call TakeoffLanding.OnClicked");

@@ -141,6 +141,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void RadarShowsEachEnergyBallAroundTheCamera()
+        {
+            DroneClient drone = JoinCockpit("1001");
+            ARObjectsRadar radar = Find<ARObjectsRadar>();
+            drone.SendPublic("energyBall", Data("x", 100.0, "y", 20.0, "z", -300.0, "qx", 0.0, "qy", 0.0, "qz", 0.0, "qw", 1.0));
+            Assert.True(RunUntil(() => radar.transform.childCount == 1, 5f), "no radar dot");
+            Vector3 seen = CockpitLoader.instance.virtualCamera.transform.InverseTransformPoint(new Vector3(100f, 20f, -300f));
+            seen.y = 0f;
+            Assert.True(Vector3.Distance(seen * radar.factor, radar.transform.GetChild(0).localPosition) < 0.001f, "dot at " + radar.transform.GetChild(0).localPosition);
+            AssertNoErrors();
+        }
+
+        [Fact]
         public void The360SphereTurnsWithTheDrone()
         {
             DroneClient drone = JoinCockpit("1001");
