@@ -15,6 +15,32 @@ public static class SceneTable
         public string[] Lines;
     }
 
+    // What the mission briefing holds in both the 3D and the 2D mission scene.
+    private static readonly string[] Briefing =
+    {
+        "MapWaypoints + UnityEngine.RectTransform",
+        "MissionMenu.readyButton = new UnityEngine.UI.Button",
+        "MissionMenu.avatarSprites = new UnityEngine.Sprite",
+        "MissionMenu.avatarSprites = new UnityEngine.Sprite",
+        "MissionMenu.avatarSprites = new UnityEngine.Sprite",
+        "MissionMenu.avatarSprites = new UnityEngine.Sprite",
+        "MissionMenu.LeftPilotImage.gameObject.activeSelf = false",
+        "MissionMenu.rightPilotImage.gameObject.activeSelf = false",
+        "MissionSelection.missionItemPrefab = prefab MissionItem + UnityEngine.UI.Button",
+        "MissionSelection.tabControlScanMode = TabControl",
+        "MissionSelection.groundCameraTab.activeSelf = false",
+        "TabControl.tabButtons = new UnityEngine.UI.Button",
+        "TabControl.tabButtons = new UnityEngine.UI.Button",
+        "TabControl.tabButtons = new UnityEngine.UI.Button",
+        "TabControl.tabButtons = new UnityEngine.UI.Button",
+        "TabControl.tabPages = MissionSelection.circleParent",
+        "TabControl.tabPages = MissionSelection.panoParent",
+        "TabControl.tabPages = MissionSelection.waypointParent",
+        "TabControl.tabPages = MissionSelection.areaParent",
+        "MapWaypoints.wayPointPrefab = prefab UnityEngine.UI.Image",
+        "MapWaypoints.LinePrefab = prefab UnityEngine.UI.Image",
+    };
+
     // Build order = build index. Type names are looked up in the program's assembly when the table is
     // installed; a name that is not compiled (yet) is left out of its scene.
     private static readonly Row[] Rows =
@@ -205,27 +231,8 @@ public static class SceneTable
                 "LoadLeaderBoard.AvatarSprites = new UnityEngine.Sprite",
                 "LoadLeaderBoard.AvatarSprites = new UnityEngine.Sprite",
                 "LastRaceDisplay.LastRaceItemPrefab = prefab LastRaceItem",
-                "MapWaypoints + UnityEngine.RectTransform",
-                "MissionMenu.readyButton = new UnityEngine.UI.Button",
-                "MissionMenu.avatarSprites = new UnityEngine.Sprite",
-                "MissionMenu.avatarSprites = new UnityEngine.Sprite",
-                "MissionMenu.avatarSprites = new UnityEngine.Sprite",
-                "MissionMenu.avatarSprites = new UnityEngine.Sprite",
-                "MissionMenu.LeftPilotImage.gameObject.activeSelf = false",
-                "MissionMenu.rightPilotImage.gameObject.activeSelf = false",
-                "MissionSelection.missionItemPrefab = prefab MissionItem + UnityEngine.UI.Button",
-                "MissionSelection.tabControlScanMode = TabControl",
-                "MissionSelection.groundCameraTab.activeSelf = false",
-                "TabControl.tabButtons = new UnityEngine.UI.Button",
-                "TabControl.tabButtons = new UnityEngine.UI.Button",
-                "TabControl.tabButtons = new UnityEngine.UI.Button",
-                "TabControl.tabButtons = new UnityEngine.UI.Button",
-                "TabControl.tabPages = MissionSelection.circleParent",
-                "TabControl.tabPages = MissionSelection.panoParent",
-                "TabControl.tabPages = MissionSelection.waypointParent",
-                "TabControl.tabPages = MissionSelection.areaParent",
-                "MapWaypoints.wayPointPrefab = prefab UnityEngine.UI.Image",
-                "MapWaypoints.LinePrefab = prefab UnityEngine.UI.Image",
+            }.Concat(Briefing).Concat(new[]
+            {
                 "LoadObjectsMission3D.publicObserverSeat = prefab ObserverSeat + UIMic + UnityEngine.UI.Button + PublicObserverController",
                 "LoadObjectsMission3D.publicObserverSeat.ObserverSeat.uiMic = LoadObjectsMission3D.publicObserverSeat.UIMic",
                 "LoadObjectsMission3D.publicObserverSeat.ObserverSeat.help.activeSelf = false",
@@ -239,36 +246,13 @@ public static class SceneTable
                 "ObserverMovement.singleSeatpoints = new UnityEngine.Transform",
                 "ObserverMovement.twoSeatpoints = new UnityEngine.Transform",
                 "ObserverMovement.twoSeatpoints = new UnityEngine.Transform",
-            },
+            }).ToArray(),
         },
         new Row
         {
             Scene = "mission2d",
             Components = new[] { "MissionMenu", "TabControl", "MissionSelection", "MapWaypoints", "GroundCameraButtonEnabler" },
-            Lines = new[]
-            {
-                "MapWaypoints + UnityEngine.RectTransform",
-                "MissionMenu.readyButton = new UnityEngine.UI.Button",
-                "MissionMenu.avatarSprites = new UnityEngine.Sprite",
-                "MissionMenu.avatarSprites = new UnityEngine.Sprite",
-                "MissionMenu.avatarSprites = new UnityEngine.Sprite",
-                "MissionMenu.avatarSprites = new UnityEngine.Sprite",
-                "MissionMenu.LeftPilotImage.gameObject.activeSelf = false",
-                "MissionMenu.rightPilotImage.gameObject.activeSelf = false",
-                "MissionSelection.missionItemPrefab = prefab MissionItem + UnityEngine.UI.Button",
-                "MissionSelection.tabControlScanMode = TabControl",
-                "MissionSelection.groundCameraTab.activeSelf = false",
-                "TabControl.tabButtons = new UnityEngine.UI.Button",
-                "TabControl.tabButtons = new UnityEngine.UI.Button",
-                "TabControl.tabButtons = new UnityEngine.UI.Button",
-                "TabControl.tabButtons = new UnityEngine.UI.Button",
-                "TabControl.tabPages = MissionSelection.circleParent",
-                "TabControl.tabPages = MissionSelection.panoParent",
-                "TabControl.tabPages = MissionSelection.waypointParent",
-                "TabControl.tabPages = MissionSelection.areaParent",
-                "MapWaypoints.wayPointPrefab = prefab UnityEngine.UI.Image",
-                "MapWaypoints.LinePrefab = prefab UnityEngine.UI.Image",
-            },
+            Lines = Briefing,
         },
         new Row
         {

@@ -1193,7 +1193,6 @@ public void SendTiltReset(){
 	{
 		GameStatusVar();
 		storagedetails();
-        RefPoint();
         boundary_settings();
         extra_settings();
         leftpilotavatarDummy();

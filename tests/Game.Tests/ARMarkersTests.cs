@@ -257,48 +257,6 @@ namespace Game.Tests
 
         // ---------------- helpers ----------------
 
-        /// <summary>The drone has taken off (its game state) and flies 20 m up; the user's right hand points at the video.</summary>
-        private static void TakeOffAndAim(DroneClient drone)
-        {
-            Assert.NotNull(drone.Get("$Unity.gamestate"));
-            ISFSObject state = new SFSObject();
-            state.PutInt("rc", 0);
-            foreach (string shield in new[] { "fs", "bs", "ls", "rs" }) state.PutFloat(shield, 100f);
-            state.PutBool("cmds", true);
-            state.PutBool("tf", true);
-            state.PutSFSArray("drones", new SFSArray());
-            drone.SendExtension("gameState", state);
-            // The drone reports its position a few times a second, as it does in flight.
-            double next = 0, alt = 20;
-            Assert.True(RunUntil(() =>
-            {
-                if (Engine.RealSeconds >= next)
-                {
-                    ISFSObject xy = new SFSObject();
-                    xy.PutDouble("lng", 7.44);
-                    xy.PutDouble("lat", 46.955);
-                    xy.PutDouble("alt", alt += 0.1);
-                    xy.PutInt("rId", 101);
-                    drone.SendExtension("xy", xy);
-                    next = Engine.RealSeconds + 0.2;
-                }
-                return SmartfoxManager.instance.isTakeOff && GameStateManager.instace.mainDrone.position.y > 10f;
-            }, 5f), "the drone is not up");
-            Transform hand = XRManager.Instance.rightHand;
-            hand.position = new Vector3(0.2f, 0.1f, -5f);
-            hand.rotation = Quaternion.identity;
-        }
-
-        /// <summary>The controller's trigger is pulled and let go.</summary>
-        private static void Press(UnityEngine.XR.InputDevice controller)
-        {
-            XRDevices.SetFeature(controller, UnityEngine.XR.CommonUsages.trigger, 1f);
-            Engine.Frame();
-            Engine.Frame();
-            XRDevices.SetFeature(controller, UnityEngine.XR.CommonUsages.trigger, 0f);
-            Engine.Frame();
-        }
-
         private static string ServerData(string file) => System.IO.File.ReadAllText(System.IO.Path.Combine(System.AppContext.BaseDirectory, "ServerData", file));
 
         /// <summary>The drone reports its position 20 m up, above the height from which AR shows in the video.</summary>
@@ -343,24 +301,5 @@ namespace Game.Tests
             return o;
         }
 
-        private static ISFSObject Int(string key, int value)
-        {
-            ISFSObject o = new SFSObject();
-            o.PutInt(key, value);
-            return o;
-        }
-
-        private static void Click(Transform target)
-        {
-            Assert.NotNull(target);
-            ExecuteEvents.Execute(target.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
-        }
-
-        /// <summary>The object a component's serialized field holds (as the scene wired it).</summary>
-        private static Transform Field(Component owner, string field)
-        {
-            object value = owner.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).GetValue(owner);
-            return (value as GameObject)?.transform ?? (value as Component)?.transform;
-        }
     }
 }

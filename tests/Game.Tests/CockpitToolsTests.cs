@@ -472,48 +472,6 @@ namespace Game.Tests
 
         // ---------------- helpers ----------------
 
-        /// <summary>The drone has taken off (its game state) and flies 20 m up; the user's right hand points at the video.</summary>
-        private static void TakeOffAndAim(DroneClient drone)
-        {
-            Assert.NotNull(drone.Get("$Unity.gamestate"));
-            ISFSObject state = new SFSObject();
-            state.PutInt("rc", 0);
-            foreach (string shield in new[] { "fs", "bs", "ls", "rs" }) state.PutFloat(shield, 100f);
-            state.PutBool("cmds", true);
-            state.PutBool("tf", true);
-            state.PutSFSArray("drones", new SFSArray());
-            drone.SendExtension("gameState", state);
-            // The drone reports its position a few times a second, as it does in flight.
-            double next = 0, alt = 20;
-            Assert.True(RunUntil(() =>
-            {
-                if (Engine.RealSeconds >= next)
-                {
-                    ISFSObject xy = new SFSObject();
-                    xy.PutDouble("lng", 7.44);
-                    xy.PutDouble("lat", 46.955);
-                    xy.PutDouble("alt", alt += 0.1);
-                    xy.PutInt("rId", 101);
-                    drone.SendExtension("xy", xy);
-                    next = Engine.RealSeconds + 0.2;
-                }
-                return SmartfoxManager.instance.isTakeOff && GameStateManager.instace.mainDrone.position.y > 10f;
-            }, 5f), "the drone is not up");
-            Transform hand = XRManager.Instance.rightHand;
-            hand.position = new Vector3(0.2f, 0.1f, -5f);
-            hand.rotation = Quaternion.identity;
-        }
-
-        /// <summary>The controller's trigger is pulled and let go.</summary>
-        private static void Press(UnityEngine.XR.InputDevice controller)
-        {
-            XRDevices.SetFeature(controller, UnityEngine.XR.CommonUsages.trigger, 1f);
-            Engine.Frame();
-            Engine.Frame();
-            XRDevices.SetFeature(controller, UnityEngine.XR.CommonUsages.trigger, 0f);
-            Engine.Frame();
-        }
-
         /// <summary>The user presses the slider, drags it to the value and lets go.</summary>
         private static void Drag(UnityEngine.UI.Slider slider, float value)
         {
@@ -558,27 +516,7 @@ namespace Game.Tests
             return drone;
         }
 
-        /// <summary>A pointer click on the object, as the user's click reaches its button.</summary>
-        private static void Click(Transform target)
-        {
-            Assert.NotNull(target);
-            ExecuteEvents.Execute(target.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
-        }
-
-        /// <summary>The object a component's serialized field holds (as the scene wired it).</summary>
-        private static Transform Field(Component owner, string field)
-        {
-            object value = owner.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).GetValue(owner);
-            return (value as GameObject)?.transform ?? (value as Component)?.transform;
-        }
-
         private static ToggleButton Toggle(Transform t) => t.GetComponent<ToggleButton>();
 
-        private static ISFSObject Int(string key, int value)
-        {
-            ISFSObject o = new SFSObject();
-            o.PutInt(key, value);
-            return o;
-        }
     }
 }

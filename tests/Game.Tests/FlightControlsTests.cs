@@ -457,25 +457,6 @@ namespace Game.Tests
             return display != null && display.box.activeSelf ? display.boxText.text : null;
         }
 
-        /// <summary>An SFSObject from name/value pairs (int, double, float, bool, string).</summary>
-        private static ISFSObject Data(params object[] pairs)
-        {
-            SFSObject o = new SFSObject();
-            for (int i = 0; i + 1 < pairs.Length; i += 2)
-            {
-                string key = (string)pairs[i];
-                switch (pairs[i + 1])
-                {
-                    case int v: o.PutInt(key, v); break;
-                    case double v: o.PutDouble(key, v); break;
-                    case float v: o.PutFloat(key, v); break;
-                    case bool v: o.PutBool(key, v); break;
-                    case string v: o.PutUtfString(key, v); break;
-                }
-            }
-            return o;
-        }
-
         /// <summary>What the scene put in owner's named field: the object's component T (or the object itself).</summary>
         private static T Part<T>(Component owner, string field) where T : Object
         {

@@ -13,6 +13,7 @@ using Sfs2X.Requests;
 using Sfs2X.Util;
 using StandInPlayer;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using Xunit;
@@ -25,6 +26,88 @@ namespace Game.Tests
     {
         private readonly Commands player = new Commands();
         private readonly List<DroneClient> drones = new List<DroneClient>();
+
+        /// <summary>The drone has taken off (its game state) and flies 20 m up; the user's right hand points at the video.</summary>
+        protected static void TakeOffAndAim(DroneClient drone)
+        {
+            Assert.NotNull(drone.Get("$Unity.gamestate"));
+            ISFSObject state = new SFSObject();
+            state.PutInt("rc", 0);
+            foreach (string shield in new[] { "fs", "bs", "ls", "rs" }) state.PutFloat(shield, 100f);
+            state.PutBool("cmds", true);
+            state.PutBool("tf", true);
+            state.PutSFSArray("drones", new SFSArray());
+            drone.SendExtension("gameState", state);
+            // The drone reports its position a few times a second, as it does in flight.
+            double next = 0, alt = 20;
+            Assert.True(RunUntil(() =>
+            {
+                if (Engine.RealSeconds >= next)
+                {
+                    ISFSObject xy = new SFSObject();
+                    xy.PutDouble("lng", 7.44);
+                    xy.PutDouble("lat", 46.955);
+                    xy.PutDouble("alt", alt += 0.1);
+                    xy.PutInt("rId", 101);
+                    drone.SendExtension("xy", xy);
+                    next = Engine.RealSeconds + 0.2;
+                }
+                return SmartfoxManager.instance.isTakeOff && GameStateManager.instace.mainDrone.position.y > 10f;
+            }, 5f), "the drone is not up");
+            Transform hand = XRManager.Instance.rightHand;
+            hand.position = new Vector3(0.2f, 0.1f, -5f);
+            hand.rotation = Quaternion.identity;
+        }
+
+        /// <summary>The controller's trigger is pulled and let go.</summary>
+        protected static void Press(UnityEngine.XR.InputDevice controller)
+        {
+            XRDevices.SetFeature(controller, UnityEngine.XR.CommonUsages.trigger, 1f);
+            Engine.Frame();
+            Engine.Frame();
+            XRDevices.SetFeature(controller, UnityEngine.XR.CommonUsages.trigger, 0f);
+            Engine.Frame();
+        }
+
+        protected static ISFSObject Int(string key, int value)
+        {
+            ISFSObject o = new SFSObject();
+            o.PutInt(key, value);
+            return o;
+        }
+
+        /// <summary>A pointer click on the object, as the user's click reaches its button.</summary>
+        protected static void Click(Transform target)
+        {
+            Assert.NotNull(target);
+            ExecuteEvents.Execute(target.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+        }
+
+        /// <summary>The object a component's serialized field holds (as the scene wired it).</summary>
+        protected static Transform Field(Component owner, string field)
+        {
+            object value = owner.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).GetValue(owner);
+            return (value as GameObject)?.transform ?? (value as Component)?.transform;
+        }
+
+        /// <summary>An SFSObject from name/value pairs (int, double, float, bool, string).</summary>
+        protected static ISFSObject Data(params object[] pairs)
+        {
+            SFSObject o = new SFSObject();
+            for (int i = 0; i + 1 < pairs.Length; i += 2)
+            {
+                string key = (string)pairs[i];
+                switch (pairs[i + 1])
+                {
+                    case int v: o.PutInt(key, v); break;
+                    case double v: o.PutDouble(key, v); break;
+                    case float v: o.PutFloat(key, v); break;
+                    case bool v: o.PutBool(key, v); break;
+                    case string v: o.PutUtfString(key, v); break;
+                }
+            }
+            return o;
+        }
 
         // GAMETEST_LOG=<file>: the program's log lines (with the stacks of errors) are appended to that file.
         protected SessionTest()

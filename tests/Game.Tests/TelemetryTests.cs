@@ -221,25 +221,6 @@ namespace Game.Tests
             return (float)(20902230.0 * 2 * System.Math.Asin(System.Math.Sqrt(a)));
         }
 
-        /// <summary>An SFSObject from name/value pairs (int, double, float, bool, string).</summary>
-        private static ISFSObject Data(params object[] pairs)
-        {
-            SFSObject o = new SFSObject();
-            for (int i = 0; i + 1 < pairs.Length; i += 2)
-            {
-                string key = (string)pairs[i];
-                switch (pairs[i + 1])
-                {
-                    case int v: o.PutInt(key, v); break;
-                    case double v: o.PutDouble(key, v); break;
-                    case float v: o.PutFloat(key, v); break;
-                    case bool v: o.PutBool(key, v); break;
-                    case string v: o.PutUtfString(key, v); break;
-                }
-            }
-            return o;
-        }
-
         private static object FieldValue(Component owner, string field)
         {
             System.Reflection.FieldInfo f = owner.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);

@@ -51,6 +51,7 @@ namespace Game.Tests
 
             // another crew member starts speaking: the one speaking before stops
             a.SendExtension("$Udp.au", Audio(a.Id, 1, 1, frameA));
+            Assert.True(RunUntil(() => Voice.Frames(playerA).Count == 2, 5f));
             b.SendExtension("$Udp.au", Audio(b.Id, 1, 0, frameB));
             Assert.True(RunUntil(() => Comms.FindPlayer(b.Id.ToString())?.IsSpeaking == true, 5f));
             VoicePlayerState playerB = Comms.FindPlayer(b.Id.ToString());
