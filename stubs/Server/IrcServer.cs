@@ -116,15 +116,12 @@ namespace GameServer
                 {
                     case "NICK":
                         m.Nick = arg;
-                        Send(m, ":tmi.twitch.tv 001 " + m.Nick + " :Welcome, GLHF!");
                         break;
                     case "CAP":
                         m.Tags |= arg.Contains("twitch.tv/tags");
-                        Send(m, ":tmi.twitch.tv CAP * ACK :twitch.tv/tags");
                         break;
                     case "JOIN":
                         m.Channels.Add(arg.ToLowerInvariant());
-                        Send(m, ":" + m.Nick + "!" + m.Nick + "@" + m.Nick + ".tmi.twitch.tv JOIN " + arg);
                         break;
                     case "PART":
                         m.Channels.Remove(arg.ToLowerInvariant());
