@@ -76,7 +76,7 @@ namespace StandInPlayer
             if (result is IEnumerator routine && target is MonoBehaviour mb) mb.StartCoroutine(routine);
         }
 
-        // set <Component>.<field> <text>
+        // set <Component>.<field> <text> (a toggle field takes on/off)
         private void Set(string rest)
         {
             SplitTarget(rest, out string typeName, out string member, out string text);
@@ -91,6 +91,12 @@ namespace StandInPlayer
             if (field is ITypeable typeable)
             {
                 typeable.Type(text);
+                return;
+            }
+            if (field is UnityEngine.UI.Toggle toggle)
+            {
+                // a toggle is clicked to the state named: on/off
+                toggle.isOn = text == "on" || text == "1" || text.Equals("true", StringComparison.OrdinalIgnoreCase);
                 return;
             }
             PropertyInfo textProperty = field.GetType().GetProperty("text", BindingFlags.Instance | BindingFlags.Public);

@@ -107,7 +107,7 @@ namespace Game.Tests
 
         private static object Field(object holder, string name) => holder.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(holder);
 
-        // Terms accepted before, no server stored: key I opens the settings, the address is typed, the private toggle clicked on.
+        // Terms accepted before, no server stored: key I opens the settings, the address is typed, the private toggle turned on.
         private string TypePrivateServer()
         {
             Server = StandInServer.Start(0, 0);
@@ -122,7 +122,8 @@ namespace Game.Tests
             Do("set ServerSettingsPopup.inputField " + ip);
             Toggle toggle = (Toggle)Field(Find<ServerSettingsPopup>(), "privateToggle");
             Assert.False(toggle.isOn);
-            toggle.OnPointerClick(null);
+            Do("set ServerSettingsPopup.privateToggle on");
+            Assert.True(toggle.isOn);
             return ip;
         }
 
