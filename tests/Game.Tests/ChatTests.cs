@@ -198,12 +198,7 @@ namespace Game.Tests
             Do("call TourInteractiveEvents.HandRaiseClicked");
             Assert.NotNull(admin.WaitFor("$Unity.handraising_clear", 5f, DroneClient.Extension));
 
-            ISFSObject counts = new SFSObject();
-            counts.PutInt("privateCrewCnt", 1);
-            counts.PutInt("crewCnt", 2);
-            counts.PutInt("observerCnt", 5);
-            counts.PutInt("unmutedCnt", 3);
-            counts.PutInt("handRaiseCnt", 4);
+            ISFSObject counts = Data("privateCrewCnt", 1, "crewCnt", 2, "observerCnt", 5, "unmutedCnt", 3, "handRaiseCnt", 4);
             admin.SendPublic("cockpitSeatsCount", counts);
             HandRaiseCounts shown = Find<HandRaiseCounts>();
             Assert.True(RunUntil(() => Field<TMP_Text>(shown, "crewCountText").text == "3", 5f));

@@ -40,10 +40,7 @@ namespace Game.Tests
         [Fact]
         public void ReferencePointFromTheRoomShowsAndItsRemovalAndSettingGoOut()
         {
-            ISFSObject refpoint = new SFSObject();
-            refpoint.PutInt("status", 1);
-            refpoint.PutDouble("lng", 7.44);
-            refpoint.PutDouble("lat", 46.955);
+            ISFSObject refpoint = Data("status", 1, "lng", 7.44, "lat", 46.955);
             DroneClient drone = JoinCockpit("1001", new SFSRoomVariable("refpoint", refpoint) { IsPersistent = true });
             Transform reference = Find<ReferencePointSet>().transform;
             UnityEngine.UI.Button scan = Find<ScanButton>().GetComponent<UnityEngine.UI.Button>();
@@ -114,15 +111,7 @@ namespace Game.Tests
             ISFSObject edit = drone.WaitFor("scansetsync").Data;
             Assert.Equal((int)(settings.speed.value * 3.28084f), edit.GetInt("sp"));
 
-            ISFSObject other = new SFSObject();
-            other.PutInt("cf", 3);
-            other.PutInt("av", 5);
-            other.PutInt("sp", 33);
-            other.PutInt("ais", 1);
-            other.PutInt("wpd", 66);
-            other.PutUtfString("pmode", "SPHERE");
-            other.PutInt("ev", 2);
-            other.PutInt("csd", 1);
+            ISFSObject other = Data("cf", 3, "av", 5, "sp", 33, "ais", 1, "wpd", 66, "pmode", "SPHERE", "ev", 2, "csd", 1);
             drone.SendPublic("scansetsync", other);
             Assert.True(RunUntil(() => settings.speed.value == 10, 5f), "speed shows " + settings.speed.ValueText.text);
             Assert.StartsWith("10 ", settings.speed.ValueText.text);
@@ -204,16 +193,8 @@ namespace Game.Tests
         public void MediaPreviewShowsTheDronesPhotosAndManagesItsStorage()
         {
             DroneClient drone = JoinCockpit("1001");
-            ISFSObject preview = new SFSObject();
-            preview.PutInt("tm", 3);
-            preview.PutInt("ci", 0);
-            preview.PutInt("pe", 0);
-            preview.PutInt("sl", 0);
-            ISFSObject storage = new SFSObject();
-            storage.PutInt("ri", 100);
-            storage.PutInt("ti", 8000);
-            storage.PutInt("rs", 500);
-            storage.PutInt("ts", 16000);
+            ISFSObject preview = Data("tm", 3, "ci", 0, "pe", 0, "sl", 0);
+            ISFSObject storage = Data("ri", 100, "ti", 8000, "rs", 500, "ts", 16000);
             drone.SetRoomVariables(new SFSRoomVariable("preview", preview) { IsPersistent = true }, new SFSRoomVariable("storagedetails", storage) { IsPersistent = true });
             MediaPreviewControl control = Find<MediaPreviewControl>();
             Assert.True(RunUntil(() => Show("MediaPreviewControl").Contains("100/8000 MB"), 5f), Show("MediaPreviewControl"));
@@ -287,11 +268,7 @@ namespace Game.Tests
             Choose(extra.hoverTimeDropdown, 2);
             Assert.Equal(2, drone.WaitFor("extrasettingsSync").Data.GetInt("dhi"));
 
-            ISFSObject other = new SFSObject();
-            other.PutInt("cati", 1);
-            other.PutInt("dhi", 3);
-            other.PutInt("dri", 4);
-            other.PutInt("rai", 1);
+            ISFSObject other = Data("cati", 1, "dhi", 3, "dri", 4, "rai", 1);
             drone.SendPublic("extrasettingsSync", other);
             Assert.True(RunUntil(() => extra.hoverTimeDropdown.Value == 3, 5f), "the crew's edit is not shown");
             Assert.Equal(1, extra.imageCategoryDropdown.Value);
@@ -307,11 +284,7 @@ namespace Game.Tests
             Assert.Equal(150, saved.GetInt("ra"));
             Assert.True(RunUntil(() => Server.WebRequests.Any(r => r.Contains("action=setCategoryForImage&pilotId=11&pilotCatId=1")), 5f));
 
-            ISFSObject room = new SFSObject();
-            room.PutInt("cat", 2);
-            room.PutInt("dh", 90);
-            room.PutInt("dr", 120);
-            room.PutInt("ra", 400);
+            ISFSObject room = Data("cat", 2, "dh", 90, "dr", 120, "ra", 400);
             drone.SetRoomVariables(new SFSRoomVariable("extra_settings", room) { IsPersistent = true });
             Assert.True(RunUntil(() => extra.hoverTimeDropdown.Value == 6, 5f));
             Assert.Equal(7, extra.returnHomeTimeDropdown.Value);
@@ -329,12 +302,7 @@ namespace Game.Tests
             Choose(boundary.mapScaleDropdown, 2);
             Assert.Equal(2, drone.WaitFor("boundarysettingsSync").Data.GetInt("msi"));
 
-            ISFSObject other = new SFSObject();
-            other.PutInt("wdi", 3);
-            other.PutInt("maxai", 4);
-            other.PutInt("minai", 8);
-            other.PutInt("tai", 2);
-            other.PutInt("msi", 1);
+            ISFSObject other = Data("wdi", 3, "maxai", 4, "minai", 8, "tai", 2, "msi", 1);
             drone.SendPublic("boundarysettingsSync", other);
             Assert.True(RunUntil(() => boundary.boundaryWidthDropdown.Value == 3, 5f));
             Assert.Contains("750 ft", Show("BoundaySettings"));
@@ -347,12 +315,7 @@ namespace Game.Tests
             Assert.Equal(100, saved.GetInt("ta"));
             Assert.Equal(1.25, saved.GetDouble("ms"));
 
-            ISFSObject room = new SFSObject();
-            room.PutInt("wd", 1000);
-            room.PutInt("maxa", 250);
-            room.PutInt("mina", -50);
-            room.PutInt("ta", 75);
-            room.PutDouble("ms", 2.0);
+            ISFSObject room = Data("wd", 1000, "maxa", 250, "mina", -50, "ta", 75, "ms", 2.0);
             drone.SetRoomVariables(new SFSRoomVariable("boundary_settings", room) { IsPersistent = true });
             Assert.True(RunUntil(() => boundary.boundaryWidthDropdown.Value == 4, 5f));
             Assert.Equal(6, boundary.maxAltitudeDropdown.Value);
@@ -367,10 +330,7 @@ namespace Game.Tests
         {
             DroneClient drone = JoinCockpit("1001");
             ScreenPointers pointers = Find<ScreenPointers>();
-            ISFSObject remote = new SFSObject();
-            remote.PutDouble("x", 0.5);
-            remote.PutDouble("y", -0.5);
-            remote.PutInt("isLeft", 0);
+            ISFSObject remote = Data("x", 0.5, "y", -0.5, "isLeft", 0);
             drone.SendPublic("spointer", remote);
             Assert.True(RunUntil(() => pointers.rightPointer.gameObject.activeSelf && pointers.rightPointer.anchoredPosition.x > 20f, 5f));
             Assert.True(pointers.rightPointer.anchoredPosition.y < -20f);
@@ -459,11 +419,7 @@ namespace Game.Tests
             Assert.Equal("1 Valley Road", label.addressText.text);
             Assert.Equal(shared.GetFloat("x"), label.transform.localPosition.x, 3);
 
-            ISFSObject crew = new SFSObject();
-            crew.PutFloat("x", 10f);
-            crew.PutFloat("y", 0f);
-            crew.PutFloat("z", 20f);
-            crew.PutUtfString("add", "2 Hill Street");
+            ISFSObject crew = Data("x", 10f, "y", 0f, "z", 20f, "add", "2 Hill Street");
             drone.SendPublic("locAdres", crew);
             Assert.True(RunUntil(() => label.addressText.text == "2 Hill Street", 5f));
             Assert.Equal(new Vector3(10f, 0f, 20f), label.transform.localPosition);

@@ -318,10 +318,7 @@ namespace Game.Tests
             Assert.NotNull(drone.WaitFor("$Unity.gamestate", 10f, DroneClient.Extension));
             drone.SendExtension("gameState", gameState);
             Assert.True(RunUntil(() => GameStateManager.instace.virtualObject.activeSelf, 10f), "cockpit not loading");
-            ISFSObject xy = new SFSObject();
-            xy.PutDouble("lng", 7.44);
-            xy.PutDouble("lat", 46.955);
-            xy.PutDouble("alt", 40.0);
+            ISFSObject xy = Data("lng", 7.44, "lat", 46.955, "alt", 40.0);
             xy.PutInt("rId", RoomOf("1006"));
             drone.SendExtension("xy", xy);
             Assert.True(RunUntilScene("cockpit"), "cockpit not reached; now " + ActiveScene);
@@ -419,10 +416,7 @@ namespace Game.Tests
 
         private static ISFSObject RoomSettings(double repairSeconds)
         {
-            ISFSObject s = new SFSObject();
-            s.PutDouble("brightness_level", 1.0);
-            s.PutDouble("angle_above_horizon", 45.0);
-            s.PutDouble("angle_from_north", 0.0);
+            ISFSObject s = Data("brightness_level", 1.0, "angle_above_horizon", 45.0, "angle_from_north", 0.0);
             s.PutDouble("auto_repair_shields_seconds", repairSeconds);
             return s;
         }
