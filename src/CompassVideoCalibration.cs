@@ -74,6 +74,7 @@ public class CompassVideoCalibration : MonoBehaviour
         if (DroneSettings.isObserver)
             return;
         DroneSettings.isMetricUnits = !DroneSettings.isMetricUnits;
+        SmartfoxManager.UnitsChanged();
         UpdateUnitsText();
         // Units are not part of the sent values; the three numbers are resent unchanged on a units
         // toggle.

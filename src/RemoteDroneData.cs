@@ -11,7 +11,11 @@ public class RemoteDroneData
     /// </summary>
     private const double UnitsPerDegree = 364173d;
 
-    public int id;
+    /// <summary>
+    /// The user id of a remote drone; -1 for the local drone, whose entry the race report fills
+    /// with its rings.
+    /// </summary>
+    public int id = -1;
     public string name;
     public VirtualDroneControl virtualDrone;
 

@@ -36,18 +36,25 @@ public class RoboControl : MonoBehaviour
         var rightArmAngles = sfso.GetSFSArray("rightArm");
         // The signs flip selected joints to match the model's axes; both arms use the same
         // pattern.
-        leftArm.SetTargets(-getValue(leftArmAngles, 0),
-            getValue(leftArmAngles, 1),
-            -getValue(leftArmAngles, 2),
-            getValue(leftArmAngles, 3),
-            -getValue(leftArmAngles, 4),
-            -getValue(leftArmAngles, 5));
-        rightArm.SetTargets(-getValue(rightArmAngles, 0),
-            getValue(rightArmAngles, 1),
-            -getValue(rightArmAngles, 2),
-            getValue(rightArmAngles, 3),
-            -getValue(rightArmAngles, 4),
-            -getValue(rightArmAngles, 5));
+        // A missing arm is left where it is (its hand is hidden by the joint listeners).
+        if (leftArmAngles != null)
+        {
+            leftArm.SetTargets(-getValue(leftArmAngles, 0),
+                getValue(leftArmAngles, 1),
+                -getValue(leftArmAngles, 2),
+                getValue(leftArmAngles, 3),
+                -getValue(leftArmAngles, 4),
+                -getValue(leftArmAngles, 5));
+        }
+        if (rightArmAngles != null)
+        {
+            rightArm.SetTargets(-getValue(rightArmAngles, 0),
+                getValue(rightArmAngles, 1),
+                -getValue(rightArmAngles, 2),
+                getValue(rightArmAngles, 3),
+                -getValue(rightArmAngles, 4),
+                -getValue(rightArmAngles, 5));
+        }
 
         // Gripper data is optional; only entries 0, 1, 3, 5, 6 and 8 are used, so the array needs
         // at least nine values.

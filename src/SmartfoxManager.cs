@@ -2058,6 +2058,12 @@ public void SendTiltReset(){
         DroneSettings.magnetic_declination_follower = receivedData.GetInt("follower_compass");
     }
 
+    /// <summary>Raises OnUnitsChanged for a units switch made on this client.</summary>
+    public static void UnitsChanged()
+    {
+        OnUnitsChanged();
+    }
+
     void compass_lag(BaseEvent evt)
     {
         var sender = (User)evt.Params["sender"];

@@ -213,6 +213,13 @@ namespace Game.Tests
             Transform shown = Field(image, "previewImage");
             Assert.True(RunUntil(() => shown.gameObject.activeInHierarchy && shown.GetComponent<UnityEngine.UI.RawImage>().texture != null, 5f));
             Assert.True(RunUntil(() => Field(control, "totalImagesText").GetComponent<TMPro.TMP_Text>().text == "3/3", 5f));
+            // an image the server does not have shows the no-image state
+            photo.PutUtfString("url", Server.BaseUrl + "data/photo2.jpg");
+            photo.PutInt("i", 1);
+            drone.SendPublic("media_preview", photo);
+            Assert.True(RunUntil(() => Field(control, "noImageObject").gameObject.activeSelf, 5f));
+            Assert.False(Field(control, "previewImage").gameObject.activeSelf);
+            Assert.Equal("3/3", Field(control, "totalImagesText").GetComponent<TMPro.TMP_Text>().text);
             drone.SendPublic("media_stop");
             Assert.True(RunUntil(() => !Field(image, "previewObject").gameObject.activeSelf, 5f));
 

@@ -361,6 +361,8 @@ namespace Game.Tests
             Do("call CompassVideoCalibration.OnUnitsChange");
             Assert.True(drone.WaitFor("compass_lag", 5f, Pub).Data.GetBool("units"));
             Assert.Equal("metric", Part<Text>(settings, "unitsText").text);
+            Assert.Equal("KPH", Part<TMPro.TMP_Text>(Find<SpeedDisplay>(), "speedUnits").text);
+            Assert.Equal("M", Part<TMPro.TMP_Text>(Find<AltitudeDisplay>(), "AltitudeUnits").text);
 
             Do("call CompassVideoCalibration.OnPushToTalk");
             Assert.Equal(DroneSettings.isPushToTalk ? "ON" : "OFF", Part<Text>(settings, "pushToTalkText").text);

@@ -123,6 +123,8 @@ namespace Game.Tests
             Received end = drone.WaitFor("$Unity.endofmission", 5f, DroneClient.Extension);
             Assert.NotNull(end);
             Assert.Equal(1, end.Data.GetInt("mSc"));
+            ISFSArray pilots = end.Data.GetSFSArray("pilots");
+            Assert.Equal(3, Enumerable.Range(0, pilots.Count).Select(pilots.GetSFSObject).Single(p => p.GetUtfString("pilot_name") != "Rival").GetInt("rings_collected"));
             Assert.Equal(1, drone.WaitFor("emission", 5f, DroneClient.Public).Data.GetInt("status"));
             Assert.True(GameStateManager.instace.isMissionCompleted);
             Assert.Equal("COMPLETED", RaceEndResults.Instance.status.text);

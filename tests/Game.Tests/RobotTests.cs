@@ -62,6 +62,19 @@ namespace Game.Tests
                 && Quaternion.Angle(control.leftGripper.joints[2].localRotation, gripperJoint2) < 0.5f
                 && Vector3.Distance(arrow.localPosition, new Vector3(10f, 5f, 0f)) < 0.1f, 5f),
                 "left shoulder " + control.leftArm.Shoulder.localRotation.eulerAngles + ", gripper " + control.leftGripper.joints[2].localRotation.eulerAngles + ", arrow " + arrow.localPosition);
+
+            // A message without the right arm: the left arm moves, the right hand hides, the sensors apply.
+            config = new SFSObject();
+            config.PutSFSArray("leftArm", Doubles(0.4, 0, 0, 0, 0, 0));
+            telemetry = new SFSObject();
+            telemetry.PutSFSObject("currentConfig", config);
+            sensors = new SFSObject();
+            sensors.PutSFSArray("ultrasonic", Doubles(0.0));
+            telemetry.PutSFSObject("sensors", sensors);
+            robot.SendPublic("robot_telemetry", telemetry);
+            Assert.True(RunUntil(() => materials[0].color == Color.red && !hand.activeSelf
+                && Quaternion.Angle(control.leftArm.Shoulder.localRotation, Quaternion.Euler(0, -0.4f * Mathf.Rad2Deg, 0)) < 0.5f, 5f),
+                "sensor colour " + materials[0].color + ", right hand shown " + hand.activeSelf);
             AssertNoErrors();
         }
 

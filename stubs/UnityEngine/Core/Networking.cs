@@ -215,8 +215,12 @@ namespace UnityEngine.Networking
                     }
                     catch (Exception e)
                     {
-                        result = Result.DataProcessingError;
-                        error = e.Message;
+                        // an HTTP error status stays a protocol error: its body is not the asked-for data
+                        if (result != Result.ProtocolError)
+                        {
+                            result = Result.DataProcessingError;
+                            error = e.Message;
+                        }
                     }
                 }
             }
