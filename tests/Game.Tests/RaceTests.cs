@@ -164,7 +164,7 @@ namespace Game.Tests
         public void TheCrewSeesEachShieldOfTheSharedStateAndIsLockedOutByABrokenOne()
         {
             // A copilot's seat in the race room; it does not repair, it follows the pilot's DroneState.
-            DroneClient drone = JoinRace(GameState(1f, 0.5f, 0.75f, 0.25f), "1007", RaceCopilotCode);
+            DroneClient drone = JoinRace(GameState(1f, 0.5f, 0.75f, 0.25f), "1007");
             Assert.False(DroneSettings.isMainPilot);
             Engine.RunFrames(3);
             Assert.Equal(new[] { 1f, 0.5f, 0.75f, 0.25f }, new[] { Fill("sheildFrontCollect"), Fill("sheildBackCollect"), Fill("sheildLeftCollect"), Fill("sheildRightCollect") });
@@ -303,7 +303,7 @@ namespace Game.Tests
 
         // ---- the race session ----
 
-        /// <summary>A race code (1006 pilot, or 1007 copilot with RaceCopilotCode) straight into the cockpit of room 104;
+        /// <summary>A race code (1006 pilot, or 1007 copilot) straight into the cockpit of room 104;
         /// the drone answers the program's game state request with the given state and flies above the AR objects' altitude.</summary>
         private DroneClient JoinRace(ISFSObject gameState, string code = "1006", Action atMenu = null)
         {
@@ -426,18 +426,6 @@ namespace Game.Tests
         {
             string maps = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "ServerData", "getmaps.json"));
             Server.SetReply("getmaps", maps.Replace("mission1.json", "mission_defence.json"));
-        }
-
-        /// <summary>Code 1007: the race room's copilot seat (the 1006 answer with pilotType copilot).</summary>
-        private void RaceCopilotCode()
-        {
-            JsonNode codes = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "ServerData", "checkpasscode.json")));
-            JsonNode copilot = codes["replies"]["1006"].DeepClone();
-            copilot["info"]["passcode"] = "1007";
-            copilot["info"]["pilotType"] = "copilot";
-            copilot["info"]["session_api_key"] = "sk-1007";
-            codes["replies"]["1007"] = copilot;
-            Server.SetReply("checkpasscode", codes.ToJsonString());
         }
 
         /// <summary>A part of the drone (a shield side or its body) as the physics engine reports it in a contact.</summary>

@@ -1,13 +1,10 @@
-using System;
-using System.IO;
-using System.Text.Json.Nodes;
 using Sfs2X.Entities.Data;
 using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Robot mode, from the program's start: a robot session's passcode leads to the cockpit, and the robot
+    /// <summary>Robot mode, from the program's start: the robot session's passcode (1008) leads to the cockpit, and the robot
     /// (a second client in the room) sends its telemetry, which drives the arms, the gripper, the map arrow and the
     /// ultrasonic sensor colours.</summary>
     public class RobotTests : SessionTest
@@ -15,9 +12,7 @@ namespace Game.Tests
         [Fact]
         public void RobotTelemetryMovesTheArmsTheGripperTheMapArrowAndTheSensorColours()
         {
-            UsePrivateServer();
-            ServeRobotSession();
-            DroneClient robot = JoinCockpit("1001");
+            DroneClient robot = JoinCockpit("1008");
             Assert.True(GameStateManager.IsRobotMode);
             RoboControl control = Find<RoboControl>();
             GameObject hand = Find<RoboHandControl>().handRoot;
@@ -63,15 +58,6 @@ namespace Game.Tests
                 && Vector3.Distance(arrow.localPosition, new Vector3(10f, 5f, 0f)) < 0.1f, 5f),
                 "left shoulder " + control.leftArm.Shoulder.localRotation.eulerAngles + ", gripper " + control.leftGripper.joints[2].localRotation.eulerAngles + ", arrow " + arrow.localPosition);
             AssertNoErrors();
-        }
-
-        // Passcode 1001 as a robot session, with the robot layout.
-        private void ServeRobotSession()
-        {
-            JsonNode codes = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "ServerData", "checkpasscode.json")));
-            codes["replies"]["1001"]["info"]["Mode"] = "Robot";
-            codes["replies"]["1001"]["info"]["uiconf"] = "{base}data/uiconf_enterpriserobot.json";
-            Server.SetReply("checkpasscode", codes.ToJsonString());
         }
 
         private static SFSArray Doubles(params double[] values)

@@ -1,16 +1,13 @@
+// Received (what a drone client got) is named in many test files.
+global using StandInDrone;
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.Json.Nodes;
 using GameServer;
-using Sfs2X;
-using Sfs2X.Core;
-using Sfs2X.Entities;
 using Sfs2X.Entities.Data;
 using Sfs2X.Entities.Variables;
-using Sfs2X.Requests;
-using Sfs2X.Util;
 using StandInPlayer;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -229,13 +226,8 @@ namespace Game.Tests
         /// <summary>The room id the data file gives for a passcode (checkpasscode.json).</summary>
         protected static int RoomOf(string code)
         {
-            switch (code)
-            {
-                case "1005": return 103;
-                case "1006": return 104;
-                case "2001": return 102;
-                default: return 101;
-            }
+            JsonNode codes = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "ServerData", "checkpasscode.json")));
+            return int.Parse((string)codes["replies"][code]["info"]["roomId"]);
         }
 
         public override void Dispose()
@@ -245,149 +237,29 @@ namespace Game.Tests
         }
     }
 
-    /// <summary>What a DroneClient got: a public message, an extension response, a room or user variable
-    /// update, a user entering or leaving. Cmd is the message, command or variable name.</summary>
-    public sealed class Received
+    /// <summary>The drone console's client (stubs/DroneConsole) in a test: its events are pumped on every engine
+    /// frame (by a kept object), and its waits run engine frames.</summary>
+    public sealed class DroneClient : StandInDrone.DroneClient
     {
-        public string Kind;
-        public string Cmd;
-        public ISFSObject Data;
-        public int SenderId;
-        /// <summary>For a variable update: the variable as it is now (null when deleted).</summary>
-        public BaseVariable Variable;
-        public override string ToString() => Kind + " " + Cmd + " from " + SenderId + " " + Data?.ToJson();
-    }
-
-    /// <summary>A second SmartFox client (thread-safe mode) playing the drone (or admin, or crew): logs into zone
-    /// "Drone", joins a room, sends what the drone sends, and records what it receives. Its events are pumped on
-    /// every engine frame (by a kept object) and on demand.</summary>
-    public sealed class DroneClient : IDisposable
-    {
-        public const string Public = "pub";
-        public const string Extension = "ext";
-        public const string RoomVar = "rvar";
-        public const string UserVar = "uvar";
-        public const string Enter = "enter";
-        public const string Exit = "exit";
-
-        public readonly SmartFox Sfs = new SmartFox { ThreadSafeMode = true };
-        private readonly List<Received> received = new List<Received>();
         private readonly GameObject pump;
 
-        public DroneClient(StandInServer server, int roomId, string name = "drone", ISFSObject us = null)
+        public DroneClient(StandInServer server, int roomId, string name = "drone", ISFSObject us = null, string zone = "Drone") : base(server.Host, roomId, name, us, zone)
         {
-            Sfs.AddEventListener(SFSEvent.PUBLIC_MESSAGE, e => Record(Public, (string)e.Params["message"], e.Params["data"] as ISFSObject, ((User)e.Params["sender"]).Id));
-            Sfs.AddEventListener(SFSEvent.EXTENSION_RESPONSE, e => Record(Extension, (string)e.Params["cmd"], e.Params["params"] as ISFSObject, 0));
-            Sfs.AddEventListener(SFSEvent.ROOM_VARIABLES_UPDATE, e =>
-            {
-                Room room = (Room)e.Params["room"];
-                foreach (string n in (ArrayList)e.Params["changedVars"]) Record(RoomVar, n, null, 0, room.GetVariable(n) as BaseVariable);
-            });
-            Sfs.AddEventListener(SFSEvent.USER_VARIABLES_UPDATE, e =>
-            {
-                User user = (User)e.Params["user"];
-                foreach (string n in (ArrayList)e.Params["changedVars"]) Record(UserVar, n, null, user.Id, user.GetVariable(n) as BaseVariable);
-            });
-            Sfs.AddEventListener(SFSEvent.USER_ENTER_ROOM, e => Record(Enter, ((User)e.Params["user"]).Name, null, ((User)e.Params["user"]).Id));
-            Sfs.AddEventListener(SFSEvent.USER_EXIT_ROOM, e => Record(Exit, ((User)e.Params["user"]).Name, null, ((User)e.Params["user"]).Id));
-            bool connected = false, loggedIn = false;
-            Sfs.AddEventListener(SFSEvent.CONNECTION, e => connected = (bool)e.Params["success"]);
-            Sfs.AddEventListener(SFSEvent.LOGIN, e => loggedIn = true);
-            Sfs.AddEventListener(SFSEvent.ROOM_JOIN, e => Room = (Room)e.Params["room"]);
-
-            Sfs.Connect(new ConfigData { Host = server.Host, Zone = "Drone" });
-            Assert.True(PumpUntil(() => connected, 5f), "drone client: no connection");
-            Sfs.Send(new LoginRequest(name, "", "Drone", new SFSObject()));
-            Assert.True(PumpUntil(() => loggedIn, 5f), "drone client: no login");
-            if (us != null)
-            {
-                Sfs.Send(new SetUserVariablesRequest(new List<UserVariable> { new SFSUserVariable("us", us) }));
-            }
-            Sfs.Send(new JoinRoomRequest(roomId));
-            Assert.True(PumpUntil(() => Room != null, 5f), "drone client: room " + roomId + " not joined");
-
             pump = new GameObject("DroneClient " + name);
             UnityEngine.Object.DontDestroyOnLoad(pump);
             pump.AddComponent<DroneClientPump>().Client = this;
         }
 
-        public Room Room { get; private set; }
-
-        public int Id => Sfs.MySelf.Id;
-
-        /// <summary>A user in the drone's room as the drone sees it (with its user variables), or null.</summary>
-        public User UserInRoom(int id) => Room?.GetUserById(id);
-
-        /// <summary>Everything received so far (from others), oldest first.</summary>
-        public List<Received> Received
+        protected override bool WaitUntil(Func<bool> done, float seconds) => Engine.RunUntil(() =>
         {
-            get { lock (received) return received.ToList(); }
-        }
+            Pump();
+            return done();
+        }, seconds);
 
-        public void Clear()
-        {
-            lock (received) received.Clear();
-        }
-
-        /// <summary>Handles what arrived (also done on every engine frame).</summary>
-        public void Pump() => Sfs.ProcessEvents();
-
-        /// <summary>The first thing received (of the given kind, by default any) named cmd, or null.</summary>
-        public Received Get(string cmd, string kind = null) => Received.FirstOrDefault(r => r.Cmd == cmd && (kind == null || r.Kind == kind));
-
-        public List<Received> All(string cmd, string kind = null) => Received.Where(r => r.Cmd == cmd && (kind == null || r.Kind == kind)).ToList();
-
-        /// <summary>Runs engine frames until the program's message/command/variable named cmd arrives; returns it, or null.</summary>
-        public Received WaitFor(string cmd, float seconds = 10f, string kind = null)
-        {
-            Received found = null;
-            Engine.RunUntil(() =>
-            {
-                Pump();
-                found = Get(cmd, kind);
-                return found != null;
-            }, seconds);
-            return found;
-        }
-
-        /// <summary>A public message to the room, as the drone sends (the program gets PUBLIC_MESSAGE cmd/data).</summary>
-        public void SendPublic(string cmd, ISFSObject data = null) => Sfs.Send(new PublicMessageRequest(cmd, data ?? new SFSObject()));
-
-        /// <summary>An extension request; the server passes it to the others in the room as an extension response.</summary>
-        public void SendExtension(string cmd, ISFSObject data = null) => Sfs.Send(new ExtensionRequest(cmd, data ?? new SFSObject()));
-
-        /// <summary>Sets room variables of the drone's room (everyone there gets ROOM_VARIABLES_UPDATE).</summary>
-        public void SetRoomVariables(params RoomVariable[] vars)
-        {
-            Sfs.Send(new SetRoomVariablesRequest(vars));
-            foreach (RoomVariable v in vars) WaitFor(v.Name, 5f, RoomVar);
-        }
-
-        public void SetRoomVariable(string name, object value) => SetRoomVariables(new SFSRoomVariable(name, value));
-
-        public void Dispose()
+        public override void Dispose()
         {
             if (pump) UnityEngine.Object.Destroy(pump);
-            Sfs.RemoveAllEventListeners();
-            Sfs.Disconnect();
-        }
-
-        private void Record(string kind, string cmd, ISFSObject data, int sender, BaseVariable variable = null)
-        {
-            if (kind == Public && sender == Sfs.MySelf?.Id) return;
-            lock (received) received.Add(new Received { Kind = kind, Cmd = cmd, Data = data, SenderId = sender, Variable = variable });
-        }
-
-        private bool PumpUntil(Func<bool> done, float seconds)
-        {
-            DateTime end = DateTime.UtcNow.AddSeconds(seconds);
-            while (DateTime.UtcNow < end)
-            {
-                Pump();
-                if (done()) return true;
-                System.Threading.Thread.Sleep(2);
-            }
-            return false;
+            base.Dispose();
         }
     }
 

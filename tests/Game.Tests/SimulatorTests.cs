@@ -1,15 +1,7 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Text.Json.Nodes;
-using Sfs2X;
-using Sfs2X.Core;
-using Sfs2X.Entities;
 using Sfs2X.Entities.Data;
-using Sfs2X.Requests;
-using Sfs2X.Util;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -39,7 +31,7 @@ namespace Game.Tests
             Assert.False(menu.mainmenuObject.activeSelf);
             Do("call MainMenu.EnableMainmenu");
 
-            using (SimulatorClient sim = new SimulatorClient(Server.Host, 101))
+            using (DroneClient sim = new DroneClient(Server, 101, "simulator", zone: "Simulator"))
             {
                 Do("call MainMenu.EnterCodeClicked");
                 EnterPasscode("1001");
@@ -58,7 +50,7 @@ namespace Game.Tests
                 TakeoffLanding button = Find<TakeoffLanding>();
                 Do("call TakeoffLanding.OnClicked");
                 Assert.NotNull(sim.WaitFor("t1"));
-                ISFSObject status = sim.WaitFor("takeoffstatus");
+                ISFSObject status = sim.WaitFor("takeoffstatus").Data;
                 Assert.Equal(1, status.GetInt("s"));
                 Assert.Equal(1, status.GetInt("t"));
                 Assert.True(RunUntil(() => button.GetComponent<Image>().sprite?.name == "homeSprite", 5f));
@@ -77,70 +69,12 @@ namespace Game.Tests
                 Assert.True(RunUntil(() => Quaternion.Angle(dial.localRotation, Quaternion.Euler(0, 0, 90)) < 1f, 5f), "dial " + dial.localRotation.eulerAngles);
 
                 sim.SendPublic("sim_end", new SFSObject());
-                Assert.True(sim.WaitUntil(() => sim.Room.GetVariable("isCockpit") != null && !sim.Room.GetVariable("isCockpit").GetBoolValue()), "isCockpit still set");
+                Assert.True(RunUntil(() => sim.Room.GetVariable("isCockpit") != null && !sim.Room.GetVariable("isCockpit").GetBoolValue(), 5f), "isCockpit still set");
             }
             AssertNoErrors();
         }
 
         private static T Field<T>(object owner, string name) =>
             (T)owner.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).GetValue(owner);
-
-        /// <summary>A second SmartFox client in the "Simulator" zone, in the given room: sends public messages and
-        /// records those of others.</summary>
-        private sealed class SimulatorClient : IDisposable
-        {
-            private readonly SmartFox sfs = new SmartFox { ThreadSafeMode = true };
-            private readonly List<(string Cmd, ISFSObject Data)> received = new List<(string, ISFSObject)>();
-
-            public SimulatorClient(string host, int roomId)
-            {
-                bool connected = false, loggedIn = false;
-                sfs.AddEventListener(SFSEvent.CONNECTION, e => connected = (bool)e.Params["success"]);
-                sfs.AddEventListener(SFSEvent.LOGIN, e => loggedIn = true);
-                sfs.AddEventListener(SFSEvent.ROOM_JOIN, e => Room = (Room)e.Params["room"]);
-                sfs.AddEventListener(SFSEvent.PUBLIC_MESSAGE, e =>
-                {
-                    if (((User)e.Params["sender"]).Id != sfs.MySelf.Id) received.Add(((string)e.Params["message"], e.Params["data"] as ISFSObject));
-                });
-                sfs.Connect(new ConfigData { Host = host, Zone = "Simulator" });
-                Assert.True(Pump(() => connected), "simulator client: no connection");
-                sfs.Send(new LoginRequest("simulator", "", "Simulator", new SFSObject()));
-                Assert.True(Pump(() => loggedIn), "simulator client: no login");
-                sfs.Send(new JoinRoomRequest(roomId));
-                Assert.True(Pump(() => Room != null), "simulator client: room not joined");
-            }
-
-            public Room Room { get; private set; }
-
-            public void SendPublic(string cmd, ISFSObject data) => sfs.Send(new PublicMessageRequest(cmd, data));
-
-            /// <summary>Runs frames until the program's public message cmd arrives; its data, or null.</summary>
-            public ISFSObject WaitFor(string cmd)
-            {
-                RunUntil(() =>
-                {
-                    sfs.ProcessEvents();
-                    return received.Any(r => r.Cmd == cmd);
-                }, 5f);
-                return received.Any(r => r.Cmd == cmd) ? received.First(r => r.Cmd == cmd).Data ?? new SFSObject() : null;
-            }
-
-            public void Dispose()
-            {
-                sfs.RemoveAllEventListeners();
-                sfs.Disconnect();
-            }
-
-            public bool WaitUntil(Func<bool> done) => Pump(done);
-
-            private bool Pump(Func<bool> done)
-            {
-                return RunUntil(() =>
-                {
-                    sfs.ProcessEvents();
-                    return done();
-                }, 5f);
-            }
-        }
     }
 }

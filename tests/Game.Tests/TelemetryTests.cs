@@ -55,6 +55,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheDroneConsolesTypedLinesTakeThePilotToTheCockpitAndShowTheTelemetry()
+        {
+            StartAtMenu();
+            DroneClient drone = Drone(101);
+            DroneConsole.Execute(drone, "rvar isCockpit true");
+            EnterPasscode("1001");
+            Assert.True(RunUntilScene("cockpit"), "cockpit not reached; now " + ActiveScene);
+            DroneConsole.Execute(drone, "ext xy {\"lng\": 7.44, \"lat\": 46.955, \"alt\": 30.48, \"rId\": 101}");
+            DroneConsole.Execute(drone, "pub bc {\"p\": 25}");
+            TMPro.TMP_Text altitude = Part<TMPro.TMP_Text>(Find<AltitudeDisplay>(), "AltitudeText");
+            Assert.True(RunUntil(() => altitude.text == "100", 5f), "altitude: " + altitude.text);
+            AlertIcons icons = Find<AlertIcons>();
+            Assert.True(RunUntil(() => Part<Image>(icons, "batteryImage").sprite == Part<Sprite>(icons, "batteryRedSprite"), 5f));
+            AssertNoErrors();
+        }
+
+        [Fact]
         public void SessionTimeOutAtZeroEndsTheRace()
         {
             DroneClient drone = JoinCockpit("1006");
