@@ -60,7 +60,11 @@ namespace StandInDrone
                     }
                     drone.Pump();
                     List<Received> all = drone.Received;
-                    for (; shown < all.Count; shown++) Console.WriteLine(all[shown]);
+                    for (; shown < all.Count; shown++)
+                    {
+                        // The avatar and voice streams ($Udp.*) come many times a second: not printed.
+                        if (!all[shown].Cmd.StartsWith("$Udp.")) Console.WriteLine(all[shown]);
+                    }
                 }
             }
             return 0;
