@@ -129,9 +129,9 @@ public class CrewCockpitController : MonoBehaviour
         DroneSettings.micEnabled = true;
         DroneSettings.canSpeak = true;
         AvatarManager.Instance.UpdateLocalCustomAvatar();
-        // Loads the cockpit layout before the object is shown, so it is not seen empty.
-        pilotCockpit.GetComponent<CockpitObjectLoader>().Load();
+        // Shown before its layout is loaded, so the loaded buttons wake (an inactive parent holds back their Awake).
         pilotCockpit.SetActive(true);
+        pilotCockpit.GetComponent<CockpitObjectLoader>().Load();
         CrewCokpit.SetActive(false);
         UIMic.UpdateMicIcon();
     }

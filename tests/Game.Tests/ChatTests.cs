@@ -162,6 +162,7 @@ namespace Game.Tests
             drone.SendPublic("TCHAT", line);
             Assert.True(RunUntil(() => ChatLines().Length == 1, 5f));
             Assert.Equal("<color=#3391B7ff>Pilot7:</color> great landing", ChatLines()[0]);
+            Assert.Single(Show().Split('\n'), l => l.Contains("great landing"));
             AssertNoErrors();
         }
 

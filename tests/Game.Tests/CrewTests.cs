@@ -85,6 +85,7 @@ namespace Game.Tests
             Assert.False(HandRaiseController.isPilotCockpit);
             Assert.False(DroneSettings.micEnabled);
             Assert.False(seats.pilotCockpit.activeSelf);
+            Assert.False(Field<Transform>(layout, "rightParent").gameObject.activeInHierarchy, "the photo button stays in the back seat");
             Assert.True(seats.CrewCokpit.activeSelf);
             AssertNoErrors();
         }

@@ -35,13 +35,12 @@ namespace Game.Tests
             Assert.Equal(new[] { "1", "Racer", "3", "2:05" }, new[] { last.rank.text, last.nickName.text, last.rings.text, last.time.text });
 
             // The pilot opens the history tab: the crew and observers are told (state 2).
-            boards.lastRaceToggle.isOn = false;
+            crew.Clear();
             boards.leaderBoardPilotToggle.isOn = true;
-            Do("call LoadLeaderBoard.OnBoardChange");
             Received sent = crew.WaitFor("LeaderState", 5f, DroneClient.Public);
             Assert.NotNull(sent);
             Assert.Equal(2, sent.Data.GetInt("state"));
-            Assert.True(boards.leaderBoardPilot.activeSelf && !boards.LastRaceObject.activeSelf);
+            Assert.True(boards.leaderBoardPilot.activeSelf && !boards.LastRaceObject.activeSelf && !boards.lastRaceToggle.isOn);
 
             // Another crew member goes back to the last race: this screen follows.
             ISFSObject state = new SFSObject();

@@ -38,17 +38,7 @@ namespace Game.Tests
         [Fact]
         public void AltitudeLadderFollowsTheRisingValueAndRecyclesItsItems()
         {
-            Load("AltitudeTest", b =>
-            {
-                AltitudeTest ladder = b.Get<AltitudeTest>();
-                for (int i = 0; i < 5; i++)
-                {
-                    GameObject item = new GameObject("item " + i);
-                    item.transform.SetParent(ladder.panelTrans, false);
-                    ladder.values.Add(new LaderItem { rectTrans = item.AddComponent<RectTransform>(), text = item.AddComponent<Text>() });
-                }
-                ladder.targetValue = 5;
-            });
+            Load("AltitudeTest", b => b.Get<AltitudeTest>().targetValue = 5);
             AltitudeTest altitude = Find<AltitudeTest>();
             RunUntil(() => false, 0.3f);
 

@@ -113,14 +113,10 @@ namespace Game.Tests
         [Fact]
         public void DroneModelSpinsItsGimbalFliesItsCurveAndFacesTheCamera()
         {
-            GameObject camera = null;
             Engine.Frame();
             float t0 = Time.time;
             Load("DroneModel", b =>
             {
-                camera = new GameObject("Main Camera") { tag = "MainCamera" };
-                camera.AddComponent<Camera>();
-                camera.transform.position = new Vector3(0, 0, 10);
                 GameObject curve = new GameObject("Curve");
                 BGCurve points = curve.AddComponent<BGCurve>();
                 typeof(BGCurve).GetField("points", BindingFlags.Instance | BindingFlags.NonPublic)
@@ -129,6 +125,8 @@ namespace Game.Tests
                     .SetValue(b.Get<FlyingDrone>(), curve.AddComponent<BGCcMath>());
                 b.Get<FlyingDrone>().transform.position = new Vector3(0, 5, 0);
             });
+            Transform camera = Camera.main.transform;
+            camera.position = new Vector3(0, 0, 10);
             RunUntil(() => false, 0.5f);
 
             Transform pivot = Find<GimbalAnimation>().transform.GetChild(0);
@@ -138,7 +136,7 @@ namespace Game.Tests
             Assert.True(drone.Find("propellorFL").localEulerAngles.y > 1f, "propellers still");
             Transform looker = Find<LookAtMainCamera>().transform;
             Assert.True(Vector3.Distance(looker.forward, Vector3.forward) < 0.001f, "facing " + looker.forward);
-            camera.transform.position = new Vector3(10, 0, 0);
+            camera.position = new Vector3(10, 0, 0);
             Engine.Frame();
             Assert.True(Vector3.Distance(looker.forward, Vector3.right) < 0.001f, "facing " + looker.forward);
             AssertNoErrors();

@@ -1,7 +1,8 @@
-// Stand-in for Unity's UnityEngine.UI selectables (Selectable, Button, Toggle, Slider, Dropdown, InputField) (headless): hold their state and raise their events as Unity does.
+// Stand-in for Unity's UnityEngine.UI selectables (Selectable, Button, Toggle, ToggleGroup, Slider, Dropdown, InputField) (headless): hold their state and raise their events as Unity does.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -91,6 +92,7 @@ namespace UnityEngine.UI
         public class ToggleEvent : UnityEvent<bool> { }
 
         [SerializeField] private bool m_IsOn;
+        [SerializeField] private ToggleGroup m_Group;
 
         public ToggleEvent onValueChanged = new ToggleEvent();
 
@@ -100,11 +102,23 @@ namespace UnityEngine.UI
             set { Set(value, true); }
         }
 
-        private void Set(bool value, bool sendCallback)
+        public ToggleGroup group
+        {
+            get { return m_Group; }
+            set { m_Group = value; }
+        }
+
+        // In a group, a toggle turned on turns the others off, and the last one on stays on.
+        internal void Set(bool value, bool sendCallback)
         {
             if (m_IsOn == value)
                 return;
             m_IsOn = value;
+            if (m_Group != null && IsActive() && (m_IsOn || !m_Group.AnyTogglesOn()))
+            {
+                m_IsOn = true;
+                m_Group.NotifyToggleOn(this, sendCallback);
+            }
             if (sendCallback)
                 onValueChanged.Invoke(m_IsOn);
         }
@@ -123,6 +137,18 @@ namespace UnityEngine.UI
         public string Show()
         {
             return m_IsOn ? "on" : "off";
+        }
+    }
+
+    // The group's toggles are the active ones that name it.
+    public class ToggleGroup : UIBehaviour
+    {
+        internal bool AnyTogglesOn() => FindObjectsOfType<Toggle>().Any(t => t.group == this && t.isOn);
+
+        internal void NotifyToggleOn(Toggle toggle, bool sendCallback)
+        {
+            foreach (var other in FindObjectsOfType<Toggle>().Where(t => t.group == this && t != toggle))
+                other.Set(false, sendCallback);
         }
     }
 
