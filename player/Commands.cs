@@ -1,14 +1,20 @@
-// The player's input lines: what a click on a button, typing into a field, a key press or a look at
-// the screen does. Run on the frame-loop thread between frames.
+// The player's input lines: what a click on a button, typing into a field, dragging or choosing, a key press, a
+// gamepad or a look at the screen does. Run on the frame-loop thread between frames.
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.InputSystem;
+using UnityEngine.InputSystem.Controls;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
+using UnityEngine.UI;
 
 namespace StandInPlayer
 {
@@ -31,11 +37,13 @@ namespace StandInPlayer
                 {
                     case "call": Call(rest); break;
                     case "set": Set(rest); break;
+                    case "click": Click(rest); break;
                     case "key": Key(rest); break;
+                    case "pad": Pad(rest); break;
                     case "show": Console.Out.Write(Show(rest)); break;
                     case "wait": Wait(rest); break;
                     case "quit": Application.Quit(); break;
-                    default: Console.Error.WriteLine("unknown command: " + verb + " (call, set, key, show, wait, quit)"); break;
+                    default: Console.Error.WriteLine("unknown command: " + verb + " (call, set, click, key, pad, show, wait, quit)"); break;
                 }
             }
             catch (Exception e)
@@ -76,7 +84,8 @@ namespace StandInPlayer
             if (result is IEnumerator routine && target is MonoBehaviour mb) mb.StartCoroutine(routine);
         }
 
-        // set <Component>.<field> <text> (a toggle field takes on/off)
+        // set <Component>.<field> <text> (a toggle field takes on/off, a slider a number, a dropdown an option's text or
+        // index, a joystick x y)
         private void Set(string rest)
         {
             SplitTarget(rest, out string typeName, out string member, out string text);
@@ -99,6 +108,28 @@ namespace StandInPlayer
                 toggle.isOn = text == "on" || text == "1" || text.Equals("true", StringComparison.OrdinalIgnoreCase);
                 return;
             }
+            if (Widget<Slider>(field) is Slider slider)
+            {
+                Drag(slider, true, () => slider.value = float.Parse(text, CultureInfo.InvariantCulture));
+                return;
+            }
+            if (Widget<Dropdown>(field) is Dropdown dropdown)
+            {
+                Drag(dropdown, false, () => dropdown.value = Option(text, dropdown.options.Select(o => o.text)));
+                return;
+            }
+            if (Widget<TMP_Dropdown>(field) is TMP_Dropdown tmpDropdown)
+            {
+                Drag(tmpDropdown, false, () => tmpDropdown.value = Option(text, tmpDropdown.options.Select(o => o.text)));
+                return;
+            }
+            if (Widget<Joystick>(field) is Joystick joystick)
+            {
+                // the on-screen stick is held at x y (0 0 lets it go)
+                string[] xy = text.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                joystick.DirectionRaw = new Vector2(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture));
+                return;
+            }
             PropertyInfo textProperty = field.GetType().GetProperty("text", BindingFlags.Instance | BindingFlags.Public);
             if (textProperty == null || !textProperty.CanWrite)
             {
@@ -106,6 +137,76 @@ namespace StandInPlayer
                 return;
             }
             textProperty.SetValue(field, text);
+        }
+
+        // A widget held in a field, or on the object the field holds.
+        private static T Widget<T>(object field) where T : Component => field as T ?? (field as GameObject ?? (field as Component)?.gameObject)?.GetComponent<T>();
+
+        // What the mouse raises on a widget: pressed (and dragged), the value changed, let go. A disabled widget does not move.
+        private static void Drag(Selectable widget, bool drag, Action change)
+        {
+            if (!widget.IsActive() || !widget.IsInteractable()) return;
+            PointerEventData data = new PointerEventData(EventSystem.current);
+            ExecuteEvents.Execute(widget.gameObject, data, ExecuteEvents.pointerDownHandler);
+            if (drag) ExecuteEvents.Execute(widget.gameObject, data, ExecuteEvents.dragHandler);
+            change();
+            ExecuteEvents.Execute(widget.gameObject, data, ExecuteEvents.pointerUpHandler);
+        }
+
+        // An option by its text, else by its index.
+        private static int Option(string text, IEnumerable<string> options)
+        {
+            int i = options.ToList().IndexOf(text);
+            return i >= 0 ? i : int.Parse(text, CultureInfo.InvariantCulture);
+        }
+
+        // click <object> [n]: a pointer click on the n-th active object of that name or path (as show lists them), reaching
+        // the click handler on it or, as in Unity, on the nearest object above it that has one
+        private static void Click(string rest)
+        {
+            int n, space = rest.LastIndexOf(' ');
+            if (space > 0 && int.TryParse(rest.Substring(space + 1), out n)) rest = rest.Substring(0, space); else n = 1;
+            // where several share the name, those that take a click themselves count
+            List<GameObject> found = ActiveObjects(Engine.RootObjects.Where(g => g.activeInHierarchy), "").Where(p => p.Key == rest || p.Key.EndsWith("/" + rest)).Select(p => p.Value).ToList();
+            List<GameObject> clickable = found.Where(g => g.GetComponents<Component>().Any(c => c is IPointerClickHandler)).ToList();
+            GameObject target = (clickable.Count > 0 ? clickable : found).Skip(n - 1).FirstOrDefault();
+            if (target == null)
+            {
+                Console.Error.WriteLine("click: no active " + rest + (n > 1 ? " " + n : ""));
+                return;
+            }
+            for (Transform t = target.transform; t != null; t = t.parent)
+            {
+                if (ExecuteEvents.Execute(t.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler)) return;
+            }
+            Console.Error.WriteLine("click: " + rest + " takes no click");
+        }
+
+        // The active objects by path (root/child/...), in the order show lists them.
+        private static IEnumerable<KeyValuePair<string, GameObject>> ActiveObjects(IEnumerable<GameObject> objects, string parent)
+        {
+            foreach (GameObject go in objects.Where(g => g.activeSelf))
+            {
+                yield return new KeyValuePair<string, GameObject>(parent + go.name, go);
+                foreach (KeyValuePair<string, GameObject> below in ActiveObjects(go.transform.Cast<Transform>().Select(t => t.gameObject), parent + go.name + "/")) yield return below;
+            }
+        }
+
+        // pad <control> <value> [y]: the stand-in gamepad (connected on first use) has a stick set to value y, or a
+        // button or trigger pressed (1) or let go (0)
+        private static void Pad(string rest)
+        {
+            string[] words = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            object control = words.Length < 2 ? null : typeof(Gamepad).GetProperty(words[0])?.GetValue(Gamepad.current ?? Gamepads.Connect());
+            if (control == null)
+            {
+                Console.Error.WriteLine("pad: expected <control> <value> [y]; controls: " + string.Join(", ", typeof(Gamepad).GetProperties().Where(p => !p.GetMethod.IsStatic).Select(p => p.Name)));
+                return;
+            }
+            float value = float.Parse(words[1], CultureInfo.InvariantCulture);
+            if (control is StickControl stick) Gamepads.SetStick(stick, new Vector2(value, words.Length > 2 ? float.Parse(words[2], CultureInfo.InvariantCulture) : 0f));
+            else if (value != 0) Gamepads.Press((ButtonControl)control);
+            else Gamepads.Release((ButtonControl)control);
         }
 
         // key <KeyCode>
@@ -168,6 +269,11 @@ namespace StandInPlayer
                         own.Append(" | ").Append(text);
                         shows = true;
                     }
+                }
+                else if (c is EventTrigger trigger && trigger.triggers.Any(e => e.eventID == EventTriggerType.PointerClick))
+                {
+                    own.Append(" | clickable");
+                    shows = true;
                 }
                 else if (c is MonoBehaviour mb && c.GetType().Assembly != typeof(MonoBehaviour).Assembly)
                 {

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -21,10 +22,15 @@ namespace StandInPlayer
             Engine.Reset();
             Application.persistentDataPath = dataDir;
             SceneTable.Install();
-            string first = SceneTable.FirstScene;
+            string first = StartScene(args) ?? SceneTable.FirstScene;
             if (first == null)
             {
                 Console.Error.WriteLine("The scene table has no scene.");
+                return 1;
+            }
+            if (!Scenes.Has(first))
+            {
+                Console.Error.WriteLine("No scene " + first + " in the scene table: " + string.Join(", ", Scenes.All.Select(s => s.Name)));
                 return 1;
             }
 
@@ -63,6 +69,16 @@ namespace StandInPlayer
             string env = Environment.GetEnvironmentVariable("DRONEGAME_DATA");
             if (!string.IsNullOrEmpty(env)) return Path.GetFullPath(env);
             return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "dronegame");
+        }
+
+        // --scene <name>: starts in that scene of the table (one that no code loads) instead of the first.
+        private static string StartScene(string[] args)
+        {
+            for (int i = 0; i + 1 < args.Length; i++)
+            {
+                if (args[i] == "--scene") return args[i + 1];
+            }
+            return null;
         }
 
         // --quit-after <seconds>: quits by itself (for scripted runs).

@@ -235,9 +235,41 @@ namespace Game.Tests
             drone.SendPublic("zoom", Data("val", 70, "s", 0));
             Slider slider = Part<Slider>(zoom, "zoomSlider");
             Assert.True(RunUntil(() => slider.value == 70f, 5f), "slider at " + slider.value);
+            Assert.Equal("70%", zoom.zoomText.text);
 
             drone.SendPublic("focal_len", Data("val", 3));
             Assert.True(RunUntil(() => zoom.zoomDisplayText.text == "3%", 5f), "zoom level shown: " + zoom.zoomDisplayText.text);
+            AssertNoErrors();
+        }
+
+        [Fact]
+        public void TheCockpitIsWorkedByClicksDragsChoicesAndAGamepad()
+        {
+            DroneClient drone = JoinCockpit("1001");
+            Do("click zoomInObject");
+            AssertZoom(drone, 10, 0);
+            Do("set ZoomControl.zoomSlider 40");
+            Assert.Contains("zoomText | 40%", Show("ZoomControl"));
+            Do("set VideoVolume.sliderObject 0.5");
+            Assert.NotNull(WaitForMatch(drone, "video_volume", d => d.GetFloat("val") == 0.5f));
+            Do("set BoundaySettings.maxAltitudeDropdown 200 ft");
+            Assert.NotNull(WaitForMatch(drone, "boundarysettingsSync", d => d.GetInt("maxai") == 4));
+
+            // the scan's popup answered yes
+            drone.SendPublic("missionload", Int("s", 1));
+            Assert.True(RunUntil(() => Find<ScanButton>().GetComponent<Button>().interactable, 5f));
+            Do("click scanButton(Clone)");
+            Do("click yesButton");
+            Assert.NotNull(drone.WaitFor("scan"));
+
+            // after take-off the gamepad's stick and the on-screen stick fly
+            TakeOff(drone);
+            drone.SendPublic("cmdstatus", Data("s", 1));
+            Do("pad leftStick 0.5 0");
+            Assert.NotNull(WaitForMatch(drone, "multi", d => d.GetInt("yaw") == 50));
+            Do("pad leftStick 0 0");
+            Do("set MobileJoysticInput.leftJoystick -0.3 0");
+            Assert.NotNull(WaitForMatch(drone, "multi", d => d.GetInt("yaw") == -30));
             AssertNoErrors();
         }
 
