@@ -40,10 +40,11 @@ namespace StandInPlayer
                     case "click": Click(rest); break;
                     case "key": Key(rest); break;
                     case "pad": Pad(rest); break;
+                    case "load": SceneManager.LoadScene(rest); break;
                     case "show": Console.Out.Write(Show(rest)); break;
                     case "wait": Wait(rest); break;
                     case "quit": Application.Quit(); break;
-                    default: Console.Error.WriteLine("unknown command: " + verb + " (call, set, click, key, pad, show, wait, quit)"); break;
+                    default: Console.Error.WriteLine("unknown command: " + verb + " (call, set, click, key, pad, load, show, wait, quit)"); break;
                 }
             }
             catch (Exception e)
@@ -84,8 +85,8 @@ namespace StandInPlayer
             if (result is IEnumerator routine && target is MonoBehaviour mb) mb.StartCoroutine(routine);
         }
 
-        // set <Component>.<field> <text> (a toggle field takes on/off, a slider a number, a dropdown an option's text or
-        // index, a joystick x y)
+        // set <Component>.<field> <text> (an input field, or the one on the object the field holds; a toggle field takes
+        // on/off, a slider a number, a dropdown an option's text or index, a joystick x y)
         private void Set(string rest)
         {
             SplitTarget(rest, out string typeName, out string member, out string text);
@@ -97,7 +98,7 @@ namespace StandInPlayer
                 Console.Error.WriteLine("set: " + typeName + "." + member + " is empty");
                 return;
             }
-            if (field is ITypeable typeable)
+            if ((field as ITypeable ?? Widget<InputField>(field)) is ITypeable typeable)
             {
                 typeable.Type(text);
                 return;

@@ -247,6 +247,8 @@ public static class SceneTable
                 "LoadLeaderBoard.leaderBoardRecentParent.parent = LoadLeaderBoard.leaderBoard",
                 "LoadLeaderBoard.leaderBoardPilotParent.parent = LoadLeaderBoard.leaderBoardPilot",
                 "LoadLeaderBoard.leaderBoardPilotRecentParent.parent = LoadLeaderBoard.leaderBoardPilot",
+                "LoadLeaderBoard.leaderBoardRecentParent.gameObject.activeSelf = false",
+                "LoadLeaderBoard.leaderBoardPilotRecentParent.gameObject.activeSelf = false",
                 "LoadLeaderBoard.AvatarSprites = new UnityEngine.Sprite",
                 "LoadLeaderBoard.AvatarSprites = new UnityEngine.Sprite",
                 "LastRaceDisplay.LastRaceItemPrefab = prefab LastRaceItem",
@@ -382,6 +384,8 @@ public static class SceneTable
                 "CameraTiltControl.tiltDown = new UnityEngine.UI.Image",
                 "CameraTiltControl.tiltReset = new UnityEngine.UI.Button + UnityEngine.UI.Image",
                 "CameraTiltControl.tiltText = new TMPro.TextMeshProUGUI",
+                "ZoomControl.zoomSlider.gameObject.PointerDown = ZoomControl.OnSliderPointerDown",
+                "ZoomControl.zoomSlider.gameObject.PointerUp = ZoomControl.OnSliderPointerUp",
                 "ZoomControl.zoomSlider.maxValue = 100",
                 "ZoomControl.zoomSlider.onValueChanged = ZoomControl.OnSliderValueChange",
                 "ZoomControl.zoomText = new TMPro.TextMeshProUGUI",
@@ -519,9 +523,19 @@ public static class SceneTable
         new Row
         {
             Scene = "VoiceCommandClient",
-            Components = new[] { "SmartfoxDissonanace", "DroneUIManager", "InputCotrol" },
+            Components = new[] { "SmartfoxDissonanace", "DroneUIManager", "InputCotrol", "ButtonToggleList" },
             Lines = new[]
             {
+                "ButtonToggleList > 25 + TMPro.TextMeshProUGUI",
+                "ButtonToggleList > 50 + TMPro.TextMeshProUGUI",
+                "ButtonToggleList > 100 + TMPro.TextMeshProUGUI",
+                "ButtonToggleList.gameObject.25.TextMeshProUGUI.text = \"25\"",
+                "ButtonToggleList.gameObject.50.TextMeshProUGUI.text = \"50\"",
+                "ButtonToggleList.gameObject.100.TextMeshProUGUI.text = \"100\"",
+                "ButtonToggleList.options = ButtonToggleList > 25",
+                "ButtonToggleList.options = ButtonToggleList > 50",
+                "ButtonToggleList.options = ButtonToggleList > 100",
+                "SmartfoxDissonanace.buttonSpeedSetting = ButtonToggleList",
                 "SmartfoxDissonanace.Host = \"127.0.0.1\"",
                 "SmartfoxDissonanace.passcode = \"1001\"",
                 "SmartfoxDissonanace.isLeft = true",

@@ -51,6 +51,7 @@ namespace StandInDrone
     public class DroneClient : IDisposable
     {
         public const string Public = "pub";
+        public const string Private = "priv";
         public const string Extension = "ext";
         public const string RoomVar = "rvar";
         public const string UserVar = "uvar";
@@ -65,6 +66,7 @@ namespace StandInDrone
         public DroneClient(string host, int roomId, string name = "drone", ISFSObject us = null, string zone = "Drone")
         {
             Sfs.AddEventListener(SFSEvent.PUBLIC_MESSAGE, e => Record(Public, (string)e.Params["message"], e.Params["data"] as ISFSObject, ((User)e.Params["sender"]).Id));
+            Sfs.AddEventListener(SFSEvent.PRIVATE_MESSAGE, e => Record(Private, (string)e.Params["message"], e.Params["data"] as ISFSObject, ((User)e.Params["sender"]).Id));
             Sfs.AddEventListener(SFSEvent.EXTENSION_RESPONSE, e => Record(Extension, (string)e.Params["cmd"], e.Params["params"] as ISFSObject, 0));
             Sfs.AddEventListener(SFSEvent.ROOM_VARIABLES_UPDATE, e =>
             {

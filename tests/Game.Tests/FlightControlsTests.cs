@@ -250,6 +250,8 @@ namespace Game.Tests
             AssertZoom(drone, 10, 0);
             Do("set ZoomControl.zoomSlider 40");
             Assert.Contains("zoomText | 40%", Show("ZoomControl"));
+            Assert.NotNull(WaitForMatch(drone, "zoom", d => d.GetInt("val") == 40 && d.GetInt("s") == 1));
+            AssertZoom(drone, 40, 0);
             Do("set VideoVolume.sliderObject 0.5");
             Assert.NotNull(WaitForMatch(drone, "video_volume", d => d.GetFloat("val") == 0.5f));
             Do("set BoundaySettings.maxAltitudeDropdown 200 ft");

@@ -41,6 +41,9 @@ namespace Game.Tests
             Assert.NotNull(sent);
             Assert.Equal(2, sent.Data.GetInt("state"));
             Assert.True(boards.leaderBoardPilot.activeSelf && !boards.LastRaceObject.activeSelf && !boards.lastRaceToggle.isOn);
+            Assert.True(boards.leaderBoardPilotParent.gameObject.activeSelf && !boards.leaderBoardPilotRecentParent.gameObject.activeSelf);
+            boards.leaderBoardPilotRecent.isOn = true;
+            Assert.True(!boards.leaderBoardPilotParent.gameObject.activeSelf && boards.leaderBoardPilotRecentParent.gameObject.activeSelf);
 
             // Another crew member goes back to the last race: this screen follows.
             ISFSObject state = new SFSObject();

@@ -180,6 +180,10 @@ namespace Game.Tests
             // drone commands
             Do("call SmartfoxDissonanace.SendLandCommand");
             Assert.NotNull(drone.WaitFor("t0", 5f, DroneClient.Public));
+            Do("call SmartfoxDissonanace.SendSpeed 25");
+            Assert.True(RunUntil(() => Show("ButtonToggleList").Contains("25 | 25") && !Show("ButtonToggleList").Contains("50 | 50"), 5f), Show("ButtonToggleList"));
+            drone.SendPublic("SV", Int("set_custom_speed", 100));
+            Assert.True(RunUntil(() => Show("ButtonToggleList").Contains("100 | 100") && !Show("ButtonToggleList").Contains("25 | 25"), 5f), Show("ButtonToggleList"));
 
             // telemetry
             ISFSObject xy = new SFSObject();
