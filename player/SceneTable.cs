@@ -40,6 +40,9 @@ public static class SceneTable
         "TabControl.tabPages = MissionSelection.areaParent",
         "MapWaypoints.wayPointPrefab = prefab UnityEngine.UI.Image",
         "MapWaypoints.LinePrefab = prefab UnityEngine.UI.Image",
+        "MapTourisimEnable.mapNormal = MissionMenu.map",
+        "MapTourisimEnable.mapTourisim.activeSelf = false",
+        "MapTourishItem.transform.parent = MapTourisimEnable.mapTourisim",
     };
 
     // Build order = build index. Type names are looked up in the program's assembly when the table is
@@ -207,7 +210,7 @@ public static class SceneTable
         new Row
         {
             Scene = "mission",
-            Components = new[] { "SmartfoxConnectionMessage", "MissionMenu", "TabControl", "MissionSelection", "MapWaypoints", "GroundCameraButtonEnabler", "LoadObjectsMission3D", "ObserverMovement", "LoadLeaderBoard", "HandRaiseController", "CrewCockpitController3D", "CrewVoiceButton", "ARMarkerMap", "ARObjectAddDeleteUI", "StreamSettings", "LogoImage", "LogoMesh", "LogoText" },
+            Components = new[] { "SmartfoxConnectionMessage", "MissionMenu", "TabControl", "MissionSelection", "MapWaypoints", "GroundCameraButtonEnabler", "LoadObjectsMission3D", "ObserverMovement", "LoadLeaderBoard", "HandRaiseController", "CrewCockpitController3D", "CrewVoiceButton", "ARMarkerMap", "ARObjectAddDeleteUI", "StreamSettings", "LogoImage", "LogoMesh", "LogoText", "MapTourisimEnable", "MapTourishItem" },
             Lines = new[]
             {
                 "StreamSettings + TMPro.TMP_Dropdown",
@@ -270,13 +273,13 @@ public static class SceneTable
         new Row
         {
             Scene = "mission2d",
-            Components = new[] { "MissionMenu", "TabControl", "MissionSelection", "MapWaypoints", "GroundCameraButtonEnabler" },
+            Components = new[] { "MissionMenu", "TabControl", "MissionSelection", "MapWaypoints", "GroundCameraButtonEnabler", "MapTourisimEnable", "MapTourishItem" },
             Lines = Briefing,
         },
         new Row
         {
             Scene = "cockpit",
-            Components = new[] { "MessageDisplay", "AltitudeDisplay", "SpeedDisplay", "CompassDisplay", "SignalStrength", "TimeDisplay", "WindWarning", "AlertIcons", "BeepAlertButton", "FollowerDrone", "CockpitMap", "MapWaypoints", "ARObjectsRadar", "Video360Rotation", "GroundCameraSwitchButton", "DeviceCameraSwitchButton", "GroundCameraButtonEnabler", "TakeoffLanding", "InputCotrol", "InputCommands", "GamepadDroneControls", "MobileJoysticInput", "CameraTiltControl", "ZoomControl", "PilotControlUserChange", "PresetControls", "PresetSettings", "SettingsButton", "HelpControl", "MapSizeController", "CompassVideoCalibration", "VideoVolume", "CockpitTitleText", "CockpitChangeButton", "CockpitObjectsController", "ComponentsLoader", "VoiceCommandsManager", "CockpitController", "ShootTargets", "RaceInteractiveEvents", "Enterprise.RightPanel", "PopupWindowManager", "MissionSelection", "AutoFlight", "AutoFlightButtons", "MediaPreviewControl", "ExtraSettings", "BoundaySettings", "VideoScreenRect", "ScreenPointers", "ScreenRotation", "SourceVideoStreamOnOff", "VideoFocusSetting", "ShareGPSButton", "ScreenModeChange", "ARMarkerMap", "ARMakerListMenu", "ARMakerList3DObjects", "ARObjectAddDeleteUI", "PlaceARObject", "LocationAddress", "HandRaiseController", "CrewCockpitController", "HandRaiseCounts", "LiveCommentsManager", "TourInteractiveEvents", "UserList", "RoboControl", "RoboHandControl", "RobotMap", "SensorData", "SenseGloveManager", "SenseGloveLeftHand", "SenseGloveRightHand", "SenseGloveTracker", "HapticsManager", "VibrationSettings", "GamePadCursor", "GamePadIcon", "PCPointerVisualize", "StandaloneRaycast", "JsonUI.Menu", "TextBoxesControl", "VideoBoxesController", "WeatherReport" },
+            Components = new[] { "MessageDisplay", "AltitudeDisplay", "SpeedDisplay", "CompassDisplay", "SignalStrength", "TimeDisplay", "WindWarning", "AlertIcons", "BeepAlertButton", "FollowerDrone", "CockpitMap", "MapWaypoints", "ARObjectsRadar", "Video360Rotation", "GroundCameraSwitchButton", "DeviceCameraSwitchButton", "GroundCameraButtonEnabler", "TakeoffLanding", "InputCotrol", "InputCommands", "GamepadDroneControls", "MobileJoysticInput", "CameraTiltControl", "ZoomControl", "PilotControlUserChange", "PresetControls", "PresetSettings", "SettingsButton", "HelpControl", "MapSizeController", "CompassVideoCalibration", "VideoVolume", "CockpitTitleText", "CockpitChangeButton", "CockpitObjectsController", "ComponentsLoader", "VoiceCommandsManager", "CockpitController", "ShootTargets", "RaceInteractiveEvents", "Enterprise.RightPanel", "PopupWindowManager", "MissionSelection", "AutoFlight", "AutoFlightButtons", "MediaPreviewControl", "ExtraSettings", "BoundaySettings", "VideoScreenRect", "ScreenPointers", "ScreenRotation", "SourceVideoStreamOnOff", "VideoFocusSetting", "ShareGPSButton", "ScreenModeChange", "ARMarkerMap", "ARMakerListMenu", "ARMakerList3DObjects", "ARObjectAddDeleteUI", "PlaceARObject", "LocationAddress", "HandRaiseController", "CrewCockpitController", "HandRaiseCounts", "LiveCommentsManager", "TourInteractiveEvents", "UserList", "RoboControl", "RoboHandControl", "RobotMap", "SensorData", "SenseGloveManager", "SenseGloveLeftHand", "SenseGloveRightHand", "SenseGloveTracker", "HapticsManager", "VibrationSettings", "GamePadCursor", "GamePadIcon", "PCPointerVisualize", "StandaloneRaycast", "JsonUI.Menu", "TextBoxesControl", "VideoBoxesController", "WeatherReport", "BasicModeHelp", "BasicModeHelpWelcome", "BasicModeHelpGimbal" },
             Lines = new[]
             {
                 "WeatherReport.temparatureText = new TMPro.TextMeshProUGUI",
@@ -288,6 +291,10 @@ public static class SceneTable
                 "WeatherReport.rainText = new TMPro.TextMeshProUGUI",
                 "WeatherReport.visibilityText = new TMPro.TextMeshProUGUI",
                 "WeatherReport.reportObject.activeSelf = false",
+                "BasicModeHelp.helpId = \"basic_help\"",
+                "BasicModeHelp.helpScreen.activeSelf = false",
+                "BasicModeHelpWelcome.transform.parent = BasicModeHelp.helpScreen",
+                "BasicModeHelpGimbal.transform.parent = BasicModeHelp.helpScreen",
                 "Menu > menu/items + UnityEngine.RectTransform",
                 "Menu.menuObject = Menu > menu",
                 "Menu.menuParent = Menu > menu/items",
@@ -753,21 +760,9 @@ public static class SceneTable
         },
         new Row
         {
-            Scene = "BasicModeHelp",
-            Components = new[] { "BasicModeHelp", "BasicModeHelpWelcome", "BasicModeHelpGimbal" },
-            Lines = new[] { "BasicModeHelp.helpId = \"basic_help\"", "BasicModeHelp.helpScreen.activeSelf = false" },
-        },
-        new Row
-        {
             Scene = "DontDestroyOnLoad",
             Components = new[] { "DontDestroyOnLoad" },
             Lines = new string[0],
-        },
-        new Row
-        {
-            Scene = "MapTourism",
-            Components = new[] { "MapTourisimEnable", "MapTourishItem" },
-            Lines = new[] { "MapTourisimEnable.mapTourisim.activeSelf = false" },
         },
         new Row
         {

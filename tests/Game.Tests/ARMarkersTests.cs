@@ -215,18 +215,12 @@ namespace Game.Tests
         [Fact]
         public void TourObjectsArePlacedWithTheirDescriptions()
         {
-            StartAtMenu();
-            Server.SetReply("getmaps", ServerData("getmaps.json").Replace("mission1.json", "tour_objects.json"));
-            Server.SetReply("checkpasscode", ServerData("checkpasscode.json").Replace("\"Mode\": \"Enterprise\"", "\"Mode\": \"Tour\""));
-            DroneClient drone = Drone(RoomOf("1001"));
-            drone.SetRoomVariables(new Sfs2X.Entities.Variables.SFSRoomVariable("isCockpit", true) { IsPersistent = true });
-            EnterPasscode("1001");
-            Assert.True(RunUntilScene("cockpit"), "cockpit not reached; now " + ActiveScene);
+            DroneClient drone = JoinCockpit("1014");
             Assert.Equal("3", GameStateManager.gameMode);
 
             Transform ar = ClientARObjectManager.instance.arParent;
             Assert.Equal(1, ar.childCount);
-            FlyAbove(drone);
+            FlyAbove(drone, RoomOf("1014"));
             TourismARItem bridge = ar.GetChild(0).GetComponent<TourismARItem>();
             Assert.Equal("Built in 1844.", Field(bridge, "descriptionText").GetComponent<TMPro.TMP_Text>().text);
             Assert.Equal(15f, bridge.transform.localPosition.y);

@@ -107,6 +107,25 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ABasicSessionShowsItsHelpOnItsFirstCockpitOnly()
+        {
+            StartAtMenu();
+            DroneClient drone = Drone(RoomOf("1017"));
+            drone.SetRoomVariables(new SFSRoomVariable("isCockpit", true) { IsPersistent = true });
+            EnterPasscode("1017");
+            Assert.True(RunUntil(() => Find<MainMenu>().basicWelocme.activeSelf, 5f), "no welcome panel");
+            Do("call MainMenu.OnBasicNextClicked");
+            Assert.True(RunUntilScene("cockpit"), "cockpit not reached; now " + ActiveScene);
+            Assert.Contains("helpScreen", Show("BasicModeHelp"));
+
+            drone.Dispose();
+            Restart();
+            JoinCockpit("1017");
+            Assert.DoesNotContain("helpScreen", Show("BasicModeHelp"));
+            AssertNoErrors();
+        }
+
+        [Fact]
         public void CockpitObjectsVariablePlacesAndUpdatesItsObjects()
         {
             DroneClient drone = JoinCockpit("1001");

@@ -243,6 +243,17 @@ namespace Game.Tests
             AssertNoErrors();
         }
 
+        [Fact]
+        public void ATourBriefingShowsTheTourismMapInsteadOfTheMap()
+        {
+            JoinMission("1014");
+            MapTourisimEnable maps = Find<MapTourisimEnable>();
+            Assert.True(maps.mapTourisim.activeInHierarchy);
+            Assert.False(maps.mapNormal.activeSelf);
+            Assert.Equal("Old Town Tour", DroneSettings.missionData.mission_name);
+            AssertNoErrors();
+        }
+
         // The "us" user variable a crew client sets, as the program sets its own.
         private static ISFSObject Crew(string name, bool isLeft)
         {

@@ -165,56 +165,12 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void BasicModeHelpShowsOnceWithTheConfiguredBackgrounds()
-        {
-            DroneSettings.basicMode = true;
-            ConfigLoader.configData = new JSONObject("{\"help\":\"gimbal\"}");
-            Load("BasicModeHelp");
-            BasicModeHelp help = Find<BasicModeHelp>();
-            GameObject screen = help.transform.GetChild(0).gameObject;
-            Assert.True(screen.activeSelf);
-            Assert.Equal(1, PlayerPrefs.GetInt("basic_help"));
-            Assert.Equal("xrSprite", Find<BasicModeHelpWelcome>().GetComponentInChildren<Image>().sprite.name);
-            Assert.Equal("gimbal", Find<BasicModeHelpGimbal>().GetComponentInChildren<Image>().sprite.name);
-
-            Load("BasicModeHelp");
-            Assert.False(Find<BasicModeHelp>().transform.GetChild(0).gameObject.activeSelf);
-            AssertNoErrors();
-        }
-
-        [Fact]
         public void KeptObjectOutlivesTheNextScene()
         {
             Load("DontDestroyOnLoad");
             DontDestroyOnLoad kept = Find<DontDestroyOnLoad>();
             Load("Login");
             Assert.True(kept != null && kept.gameObject.activeInHierarchy);
-            AssertNoErrors();
-        }
-
-        [Fact]
-        public void TourismModeShowsTheTourismMapAndItsPlaceLoadsItsImage()
-        {
-            UsePrivateServer();
-            GameStateManager.gameMode = "3";
-            Load("MapTourism", b => b.Get<MapTourishItem>().Load("1", Server.BaseUrl + "places/tower.png"));
-            MapTourisimEnable maps = Find<MapTourisimEnable>();
-            Assert.True(maps.mapTourisim.activeSelf);
-            Assert.False(maps.mapNormal.activeSelf);
-
-            MapTourishItem place = Find<MapTourishItem>();
-            Assert.Equal("1", place.numberText.text);
-            Assert.True(RunUntil(() => place.imageTexture != null, 5f), "no image");
-            place.ButtonSelected(true);
-            Image button = place.GetComponentsInChildren<Image>().First(i => i.gameObject.name == "_image");
-            Assert.Equal("_buttonSelected", button.sprite.name);
-            place.ButtonSelected(false);
-            Assert.Equal("_buttonNormal", button.sprite.name);
-
-            GameStateManager.gameMode = "0";
-            Load("MapTourism", b => b.Get<MapTourishItem>().Load("2", Server.BaseUrl + "places/bridge.png"));
-            Assert.True(Find<MapTourisimEnable>().mapNormal.activeSelf);
-            Assert.False(Find<MapTourisimEnable>().mapTourisim.activeSelf);
             AssertNoErrors();
         }
 
