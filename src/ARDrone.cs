@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 
 /// <summary>
 /// AR marker for the selected drone; while a camera is selected it stays fixed at that camera's
@@ -71,8 +72,8 @@ public class ARDrone : DroneTransform
         double latitude = 0;
         // Failed parses leave 0, which places the marker at the map center offset rather than
         // throwing.
-        double.TryParse(cam.data["camera_lat"].str, out latitude);
-        double.TryParse(cam.data["camera_lng"].str, out longitude);
+        double.TryParse(cam.data["camera_lat"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out latitude);
+        double.TryParse(cam.data["camera_lng"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out longitude);
 
         // Equirectangular offset from the map center: longitude is scaled by cos(center latitude)
         // and both axes by 364173 units per degree. For example, 0.001 degrees north gives y of
