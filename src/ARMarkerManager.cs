@@ -128,10 +128,19 @@ public class ARMarkerManager : MonoBehaviour
 
         // Longitude degrees shrink by cos(latitude). For example, at 60° a degree of longitude
         // gets half the scale of a degree of latitude.
-        float mapXScale = Mathf.Cos((float)DroneSettings.mapData.centerLatitude * Mathf.Deg2Rad);
-        float newMapXScale = (float)((lng - DroneSettings.mapData.centerLongitude) * mapXScale) * 364173f;
-        // 0.001° of latitude north of the centre gives z = 364.173.
-        float newMapYScale = (float)(lat - DroneSettings.mapData.centerLatitude) * 364173f;
+        float newMapXScale, newMapYScale;
+        if (DroneSettings.arPercent)
+        {
+            newMapXScale = (float)((DroneSettings.mapData.centerLongitude - lng) * DroneSettings.mapData.arXFactor);
+            newMapYScale = (float)((DroneSettings.mapData.centerLatitude - lat) * DroneSettings.mapData.arYFactor);
+        }
+        else
+        {
+            float mapXScale = Mathf.Cos((float)DroneSettings.mapData.centerLatitude * Mathf.Deg2Rad);
+            newMapXScale = (float)((lng - DroneSettings.mapData.centerLongitude) * mapXScale) * 364173f;
+            // 0.001° of latitude north of the centre gives z = 364.173.
+            newMapYScale = (float)(lat - DroneSettings.mapData.centerLatitude) * 364173f;
+        }
 
 
         // Altitude from the message is used directly as y, unlike UpdateGroundUnit, which uses
