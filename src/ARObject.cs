@@ -73,7 +73,7 @@ public class ARObject : MonoBehaviour, IDamageable
             // Tens digit picks the colour, so 45 uses colors[4]; at 100 or more the colour is left
             // unchanged.
             int index = health / 10;
-            if (index < 10)
+            if (index < 10 && myMaterial != null)
                 myMaterial.SetColor("_EmissionColor", ClientARObjectManager.instance.colors[index]);
         }
 
