@@ -29,9 +29,9 @@ public class ARObjectManager : MonoBehaviour
     public void LoadObjects(ISFSObject sfso)
     {
         var objects = sfso.GetSFSArray("objects");
-        // Reads the first entry before the loop, so an empty array fails here.
-        var obj = objects.GetSFSObject(0);
-        Debug.Log(" sa  " + obj.GetUtfString("latitude"));
+        // Reads the first entry before the loop, when the array has one.
+        var obj = objects.Size() > 0 ? objects.GetSFSObject(0) : null;
+        if (obj != null) Debug.Log(" sa  " + obj.GetUtfString("latitude"));
         for (int i = 0; i < objects.Size(); i++)
         {
             obj = objects.GetSFSObject(i);
