@@ -193,12 +193,12 @@ public class AutoFlight : MonoBehaviour
             if (uwr.result == UnityWebRequest.Result.Success)
             {
                 Debug.Log("mission data" + uwr.downloadHandler.text);
-                data = new JSONObject(uwr.downloadHandler.text);
-                // A reply without success 1 leaves the old group buttons in place, but data is
-                // already replaced.
-                int success = (int)data["success"].n;
+                JSONObject reply = new JSONObject(uwr.downloadHandler.text);
+                // A reply without success 1 leaves the old group buttons and data in place.
+                int success = (int)reply["success"].n;
                 if (success == 1)
                 {
+                    data = reply;
                     scanGroups.Clear();
                     for (int i = 0; i < data["info"].Count; i++)
                     {

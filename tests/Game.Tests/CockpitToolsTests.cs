@@ -186,6 +186,16 @@ namespace Game.Tests
             drone.Clear();
             Click(Field(buttons, "startButtonObject"));
             Assert.Equal(0, drone.WaitFor("mission_steps").Data.GetInt("is"));
+
+            // The next mission has no groups (success 0): the room's later step update still applies.
+            Server.SetReply("getScanMissionGroupAndStepsInfo", "{\"success\":0}");
+            int asked = Server.WebRequests.Count(r => r.Contains("getScanMissionGroupAndStepsInfo"));
+            drone.SendPublic("scanmission", mission);
+            Assert.True(RunUntil(() => Server.WebRequests.Count(r => r.Contains("getScanMissionGroupAndStepsInfo")) > asked, 5f));
+            Engine.Frame();
+            steps.PutInt("is", 0);
+            drone.SetRoomVariables(new SFSRoomVariable("missionsteps", steps) { IsPersistent = true });
+            Assert.True(RunUntil(() => !AutoFlightButtons.flyButtonToggle.isOn, 5f), "the step update was not applied");
             AssertNoErrors();
         }
 
