@@ -406,9 +406,8 @@ public class ClientARObjectManager : MonoBehaviour
 
             //count objects
             int objectID = (int)jobject["objectID"].i;
-            // Type codes 5, 6 and 7 match the counting in LoadObjects, except that code 8 is not
-            // counted here.
-            if (objectID == 5)
+            // Type codes 5, 6, 7 and 8 match the counting in LoadObjects.
+            if (objectID == 5 || objectID == 8)
             {
                 totalDefenceCount++;
             }
@@ -641,20 +640,19 @@ public class ClientARObjectManager : MonoBehaviour
             }
 
             //Ring already collected, hide them.
-            for (int r = 0; r < dms.RingsCollected && r < ringCollection.Count; r++)
+            for (int r = 0; r < ringCollection.Count; r++)
             {
-                ringCollection[r].gameObject.SetActive(false);
+                ringCollection[r].gameObject.SetActive(r >= dms.RingsCollected);
             }
         }
     }
 
     /// <summary>
-    /// Hides the first ringCollected rings in sequence order. This throws if the count exceeds the
-    /// number of rings loaded so far.
+    /// Hides the first ringCollected rings in sequence order, limited to the rings loaded so far.
     /// </summary>
     void RingCollectedRemote(int ringCollected)
     {
-        for (int r = 0; r < ringCollected; r++)
+        for (int r = 0; r < ringCollected && r < ringCollection.Count; r++)
         {
             ringCollection[r].gameObject.SetActive(false);
         }
@@ -741,10 +739,11 @@ public class ClientARObjectManager : MonoBehaviour
     {
         int health = sfso.GetInt("health");
         int objectID = sfso.GetInt("objectID");
-        // The indexer throws for an unknown id before the null check can run.
-        if (arObejcts[objectID] != null)
+        // Unknown ids are ignored.
+        ARObject arObject;
+        if (arObejcts.TryGetValue(objectID, out arObject) && arObject != null)
         {
-            arObejcts[objectID].UpdateHealthRemote(health);
+            arObject.UpdateHealthRemote(health);
         }
     }
 
@@ -796,10 +795,11 @@ public class ClientARObjectManager : MonoBehaviour
            rb.mass = ws.object_mass;
             rb.drag = ws.drag_force;
 
-            // Target -1 means unguided. An unknown id makes the indexer throw.
-            if (targetOberID != -1 && arObejcts[targetOberID] != null)
+            // Target -1 means unguided. An unknown id leaves the shell unguided.
+            ARObject targetObject;
+            if (targetOberID != -1 && arObejcts.TryGetValue(targetOberID, out targetObject) && targetObject != null)
             {
-                shell.GetComponent<MissileBehaviours.Controller.MissileController>().Target = arObejcts[targetOberID].transform;
+                shell.GetComponent<MissileBehaviours.Controller.MissileController>().Target = targetObject.transform;
             }
 
             shell.transform.localScale= Vector3.one * DroneSettings.objectScaleMultiplider;
