@@ -302,6 +302,8 @@ public class CockpitLoader : MonoBehaviour
         // top of the stream.
         if(DroneSettings.isReplayRoom)
         {
+            if(DroneSettings.videoPlayer != null)
+                Destroy(DroneSettings.videoPlayer.gameObject);
             DroneSettings.videoPlayer = Instantiate(videoObject).GetComponent<MediaPlayerCtrl>();
             DroneSettings.videoPlayer.OnVideoFirstFrameReady = LoadVideo;
             Camera videoMainCamera = DroneSettings.videoPlayer.GetComponentInChildren<Camera>();
@@ -313,7 +315,7 @@ public class CockpitLoader : MonoBehaviour
         else if(DroneSettings.isRecordedVideoStream)
         {
             Debug.Log("recoded stream ");
-            // Only "normal_" and "stereo_" prefixes choose a prefab; any other prefix leaves
+            // Only "normal_", "stereo_" and "360_" prefixes choose a prefab; any other prefix leaves
             // videoPrefab null, which Instantiate cannot take if no player exists yet.
             if(DroneSettings.recordedVideoStreamType.StartsWith("normal_"))//localnormal
             {
@@ -325,6 +327,10 @@ public class CockpitLoader : MonoBehaviour
                 videoPrefab = videoStereo;
                 DroneSettings.isStereoVideo = true;
                 virtualCameraRight.SetActive(true);
+            }
+            else if(DroneSettings.recordedVideoStreamType.StartsWith("360_")) //local360
+            {
+                videoPrefab = screen360Prefab;
             }
 
             // An existing player is reused so its callbacks and URL are simply replaced.

@@ -46,6 +46,7 @@ namespace Game.Tests
         [Theory]
         [InlineData("stereo", "videoStereo(Clone)", "rtmp://127.0.0.1/live/101_stereo_high")]
         [InlineData("recorded", "videoStereo(Clone)", "rtmp://127.0.0.1/live/101_stereo_high")]
+        [InlineData("recorded360", "screen360Prefab(Clone)", "rtmp://127.0.0.1/live/101_360_high")]
         [InlineData("replay", "videoObject(Clone)", "rtmp://127.0.0.1/live/101_normal_high")]
         [InlineData("360", "screen360Prefab(Clone)", "rtmp://127.0.0.1/live/101_360")]
         [InlineData("gunner", "screen360Prefab(Clone)", "rtmp://127.0.0.1/live/101_360")]
@@ -59,6 +60,7 @@ namespace Game.Tests
             {
                 case "stereo": info["main_stream"] = "STEREO"; break;
                 case "recorded": info["is_recorded_room"] = "1"; info["stereo_stream_video_source"] = "stereo_front"; break;
+                case "recorded360": info["is_recorded_room"] = "1"; info["stereo_stream_video_source"] = "360_front"; break;
                 case "replay": info["is_replay_room"] = "1"; break;
                 case "360": Do("call CockpitSelection.OnCockpitChangeClick"); break;
                 case "gunner": info["is_gunner"] = "1"; break;
