@@ -25,6 +25,9 @@ public class CockpitObjectsController : MonoBehaviour
     private Network.CockpitObjects networkVar;
 
     Dictionary<string, GameObject> cockpitObjects = new Dictionary<string, GameObject>();
+    // Ids whose creation is still loading, with the latest data received for each.
+    Dictionary<string, Sfs2X.Entities.Data.ISFSObject> pendingObjects =
+        new Dictionary<string, Sfs2X.Entities.Data.ISFSObject>();
     private Transform cameraTrans;
 
     // Start is called before the first frame update
@@ -84,8 +87,14 @@ public class CockpitObjectsController : MonoBehaviour
                 continue;
             }
 
-            // Creation is asynchronous, so an update arriving before loading finishes can start a
-            // second load of the same id, and the later Dictionary.Add will throw.
+            // Creation is asynchronous, so an update arriving before loading finishes only
+            // replaces the data applied once the pending load completes.
+            if (pendingObjects.ContainsKey(id))
+            {
+                pendingObjects[id] = sfso;
+                continue;
+            }
+
             StartCoroutine(CreateObjectAddress(id, sfso));
         }
     }
@@ -119,7 +128,10 @@ public class CockpitObjectsController : MonoBehaviour
         else
         {
             AsyncOperationHandle<GameObject> handle = Addressables.LoadAssetAsync<GameObject>(objectStr);
+            pendingObjects[id] = sfso;
             yield return handle;
+            sfso = pendingObjects[id];
+            pendingObjects.Remove(id);
             if (handle.Status == AsyncOperationStatus.Succeeded)
             {
                 Debug.Log("loading address done" + objectStr);
