@@ -41,6 +41,11 @@ public class ConfigLoader : MonoBehaviour
             isConfigLoaded = true;
         }
 
+        if (configData == null)
+        {
+            return;
+        }
+
         // for configuration mode
 
         if (configData.HasField("mode"))
