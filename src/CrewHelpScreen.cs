@@ -15,7 +15,7 @@ public class CrewHelpScreen : MonoBehaviour
     void Start()
     {
         var savedIndex = PlayerPrefs.GetInt("crewhelp", 1);
-        if(helpId <= savedIndex)
+        if(helpId >= savedIndex)
         {
             helpScreen.SetActive(true);
         }        
