@@ -91,7 +91,7 @@ public class DroneManager : MonoBehaviour
 
     private void loacalDroneLable(bool enable)
     {
-        if (localDrone != null)
+        if (localDrone != null && localDrone.virtualDrone != null)
         {
             localDrone.virtualDrone.gameObject.SetActive(enable);
         }
@@ -142,7 +142,7 @@ public class DroneManager : MonoBehaviour
         }
 
         // This is a bubble sort; an entry whose race is completed is never swapped forward from
-        // slot j and does not get its position rewritten on that pass.
+        // slot j.
         for (int i = 0; i < countD - 1; i++)
         {
             for (int j = 0; j < countD - i - 1; j++)
@@ -167,13 +167,16 @@ public class DroneManager : MonoBehaviour
                         }
 
                     }
-                    dronesList[j].pos = j + 1;
                 }
             }
         }
 
-        // The inner loop never reaches the last slot, so its position is set here; for example,
-        // with 4 drones the last one gets pos 4.
+        // Positions are written once the sort is done; for example, with 4 drones the last one
+        // gets pos 4.
+        for (int k = 0; k < countD - 1; k++)
+        {
+            dronesList[k].pos = k + 1;
+        }
         dronesList[(dronesList.Count - 1)].pos = dronesList.Count;
 
         PositionUpdate?.Invoke(localDrone.pos,dronesList.Count);
