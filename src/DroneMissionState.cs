@@ -69,6 +69,7 @@ public class DroneMissionState
         ISFSObject objOut = new SFSObject();
         objOut.PutInt("id", id);
         objOut.PutUtfString("name", droneName);
+        drones.AddSFSObject(objOut);
     }
 
 
