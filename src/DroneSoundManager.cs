@@ -188,6 +188,8 @@ public class DroneSoundManager : MonoBehaviour
             return;
         }
 
+        stopTimer = 0;
+
         // Pitch plays the side move clips but drives the sound through rotate.
         if(max == 2)
         {
@@ -307,6 +309,8 @@ public class DroneSoundManager : MonoBehaviour
             move = 0;
             return;
         }
+
+        stopTimer = 0;
 
         if(max == 0)
         {
