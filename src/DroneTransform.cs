@@ -332,6 +332,7 @@ public class DroneTransform : MonoBehaviour
             return;
         }
 
+        startPos = transform.localPosition;
         targetPos = pos;
         posTime = 0;
     }
