@@ -111,6 +111,7 @@ public class ExtraSettings : MonoBehaviour
                     LoadImageCataory();
                 }
                 else {
+                    categoryData = null;
                     yield return new WaitForSeconds(5);
                     retryCount++;
                     
@@ -180,7 +181,13 @@ public class ExtraSettings : MonoBehaviour
         ISFSObject sfso = new SFSObject();
         int id = 0;
         // A non-numeric id falls back to 0.
-        int.TryParse(categoryData["info"][imageCategoryDropdown.Value]["id"].str, out id);
+        if (categoryData != null) {
+            int.TryParse(categoryData["info"][imageCategoryDropdown.Value]["id"].str, out id);
+        }
+        else if (SmartfoxManager.extraSettingsSFSO != null) {
+            // Without a loaded list, the stored category is kept.
+            id = SmartfoxManager.extraSettingsSFSO.GetInt("cat");
+        }
 
         sfso.PutInt("cat", id);
         sfso.PutInt("dh", returnhomeseconds[hoverTimeDropdown.Value]);

@@ -311,6 +311,25 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ExtraSettingsAreSavedWithTheRoomsCategoryWhenTheCategoriesDidNotLoad()
+        {
+            DroneClient drone = JoinCockpitWith(d =>
+            {
+                Server.SetReply("getPilotCategories", "{\"success\":0}");
+                d.SetRoomVariables(new SFSRoomVariable("extra_settings", Data("cat", 2, "dh", 90, "dr", 120, "ra", 400)) { IsPersistent = true });
+            });
+            ExtraSettings extra = Find<ExtraSettings>();
+            Assert.True(RunUntil(() => Server.WebRequests.Any(r => r.Contains("action=getPilotCategories")) && ExtraSettings.categoryData == null, 5f));
+
+            Choose(extra.hoverTimeDropdown, 2);
+            extra.OnSave();
+            ISFSObject saved = drone.WaitFor("extrasettings").Data;
+            Assert.Equal(2, saved.GetInt("cat"));
+            Assert.Equal(30, saved.GetInt("dh"));
+            AssertNoErrors();
+        }
+
+        [Fact]
         public void BoundarySettingsPreviewSaveAndApplyFromTheRoom()
         {
             DroneClient drone = JoinCockpit("1001");
