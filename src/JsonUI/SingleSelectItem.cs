@@ -85,6 +85,7 @@ namespace JsonUI
             // Resetting isClicked keeps server-driven changes from being echoed back as user
             // choices.
             isClicked = false;
+            selectedOption = null;
             for (int i = 0; i < toggleList.Count; i++)
             {
                 toggleList[i].isOn = false;
@@ -97,6 +98,7 @@ namespace JsonUI
                 if (optIndex != -1)
                 {
                     toggleList[optIndex].isOn = true;
+                    selectedOption = objState;
                 }
             }
         }
