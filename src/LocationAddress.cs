@@ -48,7 +48,7 @@ public class LocationAddress : MonoBehaviour
     {
         
         Debug.Log("location  " + DroneSettings.GetUrl("LocationAddress", "lat=" + (lat).ToString() + "&lng=" + (lon).ToString()));
-        using (UnityWebRequest uwr = UnityWebRequest.Get(DroneSettings.GetUrl("LocationAddress", "lat=" + (lat).ToString() + "&lng=" + (lon).ToString())))
+        using (UnityWebRequest uwr = UnityWebRequest.Get(DroneSettings.GetUrl("LocationAddress", "lat=" + (lat).ToString(System.Globalization.CultureInfo.InvariantCulture) + "&lng=" + (lon).ToString(System.Globalization.CultureInfo.InvariantCulture))))
         {
             yield return uwr.SendWebRequest();
 
