@@ -47,6 +47,7 @@ public class MainDrone : DroneTransform
         GroundCameraSwitchButton.SetGroundCamera -= this.SetGroundCamera;
 
         MissionSelection.groundCameraUpdated -= this.GroundCameraChanged;
+        MobileGroundUnits.locationData -= UpdatePosition;
     }
 
     protected override void Update()
@@ -129,13 +130,15 @@ public class MainDrone : DroneTransform
         if (isGroundCameraEnabled)
         {
             SmartfoxManager.screenAngle -= this.UpdateScreenAngle;
-            SmartfoxManager.instance.updateMapPosition -= this.UpdateHaverSine;
+            if (SmartfoxManager.instance != null)
+                SmartfoxManager.instance.updateMapPosition -= this.UpdateHaverSine;
             GroundCameraChanged();
         }
         else
         {
             SmartfoxManager.screenAngle += this.UpdateScreenAngle;
-            SmartfoxManager.instance.updateMapPosition += this.UpdateHaverSine;
+            if (SmartfoxManager.instance != null)
+                SmartfoxManager.instance.updateMapPosition += this.UpdateHaverSine;
         }
     }
 
