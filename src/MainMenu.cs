@@ -273,6 +273,8 @@ public class MainMenu : MonoBehaviour {
 
 			if (uwr.isNetworkError || uwr.isHttpError) {
 				Debug.Log("Error");
+				connectingStatus.text = "Connecting Error";
+				loadingMenuObject.SetActive(true);
 			} else {
 				JSONObject resultData = new JSONObject(uwr.downloadHandler.text);
 				// Results 3, 4 and 5 are refusals shown on the loading panel; any other value is

@@ -180,6 +180,10 @@ namespace Game.Tests
                 Assert.True(Menu.loadingMenuObject.activeSelf);
                 Do("call MainMenu.LoadingMenuBackClicked");
             }
+            // A reply the server fails to give (HTTP 500) shows the same error and the way back.
+            Server.SetReply("join_crew", "{");
+            Do("call MainMenu.JoinCrewClicked");
+            Assert.True(RunUntil(() => Status == "Connecting Error" && Menu.loadingMenuObject.activeSelf, 5f), Status);
             Assert.Empty(Server.Users);
             AssertNoErrors();
         }
