@@ -19,6 +19,7 @@ public class MediaGetImage : MonoBehaviour
     public bool isOn;
     private int totalMedia;
     private int selectIndex;
+    private Texture downloadedTexture;
 
     // Start is called before the first frame update
     void Start()
@@ -101,7 +102,11 @@ public class MediaGetImage : MonoBehaviour
 
     void TextureDownloaded(int index, Texture texture)
     {
-
+        if (downloadedTexture != null && downloadedTexture != texture)
+        {
+            Destroy(downloadedTexture);
+        }
+        downloadedTexture = texture;
         previewImage.texture = texture;
         previewImage.gameObject.SetActive(true);
         previewObject.SetActive(true);
