@@ -36,6 +36,7 @@ public class MediaPreviewControl : MonoBehaviour
     private int selectIndex;
     private int totalspaceSDStorage;
     private int storageLocation;
+    private Texture downloadedTexture;
 
     // Start is called before the first frame update
     void Start()
@@ -197,6 +198,11 @@ public class MediaPreviewControl : MonoBehaviour
     }
     void TextureDownloaded(int index, Texture texture)
     {
+        if (downloadedTexture != null && downloadedTexture != texture)
+        {
+            Destroy(downloadedTexture);
+        }
+        downloadedTexture = texture;
         previewImage.texture = texture;
         previewImage.gameObject.SetActive(true);
         if (noImageObject != null)
