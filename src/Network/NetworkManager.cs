@@ -199,7 +199,7 @@ namespace Network
             string cmd = (string)evt.Params["cmd"];
             if (extension.ContainsKey(cmd))
             {
-                extension[cmd].Invoke(evt);
+                extension[cmd]?.Invoke(evt);
                 return;
             }
         }
