@@ -85,7 +85,10 @@ public class PhotoButton : MonoBehaviour
     /// </summary>
     void OnCaptureMulti(bool status)
     {
-        captureImageMultiButton.isOn = status;
+        if (captureImageMultiButton != null)
+        {
+            captureImageMultiButton.isOn = status;
+        }
         DroneSettings.DisableVideoCheck = status;
     }
 
