@@ -84,7 +84,7 @@ public class PlaceARObject : MonoBehaviour
                     {
 
 
-                        v = GameStateManager.instace.virtualCamera.GetComponent<Camera>().ScreenPointToRay(localPoint).direction;
+                        v = GameStateManager.instace.virtualCamera.GetComponent<Camera>().ViewportPointToRay(Rect.PointToNormalized(rectTransform.rect, localPoint)).direction;
                         Debug.Log(" hit" + localPoint);
                     }
                     // Set even when the point lies outside the screen rect, in which case v stays

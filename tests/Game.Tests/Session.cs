@@ -51,6 +51,14 @@ namespace Game.Tests
                 }
                 return SmartfoxManager.instance.isTakeOff && GameStateManager.instace.mainDrone.position.y > 10f;
             }, 5f), "the drone is not up");
+            // The gimbal looks 30 degrees down, so the middle of the video shows the ground.
+            ISFSObject tilt = new SFSObject();
+            tilt.PutDouble("p", 0);
+            tilt.PutDouble("t", -30);
+            tilt.PutDouble("r", 0);
+            drone.SendPublic("pt_cur", tilt);
+            Transform camera = GameStateManager.instace.virtualCamera.transform;
+            Assert.True(RunUntil(() => Vector3.Angle(camera.forward, Vector3.down) < 65f, 5f), "the camera does not look down");
             Transform hand = XRManager.Instance.rightHand;
             hand.position = new Vector3(0.2f, 0.1f, -5f);
             hand.rotation = Quaternion.identity;

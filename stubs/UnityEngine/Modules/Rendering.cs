@@ -41,11 +41,17 @@ namespace UnityEngine
         // A perspective ray from the near plane through the screen point (pixels, origin bottom-left).
         public Ray ScreenPointToRay(Vector3 pos)
         {
+            return ViewportPointToRay(new Vector3(pos.x / Mathf.Max(1, pixelWidth), pos.y / Mathf.Max(1, pixelHeight), pos.z));
+        }
+
+        // The same ray through a viewport point (0 to 1 across the view, origin bottom-left).
+        public Ray ViewportPointToRay(Vector3 pos)
+        {
             float w = Mathf.Max(1, pixelWidth);
             float h = Mathf.Max(1, pixelHeight);
             float tanHalf = Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
-            float nx = pos.x / w * 2f - 1f;
-            float ny = pos.y / h * 2f - 1f;
+            float nx = pos.x * 2f - 1f;
+            float ny = pos.y * 2f - 1f;
             var local = new Vector3(nx * tanHalf * (w / h), ny * tanHalf, 1f);
             Vector3 direction = transform.rotation * local;
             return new Ray(transform.position + direction * nearClipPlane, direction);
