@@ -653,6 +653,7 @@ public class PresetSettings : MonoBehaviour
 
         SetSelectedPresetText();
         DisableSaveButton();
+        SendState();
     }
 
     void DisableSaveButton()
@@ -798,6 +799,11 @@ public class PresetSettings : MonoBehaviour
         closeWarningPopup.SetActive(false);
         presetsObject.SetActive(false);
         ResetSelectPreset();
-        SendState();
+
+        if (GameStateManager.IsGamePadActive && mainCanvasGroup != null)
+        {
+            mainCanvasGroup.interactable = true;
+            GameStateManager.instace.SelectGamePadButton(SettingsButton.settingsButtonObject);
+        }
     }
 }
