@@ -36,6 +36,7 @@ public class RacingController : MonoBehaviour
     /// </summary>
     float checkShiledTime;
     public bool isEndMission=false;
+    private bool isRaceCompleteWarned = false;
     /// <summary>
     /// Set in Awake so other objects can reach the instance in their own Start.
     /// </summary>
@@ -77,10 +78,11 @@ public class RacingController : MonoBehaviour
         {
             if (GameStateManager.gameMode == "0" || GameStateManager.gameMode=="2")
             {
-                // SendMissionComplete sets isEndMission, so these messages are not repeated
-                // through it on later frames.
-                if (droneMissionState.RingsCollected >= ClientARObjectManager.instance.totalRingCount && !DroneSettings.freeFlight && !GameStateManager.instace.isMissionCompleted)
+                // Warned once: SendMissionComplete ends the mission only on the main pilot, so on
+                // other clients isMissionCompleted stays false until the "emission" message.
+                if (droneMissionState.RingsCollected >= ClientARObjectManager.instance.totalRingCount && !DroneSettings.freeFlight && !GameStateManager.instace.isMissionCompleted && !isRaceCompleteWarned)
                 {
+                    isRaceCompleteWarned = true;
                     WarningMessages.Instance.AddMessage(DroneMessage.RaceCompleted);
                     WarningMessages.Instance.AddMessage(DroneMessage.ReturningToBase);
                     SendMissionComplete(1);
