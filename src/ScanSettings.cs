@@ -345,5 +345,6 @@ public class ScanSettings : MonoBehaviour
     {
         closeWarningPopup.SetActive(false);
         popUpObject.SetActive(false);
+        GetComponent<PresetSettings>().SendState();
     }
 }
