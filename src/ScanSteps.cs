@@ -303,10 +303,13 @@ public class ScanSteps : MonoBehaviour
         }
         else if (stepCommand == "POSITION" || stepCommand == "WAYPOINT")
         {
+            stepValue = 0;
             UpdateDistance();
         }
         else if (stepCommand == "ROTATE_POINT" || stepCommand == "ROTATE_TO_REF_POINT")
         {
+            stepValue = 0;
+            stepValue2 = 0;
             UpdateRotation();
         }
         else if (stepValueUnit != "")
