@@ -26,6 +26,10 @@ public class SourceVideoStreamOnOff : MonoBehaviour {
         Network.NetworkManager.Instance.AddMessageListener("start_stop_stream", OnReceive);
     }
 
+    void OnDestroy() {
+        Network.NetworkManager.Instance.RemoveMessageListener("start_stop_stream", OnReceive);
+    }
+
 
     void OnClick() {
 
