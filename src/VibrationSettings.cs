@@ -32,6 +32,11 @@ public class VibrationSettings : MonoBehaviour
         Network.NetworkManager.Instance.AddMessageListener("vibration_setting", OnRemoteVibration);
     }
 
+    void OnDestroy()
+    {
+        Network.NetworkManager.Instance.RemoveMessageListener("vibration_setting", OnRemoteVibration);
+    }
+
 
     public void OnClicked () {
         isClicked = true;
