@@ -29,6 +29,11 @@ public class VideoBox : MonoBehaviour
 
     public void Load()
     {
+        // A box disabled while it waited in the queue is not loaded, so the queue moves on.
+        if (!isEnabled)
+        {
+            return;
+        }
         // The stream id is looked up each time, so a stream registered after Init is still found.
         player.m_strFileName = VideoStreamsList.streams?[streamId].str;
         isLoading = true;
@@ -40,6 +45,7 @@ public class VideoBox : MonoBehaviour
     public void UnLoad()
     {
         player.m_strFileName = "";
+        isLoading = false;
         videoRenderObject.SetActive(false);
         player.UnLoad();
     }
