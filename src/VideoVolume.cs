@@ -32,6 +32,11 @@ public class VideoVolume : MonoBehaviour
         Network.NetworkManager.Instance.AddMessageListener("video_volume", OnRemoteVideoVolume);
     }
 
+    void OnDestroy()
+    {
+        Network.NetworkManager.Instance.RemoveMessageListener("video_volume", OnRemoteVideoVolume);
+    }
+
 
     public void OnClicked () {
         isClicked = true;
