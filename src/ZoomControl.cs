@@ -88,6 +88,7 @@ public class ZoomControl : MonoBehaviour
     {
         if(GameStateManager.gameMode=="1" || GameStateManager.gameMode=="3" || GameStateManager.gameMode=="6")
         {
+            NetworkManager.Instance.RemoveMessageListener("zoom",OnZoomUpdate);
             SmartfoxManager.instance.zoomLevel-=UpdateZoomLevel;
             if(!DroneSettings.isObserver)
             {
