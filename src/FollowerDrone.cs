@@ -17,4 +17,14 @@ public class FollowerDrone : DroneTransform
             SmartfoxManager.instance.onTakeOff += this.OnTakeOff;
         }
     }
+
+    void OnDestroy()
+    {
+        SmartfoxManager.screenAngleFollower -= this.UpdateScreenAngle;
+        if (SmartfoxManager.instance != null)
+        {
+            SmartfoxManager.instance.updateMapPositionFollower -= this.UpdateHaverSine;
+            SmartfoxManager.instance.onTakeOff -= this.OnTakeOff;
+        }
+    }
 }

@@ -74,6 +74,7 @@ public class HapticsManager : MonoBehaviour
 
     private void OnDestroy()
     {
+        NetworkManager.Instance.RemoveMessageListener("haptics" , OnHapticsReceive);
         isPlaying = false;
     }
 

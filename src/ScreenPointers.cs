@@ -55,6 +55,11 @@ public class ScreenPointers : MonoBehaviour
 
     }
 
+    void OnDestroy()
+    {
+        Network.NetworkManager.Instance.RemoveMessageListener("spointer", SPointerEvent);
+    }
+
     private void SPointerEvent(BaseEvent evt)
     {
         User sender = (User)evt.Params["sender"];

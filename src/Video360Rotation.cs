@@ -13,6 +13,11 @@ public class Video360Rotation : MonoBehaviour
         SmartfoxManager.instance.droneRotation+=DroneRotation;
     }
 
+    void OnDestroy()
+    {
+        SmartfoxManager.instance.droneRotation-=DroneRotation;
+    }
+
    
     public void DroneRotation(float x, float y,float z)
     {
