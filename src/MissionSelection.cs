@@ -192,9 +192,10 @@ public class MissionSelection : MonoBehaviour
             }
             else
             {
-                data = new JSONObject(uwr.downloadHandler.text);
-                if ((int)data["success"].n == 1)
+                JSONObject reply = new JSONObject(uwr.downloadHandler.text);
+                if ((int)reply["success"].n == 1)
                 {
+                    data = reply;
                     string scanMode = "";
                     int scanModeIndex = 0;
                     int missionIndex = 0;
