@@ -95,10 +95,10 @@ public class ShootTargets : MonoBehaviour
                 if (hit.collider.tag == "screen")
                 {
 
-                    // The hit's local x and y on the video screen are used as the screen point for
-                    // the virtual camera's ray.
+                    // The hit's place on the video screen, from 0 to 1 across it, gives the virtual
+                    // camera's ray.
                     Vector2 localHitPos = (Vector2)CockpitController.instance.videoScreen.InverseTransformPoint(hit.point);
-                    targetDir = GameStateManager.instace.virtualCamera.GetComponent<Camera>().ScreenPointToRay(localHitPos).direction;
+                    targetDir = GameStateManager.instace.virtualCamera.GetComponent<Camera>().ViewportPointToRay(Rect.PointToNormalized(CockpitController.instance.videoScreen.rect, localHitPos)).direction;
                     Vector3 screenPos = localHitPos;
                     found = true;
                 }
@@ -157,7 +157,7 @@ public class ShootTargets : MonoBehaviour
         Vector2 localHitPos = (Vector2)CockpitController.instance.videoScreen.InverseTransformPoint(screenPos);
         if (!RalveLixInputManager.leftStickMovementEnable)
         {
-            return GameStateManager.instace.virtualCamera.GetComponent<Camera>().ScreenPointToRay(localHitPos).direction;
+            return GameStateManager.instace.virtualCamera.GetComponent<Camera>().ViewportPointToRay(Rect.PointToNormalized(CockpitController.instance.videoScreen.rect, localHitPos)).direction;
         }
         else
             return shootingTransform.forward;
