@@ -289,7 +289,10 @@ namespace Enterprise
 
         void OnCaptureMulti(bool status)
         {
-            captureImageMultiButton.isOn = status;
+            if (captureImageMultiButton != null)
+            {
+                captureImageMultiButton.isOn = status;
+            }
             DroneSettings.DisableVideoCheck = status;
         }
 
