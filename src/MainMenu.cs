@@ -252,7 +252,7 @@ public class MainMenu : MonoBehaviour {
 		else {
 			// Only a non-cockpit, non-replay session reads the config; "fpv" or "cockpit" jumps
 			// straight in and sets directCockpitflag, anything else goes to the mission screen.
-			if (ConfigLoader.configData["startmode"].str == "fpv" || ConfigLoader.configData["startmode"].str == "cockpit") {
+			if (ConfigLoader.configData != null && (ConfigLoader.configData["startmode"].str == "fpv" || ConfigLoader.configData["startmode"].str == "cockpit")) {
 				directCockpitflag = true;
 				GameStateManager.instace.ChangeToCockpitFromCodeEntry();
 			} else {
