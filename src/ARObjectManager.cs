@@ -3,6 +3,7 @@ using Sfs2X.Entities.Data;
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
+using System.Globalization;
 public class ARObjectManager : MonoBehaviour
 {
     public static ARObjectManager instance;
@@ -42,7 +43,7 @@ public class ARObjectManager : MonoBehaviour
                 double lon = 0;
                 double alt = 0;
                 double northAngle = 0;
-                double.TryParse(obj.GetUtfString("rotation"), out northAngle);
+                double.TryParse(obj.GetUtfString("rotation"), NumberStyles.Float, CultureInfo.InvariantCulture, out northAngle);
                 Debug.Log("lat " + lat + " lon" + lon + " alt" + alt);
                 float posX = (float)obj.GetDouble("x"),
                     posY = (float)obj.GetDouble("y"),

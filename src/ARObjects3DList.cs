@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 
 /// <summary>
 /// Builds one 3D marker per mission marker, all at the shared AR altitude.
@@ -16,8 +17,8 @@ public class ARObjects3DList : MonoBehaviour
         {
             double lat = 0;
             double lon = 0;
-            double.TryParse(missionData["markers"][i]["latitude"].str, out lat);
-            double.TryParse(missionData["markers"][i]["longitude"].str, out lon);
+            double.TryParse(missionData["markers"][i]["latitude"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out lat);
+            double.TryParse(missionData["markers"][i]["longitude"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out lon);
             string missionName = missionData["markers"][i]["short_name"].str;
             string sequenceNumber = missionData["markers"][i]["sequence_number"].str;
 

@@ -10,6 +10,7 @@ using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.ResourceManagement.AsyncOperations;
 using UnityEngine.UI;
+using System.Globalization;
 
 /// <summary>
 /// Places mission and sightseeing objects under a single AR parent from map coordinates, loads
@@ -259,7 +260,7 @@ public class ClientARObjectManager : MonoBehaviour
             if (jobject.HasField("scale"))
             {
                 float scale = 1;
-                float.TryParse(jobject["scale"].str, out scale);
+                float.TryParse(jobject["scale"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out scale);
                 obj.transform.localScale = Vector3.one * scale;
 
             }
@@ -310,18 +311,18 @@ public class ClientARObjectManager : MonoBehaviour
                 double roll = 0;
                 // Fields that fail to parse stay 0, which puts the object at the map centre at
                 // ground level.
-                double.TryParse(all[i]["latitude"].str, out lat);
-                double.TryParse(all[i]["longitude"].str, out lon);
-                double.TryParse(all[i]["altitude"].str, out alt);
-                double.TryParse(all[i]["rotation"].str, out yaw);
+                double.TryParse(all[i]["latitude"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out lat);
+                double.TryParse(all[i]["longitude"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out lon);
+                double.TryParse(all[i]["altitude"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out alt);
+                double.TryParse(all[i]["rotation"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out yaw);
 
                 if (all[i].HasField("rotationX"))
                 {
-                    double.TryParse(all[i]["rotationX"].str, out pitch);
+                    double.TryParse(all[i]["rotationX"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out pitch);
                 }
                 if (all[i].HasField("rotationZ"))
                 {
-                    double.TryParse(all[i]["rotationZ"].str, out roll);
+                    double.TryParse(all[i]["rotationZ"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out roll);
                 }
                 string name = all[i]["place_name"].str;
                 string des = all[i]["place_description"].str;
@@ -399,7 +400,7 @@ public class ClientARObjectManager : MonoBehaviour
             if (jobject.HasField("scale"))
             {
                 float scale = 1;
-                float.TryParse(jobject["scale"].str, out scale);
+                float.TryParse(jobject["scale"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out scale);
                 obj.transform.localScale = Vector3.one * scale;
 
             }
@@ -468,22 +469,22 @@ public class ClientARObjectManager : MonoBehaviour
                 double detected_distance = 0;
                 float fire_rate = 0;
 
-                double.TryParse(all[i]["latitude"].str, out lat);
-                double.TryParse(all[i]["longitude"].str, out lon);
-                double.TryParse(all[i]["altitude"].str, out alt);
-                double.TryParse(all[i]["rotation"].str, out yaw);
+                double.TryParse(all[i]["latitude"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out lat);
+                double.TryParse(all[i]["longitude"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out lon);
+                double.TryParse(all[i]["altitude"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out alt);
+                double.TryParse(all[i]["rotation"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out yaw);
                 // A missing or unparsed detection distance stays 0, which ProceesARObject treats
                 // as keeping the prefab's default.
-                double.TryParse(all[i]["detection_distance"].str, out detected_distance);
-                float.TryParse(all[i]["fire_rate"].str, out fire_rate);
+                double.TryParse(all[i]["detection_distance"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out detected_distance);
+                float.TryParse(all[i]["fire_rate"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out fire_rate);
 
                 if (all[i].HasField("rotationX"))
                 {
-                    double.TryParse(all[i]["rotationX"].str, out pitch);
+                    double.TryParse(all[i]["rotationX"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out pitch);
                 }
                 if (all[i].HasField("rotationZ"))
                 {
-                    double.TryParse(all[i]["rotationZ"].str, out roll);
+                    double.TryParse(all[i]["rotationZ"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out roll);
                 }
                 int id = (int)all[i]["id"].i;
 

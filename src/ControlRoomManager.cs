@@ -9,6 +9,7 @@ using Sfs2X.Util;
 using TMPro;
 using UnityEngine.Networking;
 using UnityEngine.UI;
+using System.Globalization;
 
 public enum ItemType {
     DRONE,
@@ -277,8 +278,8 @@ public class ControlRoomManager : MonoBehaviour
             int angle = 0;
             int type = 0;
 
-            double.TryParse(CameraListInfo[i]["camera_lat"].str, out latitude);
-            double.TryParse(CameraListInfo[i]["camera_lng"].str, out longitude);
+            double.TryParse(CameraListInfo[i]["camera_lat"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out latitude);
+            double.TryParse(CameraListInfo[i]["camera_lng"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out longitude);
             // Missing or non-numeric fields default to 0, which gives a 2D camera facing 0
             // degrees.
             int.TryParse(CameraListInfo[i]["camera_degrees"].str, out angle);

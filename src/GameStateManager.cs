@@ -10,6 +10,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using System.Globalization;
 
 /// <summary>
 /// Principal Script to manage State Level loads and in Game events.
@@ -744,12 +745,12 @@ public class GameStateManager : MonoBehaviour
 
 				// A TryParse failure leaves the coordinate at 0, and the derived factors below
 				// then use that 0.
-				double.TryParse(resultData["info"][0]["top_left"]["longitude"].str, out lon1);
-				double.TryParse(resultData["info"][0]["top_left"]["latitude"].str, out lat1);
-				double.TryParse(resultData["info"][0]["top_right"]["longitude"].str, out lon2);
-				double.TryParse(resultData["info"][0]["top_right"]["latitude"].str, out lat2);
-				double.TryParse(resultData["info"][0]["bottom_right"]["longitude"].str, out lon3);
-				double.TryParse(resultData["info"][0]["bottom_right"]["latitude"].str, out lat3);
+				double.TryParse(resultData["info"][0]["top_left"]["longitude"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out lon1);
+				double.TryParse(resultData["info"][0]["top_left"]["latitude"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out lat1);
+				double.TryParse(resultData["info"][0]["top_right"]["longitude"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out lon2);
+				double.TryParse(resultData["info"][0]["top_right"]["latitude"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out lat2);
+				double.TryParse(resultData["info"][0]["bottom_right"]["longitude"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out lon3);
+				double.TryParse(resultData["info"][0]["bottom_right"]["latitude"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out lat3);
 
 				// The center is the midpoint of the top-left and bottom-right corners, for example
 				// longitudes 10.0 and 10.2 give a center of 10.1.
@@ -762,8 +763,8 @@ public class GameStateManager : MonoBehaviour
 				mapData.bottomRightLongitude = lon3;
 				mapData.bottomRightLatitude = lat3;
 
-				double.TryParse(resultData["info"][0]["takeoff_lat"].str, out mapData.takeoffLatitude);
-				double.TryParse(resultData["info"][0]["takeoff_lng"].str, out mapData.takeoffLongitude);
+				double.TryParse(resultData["info"][0]["takeoff_lat"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out mapData.takeoffLatitude);
+				double.TryParse(resultData["info"][0]["takeoff_lng"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out mapData.takeoffLongitude);
 
 				float length = equirectangular((float)lon1, (float)lat1, (float)lon2, (float)lat2);
 				float breadth = equirectangular((float)lon2, (float)lat2, (float)lon3, (float)lat3);
@@ -779,14 +780,14 @@ public class GameStateManager : MonoBehaviour
 				Debug.Log("length breadth " + length.ToString() + "   " + breadth.ToString());
 
 				float random = 0;
-				float.TryParse(resultData["info"][0]["magnetic_declination"].str, out random);
+				float.TryParse(resultData["info"][0]["magnetic_declination"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out random);
 				Debug.Log("magnetic_declination " + random.ToString());
 				DroneSettings.magnetic_declination = random;
 				random = 0;
-				float.TryParse(resultData["info"][0]["magnetic_declination_follower"].str, out random);
+				float.TryParse(resultData["info"][0]["magnetic_declination_follower"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out random);
 				DroneSettings.magnetic_declination_follower = random;
 				random = 0;
-				float.TryParse(resultData["info"][0]["ground_level"].str, out random);
+				float.TryParse(resultData["info"][0]["ground_level"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out random);
 
 				// Ground level is truncated to a whole number, so 12.9 becomes 12.
 				DroneSettings.groundLevel = (int)random;
@@ -899,12 +900,12 @@ public class GameStateManager : MonoBehaviour
 				double lat2 = 0;
 				double lon3 = 0;
 				double lat3 = 0;
-				double.TryParse(resultData["info"][0]["top_left"]["longitude"].str, out lon1);
-				double.TryParse(resultData["info"][0]["top_left"]["latitude"].str, out lat1);
-				double.TryParse(resultData["info"][0]["top_right"]["longitude"].str, out lon2);
-				double.TryParse(resultData["info"][0]["top_right"]["latitude"].str, out lat2);
-				double.TryParse(resultData["info"][0]["bottom_right"]["longitude"].str, out lon3);
-				double.TryParse(resultData["info"][0]["bottom_right"]["latitude"].str, out lat3);
+				double.TryParse(resultData["info"][0]["top_left"]["longitude"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out lon1);
+				double.TryParse(resultData["info"][0]["top_left"]["latitude"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out lat1);
+				double.TryParse(resultData["info"][0]["top_right"]["longitude"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out lon2);
+				double.TryParse(resultData["info"][0]["top_right"]["latitude"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out lat2);
+				double.TryParse(resultData["info"][0]["bottom_right"]["longitude"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out lon3);
+				double.TryParse(resultData["info"][0]["bottom_right"]["latitude"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out lat3);
 
 				mapData.centerLongitude = (float)((lon3 + lon1) / 2);
 				mapData.centerLatitude = (float)((lat3 + lat1) / 2);
@@ -914,8 +915,8 @@ public class GameStateManager : MonoBehaviour
 				mapData.bottomRightLongitude = lon3;
 				mapData.bottomRightLatitude = lat3;
 
-				double.TryParse(resultData["info"][0]["takeoff_lat"].str, out mapData.takeoffLatitude);
-				double.TryParse(resultData["info"][0]["takeoff_lng"].str, out mapData.takeoffLongitude);
+				double.TryParse(resultData["info"][0]["takeoff_lat"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out mapData.takeoffLatitude);
+				double.TryParse(resultData["info"][0]["takeoff_lng"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out mapData.takeoffLongitude);
 
 				float length = equirectangular((float)lon1, (float)lat1, (float)lon2, (float)lat2);
 				float breadth = equirectangular((float)lon2, (float)lat2, (float)lon3, (float)lat3);

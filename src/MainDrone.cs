@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 
 /// <summary>
 /// Live drone view with three exclusive modes: a ground camera at a fixed pose, the phone location,
@@ -103,8 +104,8 @@ public class MainDrone : DroneTransform
         double lon = 0;
         double lat = 0;
         // A value that fails to parse becomes 0.
-        double.TryParse(MissionSelection.groundCameraData["camera_lat"].str, out lat);
-        double.TryParse(MissionSelection.groundCameraData["camera_lng"].str, out lon);
+        double.TryParse(MissionSelection.groundCameraData["camera_lat"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out lat);
+        double.TryParse(MissionSelection.groundCameraData["camera_lng"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out lon);
 
 
         // Same flat projection as UpdateHaverSine's last branch, but at height 0.

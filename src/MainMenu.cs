@@ -8,6 +8,7 @@ using UnityEngine.InputSystem;
 using System.Linq;
 using UnityEngine.SceneManagement;
 using System.Collections.Generic;
+using System.Globalization;
 
 /// <summary>
 /// Start screen controller: runs the version check, takes a passcode, copies the session reply into
@@ -443,12 +444,12 @@ public class MainMenu : MonoBehaviour {
 			DroneSettings.pilotName = resultData["info"]["pilotInfo"]["nickName"].str;
 		}
 		ControlRoomManager.sectorName = resultData["info"]["sectorInfo"]["sector_name"].str;
-		double.TryParse(resultData["info"]["sectorInfo"]["center_lng"].str,out ControlRoomManager.centerLon);
-		double.TryParse(resultData["info"]["sectorInfo"]["center_lat"].str,out ControlRoomManager.centerLat);
-		double.TryParse(resultData["info"]["sectorInfo"]["top_left_lng"].str,out ControlRoomManager.topleftLon);
-		double.TryParse(resultData["info"]["sectorInfo"]["top_left_lat"].str,out ControlRoomManager.topleftLat);
-		double.TryParse(resultData["info"]["sectorInfo"]["bottom_right_lng"].str,out ControlRoomManager.bottomrightLon);
-		double.TryParse(resultData["info"]["sectorInfo"]["bottom_right_lat"].str,out ControlRoomManager.bottomrightLat);
+		double.TryParse(resultData["info"]["sectorInfo"]["center_lng"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out ControlRoomManager.centerLon);
+		double.TryParse(resultData["info"]["sectorInfo"]["center_lat"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out ControlRoomManager.centerLat);
+		double.TryParse(resultData["info"]["sectorInfo"]["top_left_lng"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out ControlRoomManager.topleftLon);
+		double.TryParse(resultData["info"]["sectorInfo"]["top_left_lat"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out ControlRoomManager.topleftLat);
+		double.TryParse(resultData["info"]["sectorInfo"]["bottom_right_lng"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out ControlRoomManager.bottomrightLon);
+		double.TryParse(resultData["info"]["sectorInfo"]["bottom_right_lat"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out ControlRoomManager.bottomrightLat);
 		int.TryParse(resultData["info"]["sectorInfo"]["zoom_level"].str,out ControlRoomManager.zoomLevel);
 		ControlRoomManager.CameraListInfo = resultData["info"]["cameraInfo"];
 		ConfigLoader.configurl = resultData["info"]["uiconf"].str;

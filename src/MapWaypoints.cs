@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using System.Globalization;
 
 /// <summary>
 /// Draws the selected mission's waypoints as markers joined by lines on the map.
@@ -50,8 +51,8 @@ public class MapWaypoints : MonoBehaviour
                 double latitude = 0;
                 double longitude = 0;
                 // An unparsable coordinate stays 0.
-                double.TryParse(MissionSelection.missionData["sequence_points"][i]["latitude"].str, out latitude);
-                double.TryParse(MissionSelection.missionData["sequence_points"][i]["longitude"].str, out longitude);
+                double.TryParse(MissionSelection.missionData["sequence_points"][i]["latitude"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out latitude);
+                double.TryParse(MissionSelection.missionData["sequence_points"][i]["longitude"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out longitude);
 
                 GameObject waypointObject = Instantiate(wayPointPrefab, objectsRoot);
                 // Offsets are center minus point, scaled per axis; e.g. center 10.0, point 9.9,

@@ -6,6 +6,7 @@ using UnityEngine.UI;
 using UnityEngine.Networking;
 using UnityEngine.Events;
 using Sfs2X.Entities.Data;
+using System.Globalization;
 
 /// <summary>
 /// Builds the per-mode mission lists from the server, mirrors tab and row choices between
@@ -414,8 +415,8 @@ public class MissionSelection : MonoBehaviour
             double lat = 0;
             double lon = 0;
 
-            double.TryParse(data["info"][scaneMode][missionIndex]["markers"][i]["latitude"].str, out lat);
-            double.TryParse(data["info"][scaneMode][missionIndex]["markers"][i]["longitude"].str, out lon);
+            double.TryParse(data["info"][scaneMode][missionIndex]["markers"][i]["latitude"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out lat);
+            double.TryParse(data["info"][scaneMode][missionIndex]["markers"][i]["longitude"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out lon);
 
             string name = data["info"][scaneMode][missionIndex]["markers"][i]["short_name"].str;
 
