@@ -3,6 +3,7 @@ using Sfs2X.Entities.Data;
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
+using System.Globalization;
 public class ARObjectManager : MonoBehaviour
 {
     public static ARObjectManager instance;
@@ -29,9 +30,9 @@ public class ARObjectManager : MonoBehaviour
     public void LoadObjects(ISFSObject sfso)
     {
         var objects = sfso.GetSFSArray("objects");
-        // Reads the first entry before the loop, so an empty array fails here.
-        var obj = objects.GetSFSObject(0);
-        Debug.Log(" sa  " + obj.GetUtfString("latitude"));
+        // Reads the first entry before the loop, when the array has one.
+        var obj = objects.Size() > 0 ? objects.GetSFSObject(0) : null;
+        if (obj != null) Debug.Log(" sa  " + obj.GetUtfString("latitude"));
         for (int i = 0; i < objects.Size(); i++)
         {
             obj = objects.GetSFSObject(i);
@@ -42,7 +43,7 @@ public class ARObjectManager : MonoBehaviour
                 double lon = 0;
                 double alt = 0;
                 double northAngle = 0;
-                double.TryParse(obj.GetUtfString("rotation"), out northAngle);
+                double.TryParse(obj.GetUtfString("rotation"), NumberStyles.Float, CultureInfo.InvariantCulture, out northAngle);
                 Debug.Log("lat " + lat + " lon" + lon + " alt" + alt);
                 float posX = (float)obj.GetDouble("x"),
                     posY = (float)obj.GetDouble("y"),

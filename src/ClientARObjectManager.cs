@@ -10,6 +10,7 @@ using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.ResourceManagement.AsyncOperations;
 using UnityEngine.UI;
+using System.Globalization;
 
 /// <summary>
 /// Places mission and sightseeing objects under a single AR parent from map coordinates, loads
@@ -259,7 +260,7 @@ public class ClientARObjectManager : MonoBehaviour
             if (jobject.HasField("scale"))
             {
                 float scale = 1;
-                float.TryParse(jobject["scale"].str, out scale);
+                float.TryParse(jobject["scale"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out scale);
                 obj.transform.localScale = Vector3.one * scale;
 
             }
@@ -310,18 +311,18 @@ public class ClientARObjectManager : MonoBehaviour
                 double roll = 0;
                 // Fields that fail to parse stay 0, which puts the object at the map centre at
                 // ground level.
-                double.TryParse(all[i]["latitude"].str, out lat);
-                double.TryParse(all[i]["longitude"].str, out lon);
-                double.TryParse(all[i]["altitude"].str, out alt);
-                double.TryParse(all[i]["rotation"].str, out yaw);
+                double.TryParse(all[i]["latitude"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out lat);
+                double.TryParse(all[i]["longitude"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out lon);
+                double.TryParse(all[i]["altitude"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out alt);
+                double.TryParse(all[i]["rotation"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out yaw);
 
                 if (all[i].HasField("rotationX"))
                 {
-                    double.TryParse(all[i]["rotationX"].str, out pitch);
+                    double.TryParse(all[i]["rotationX"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out pitch);
                 }
                 if (all[i].HasField("rotationZ"))
                 {
-                    double.TryParse(all[i]["rotationZ"].str, out roll);
+                    double.TryParse(all[i]["rotationZ"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out roll);
                 }
                 string name = all[i]["place_name"].str;
                 string des = all[i]["place_description"].str;
@@ -399,16 +400,15 @@ public class ClientARObjectManager : MonoBehaviour
             if (jobject.HasField("scale"))
             {
                 float scale = 1;
-                float.TryParse(jobject["scale"].str, out scale);
+                float.TryParse(jobject["scale"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out scale);
                 obj.transform.localScale = Vector3.one * scale;
 
             }
 
             //count objects
             int objectID = (int)jobject["objectID"].i;
-            // Type codes 5, 6 and 7 match the counting in LoadObjects, except that code 8 is not
-            // counted here.
-            if (objectID == 5)
+            // Type codes 5, 6, 7 and 8 match the counting in LoadObjects.
+            if (objectID == 5 || objectID == 8)
             {
                 totalDefenceCount++;
             }
@@ -469,22 +469,22 @@ public class ClientARObjectManager : MonoBehaviour
                 double detected_distance = 0;
                 float fire_rate = 0;
 
-                double.TryParse(all[i]["latitude"].str, out lat);
-                double.TryParse(all[i]["longitude"].str, out lon);
-                double.TryParse(all[i]["altitude"].str, out alt);
-                double.TryParse(all[i]["rotation"].str, out yaw);
+                double.TryParse(all[i]["latitude"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out lat);
+                double.TryParse(all[i]["longitude"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out lon);
+                double.TryParse(all[i]["altitude"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out alt);
+                double.TryParse(all[i]["rotation"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out yaw);
                 // A missing or unparsed detection distance stays 0, which ProceesARObject treats
                 // as keeping the prefab's default.
-                double.TryParse(all[i]["detection_distance"].str, out detected_distance);
-                float.TryParse(all[i]["fire_rate"].str, out fire_rate);
+                double.TryParse(all[i]["detection_distance"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out detected_distance);
+                float.TryParse(all[i]["fire_rate"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out fire_rate);
 
                 if (all[i].HasField("rotationX"))
                 {
-                    double.TryParse(all[i]["rotationX"].str, out pitch);
+                    double.TryParse(all[i]["rotationX"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out pitch);
                 }
                 if (all[i].HasField("rotationZ"))
                 {
-                    double.TryParse(all[i]["rotationZ"].str, out roll);
+                    double.TryParse(all[i]["rotationZ"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out roll);
                 }
                 int id = (int)all[i]["id"].i;
 
@@ -641,20 +641,19 @@ public class ClientARObjectManager : MonoBehaviour
             }
 
             //Ring already collected, hide them.
-            for (int r = 0; r < dms.RingsCollected && r < ringCollection.Count; r++)
+            for (int r = 0; r < ringCollection.Count; r++)
             {
-                ringCollection[r].gameObject.SetActive(false);
+                ringCollection[r].gameObject.SetActive(r >= dms.RingsCollected);
             }
         }
     }
 
     /// <summary>
-    /// Hides the first ringCollected rings in sequence order. This throws if the count exceeds the
-    /// number of rings loaded so far.
+    /// Hides the first ringCollected rings in sequence order, limited to the rings loaded so far.
     /// </summary>
     void RingCollectedRemote(int ringCollected)
     {
-        for (int r = 0; r < ringCollected; r++)
+        for (int r = 0; r < ringCollected && r < ringCollection.Count; r++)
         {
             ringCollection[r].gameObject.SetActive(false);
         }
@@ -741,10 +740,11 @@ public class ClientARObjectManager : MonoBehaviour
     {
         int health = sfso.GetInt("health");
         int objectID = sfso.GetInt("objectID");
-        // The indexer throws for an unknown id before the null check can run.
-        if (arObejcts[objectID] != null)
+        // Unknown ids are ignored.
+        ARObject arObject;
+        if (arObejcts.TryGetValue(objectID, out arObject) && arObject != null)
         {
-            arObejcts[objectID].UpdateHealthRemote(health);
+            arObject.UpdateHealthRemote(health);
         }
     }
 
@@ -796,10 +796,11 @@ public class ClientARObjectManager : MonoBehaviour
            rb.mass = ws.object_mass;
             rb.drag = ws.drag_force;
 
-            // Target -1 means unguided. An unknown id makes the indexer throw.
-            if (targetOberID != -1 && arObejcts[targetOberID] != null)
+            // Target -1 means unguided. An unknown id leaves the shell unguided.
+            ARObject targetObject;
+            if (targetOberID != -1 && arObejcts.TryGetValue(targetOberID, out targetObject) && targetObject != null)
             {
-                shell.GetComponent<MissileBehaviours.Controller.MissileController>().Target = arObejcts[targetOberID].transform;
+                shell.GetComponent<MissileBehaviours.Controller.MissileController>().Target = targetObject.transform;
             }
 
             shell.transform.localScale= Vector3.one * DroneSettings.objectScaleMultiplider;

@@ -8,6 +8,7 @@ using UnityEngine.InputSystem;
 using System.Linq;
 using UnityEngine.SceneManagement;
 using System.Collections.Generic;
+using System.Globalization;
 
 /// <summary>
 /// Start screen controller: runs the version check, takes a passcode, copies the session reply into
@@ -252,7 +253,7 @@ public class MainMenu : MonoBehaviour {
 		else {
 			// Only a non-cockpit, non-replay session reads the config; "fpv" or "cockpit" jumps
 			// straight in and sets directCockpitflag, anything else goes to the mission screen.
-			if (ConfigLoader.configData["startmode"].str == "fpv" || ConfigLoader.configData["startmode"].str == "cockpit") {
+			if (ConfigLoader.configData != null && (ConfigLoader.configData["startmode"].str == "fpv" || ConfigLoader.configData["startmode"].str == "cockpit")) {
 				directCockpitflag = true;
 				GameStateManager.instace.ChangeToCockpitFromCodeEntry();
 			} else {
@@ -273,6 +274,8 @@ public class MainMenu : MonoBehaviour {
 
 			if (uwr.isNetworkError || uwr.isHttpError) {
 				Debug.Log("Error");
+				connectingStatus.text = "Connecting Error";
+				loadingMenuObject.SetActive(true);
 			} else {
 				JSONObject resultData = new JSONObject(uwr.downloadHandler.text);
 				// Results 3, 4 and 5 are refusals shown on the loading panel; any other value is
@@ -441,12 +444,12 @@ public class MainMenu : MonoBehaviour {
 			DroneSettings.pilotName = resultData["info"]["pilotInfo"]["nickName"].str;
 		}
 		ControlRoomManager.sectorName = resultData["info"]["sectorInfo"]["sector_name"].str;
-		double.TryParse(resultData["info"]["sectorInfo"]["center_lng"].str,out ControlRoomManager.centerLon);
-		double.TryParse(resultData["info"]["sectorInfo"]["center_lat"].str,out ControlRoomManager.centerLat);
-		double.TryParse(resultData["info"]["sectorInfo"]["top_left_lng"].str,out ControlRoomManager.topleftLon);
-		double.TryParse(resultData["info"]["sectorInfo"]["top_left_lat"].str,out ControlRoomManager.topleftLat);
-		double.TryParse(resultData["info"]["sectorInfo"]["bottom_right_lng"].str,out ControlRoomManager.bottomrightLon);
-		double.TryParse(resultData["info"]["sectorInfo"]["bottom_right_lat"].str,out ControlRoomManager.bottomrightLat);
+		double.TryParse(resultData["info"]["sectorInfo"]["center_lng"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out ControlRoomManager.centerLon);
+		double.TryParse(resultData["info"]["sectorInfo"]["center_lat"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out ControlRoomManager.centerLat);
+		double.TryParse(resultData["info"]["sectorInfo"]["top_left_lng"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out ControlRoomManager.topleftLon);
+		double.TryParse(resultData["info"]["sectorInfo"]["top_left_lat"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out ControlRoomManager.topleftLat);
+		double.TryParse(resultData["info"]["sectorInfo"]["bottom_right_lng"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out ControlRoomManager.bottomrightLon);
+		double.TryParse(resultData["info"]["sectorInfo"]["bottom_right_lat"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out ControlRoomManager.bottomrightLat);
 		int.TryParse(resultData["info"]["sectorInfo"]["zoom_level"].str,out ControlRoomManager.zoomLevel);
 		ControlRoomManager.CameraListInfo = resultData["info"]["cameraInfo"];
 		ConfigLoader.configurl = resultData["info"]["uiconf"].str;

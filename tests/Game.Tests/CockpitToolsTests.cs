@@ -186,6 +186,16 @@ namespace Game.Tests
             drone.Clear();
             Click(Field(buttons, "startButtonObject"));
             Assert.Equal(0, drone.WaitFor("mission_steps").Data.GetInt("is"));
+
+            // The next mission has no groups (success 0): the room's later step update still applies.
+            Server.SetReply("getScanMissionGroupAndStepsInfo", "{\"success\":0}");
+            int asked = Server.WebRequests.Count(r => r.Contains("getScanMissionGroupAndStepsInfo"));
+            drone.SendPublic("scanmission", mission);
+            Assert.True(RunUntil(() => Server.WebRequests.Count(r => r.Contains("getScanMissionGroupAndStepsInfo")) > asked, 5f));
+            Engine.Frame();
+            steps.PutInt("is", 0);
+            drone.SetRoomVariables(new SFSRoomVariable("missionsteps", steps) { IsPersistent = true });
+            Assert.True(RunUntil(() => !AutoFlightButtons.flyButtonToggle.isOn, 5f), "the step update was not applied");
             AssertNoErrors();
         }
 
@@ -297,6 +307,25 @@ namespace Game.Tests
             Assert.Equal(7, extra.returnHomeTimeDropdown.Value);
             Assert.Equal(6, extra.returnHomeAltitudeDropdown.Value);
             Assert.Equal(1, extra.imageCategoryDropdown.Value);
+            AssertNoErrors();
+        }
+
+        [Fact]
+        public void ExtraSettingsAreSavedWithTheRoomsCategoryWhenTheCategoriesDidNotLoad()
+        {
+            DroneClient drone = JoinCockpitWith(d =>
+            {
+                Server.SetReply("getPilotCategories", "{\"success\":0}");
+                d.SetRoomVariables(new SFSRoomVariable("extra_settings", Data("cat", 2, "dh", 90, "dr", 120, "ra", 400)) { IsPersistent = true });
+            });
+            ExtraSettings extra = Find<ExtraSettings>();
+            Assert.True(RunUntil(() => Server.WebRequests.Any(r => r.Contains("action=getPilotCategories")) && ExtraSettings.categoryData == null, 5f));
+
+            Choose(extra.hoverTimeDropdown, 2);
+            extra.OnSave();
+            ISFSObject saved = drone.WaitFor("extrasettings").Data;
+            Assert.Equal(2, saved.GetInt("cat"));
+            Assert.Equal(30, saved.GetInt("dh"));
             AssertNoErrors();
         }
 
@@ -420,6 +449,9 @@ namespace Game.Tests
 
             ISFSObject shared = drone.WaitFor("locAdres").Data;
             Assert.Equal("1 Valley Road", shared.GetUtfString("add"));
+            // The click was at the middle of the video: the address is for the ground straight ahead of the camera.
+            Vector3 ground = ClientARObjectManager.instance.arParent.TransformPoint(new Vector3(shared.GetFloat("x"), shared.GetFloat("y"), shared.GetFloat("z")));
+            Assert.True(Vector3.Angle(ground - GameStateManager.instace.mainDrone.position, GameStateManager.instace.virtualCamera.transform.forward) < 2f, "ground point " + ground);
             Assert.Contains(Server.WebRequests, r => r.Contains("action=getLatLngAddress&lat=46.9"));
             AddressLabel label = Find<LocationAddress>().addressLabel;
             Assert.True(label.gameObject.activeSelf);
