@@ -179,7 +179,7 @@ public class CockpitLoader : MonoBehaviour
 
         // Drone type 3 uses the simulator, so there is no stream to wait for and the video counts
         // as loaded at once.
-        if(DroneSettings.droneType == 3)
+        if(DroneSettings.droneType == DroneSettings.DRONE_SIMULATOR)
         {
             simulationManager = Instantiate(simulatorPrefab, transform.parent).GetComponent<SimulationManager>();
             isVideoLoaded = true;
@@ -291,7 +291,7 @@ public class CockpitLoader : MonoBehaviour
 
     private void initVideo()
     {
-        if(DroneSettings.droneType == 3)
+        if(DroneSettings.droneType == DroneSettings.DRONE_SIMULATOR)
         {
             return;
         }
@@ -408,7 +408,7 @@ public class CockpitLoader : MonoBehaviour
 
     void initVideoNormal()
     {
-        if(DroneSettings.droneType == 3)
+        if(DroneSettings.droneType == DroneSettings.DRONE_SIMULATOR)
         {
             if(LocalVideoControl.instace == null)
             {

@@ -325,7 +325,7 @@ public class MainMenu : MonoBehaviour {
 	public void StartSimulator(JSONObject data) {
 		LoadInfo(data);
 		// Set after LoadInfo, because LoadInfo overwrites droneType from the reply.
-		DroneSettings.droneType = 3;
+		DroneSettings.droneType = DroneSettings.DRONE_SIMULATOR;
 		StartSession();
 	}
 
@@ -392,7 +392,7 @@ public class MainMenu : MonoBehaviour {
 					LoadInfo(resultData);
 					// Applied after LoadInfo so simulator mode overrides the reply's drone type.
 					if (resultData["info"]["simulator_mode"].str == "1") {
-						DroneSettings.droneType = 3;
+						DroneSettings.droneType = DroneSettings.DRONE_SIMULATOR;
 					}
 					if (DroneSettings.basicMode) {
 						// In basic mode the first run shows a welcome panel; OnBasicNextClicked

@@ -267,7 +267,7 @@ public class SmartfoxManager : MonoBehaviour
         sfso.PutDouble("lat", DroneSettings.latitude);
         sfso.PutDouble("lng", DroneSettings.longitude);
         sfso.PutUtfString("rjak", DroneSettings.roomJoinAccessKey);
-        if (DroneSettings.droneType == 3)
+        if (DroneSettings.droneType == DroneSettings.DRONE_SIMULATOR)
 		{
 			sfs.Send (new LoginRequest ("", "", "Simulator", sfso));
 		}
@@ -1495,7 +1495,7 @@ public void SendTiltReset(){
     {
         if (myRoom == null || !sfs.IsConnected)
             return;
-        if (DroneSettings.droneType == 3)
+        if (DroneSettings.droneType == DroneSettings.DRONE_SIMULATOR)
         {
             sfs.Send(new PublicMessageRequest(msg, null, myRoom));
         }
@@ -1508,7 +1508,7 @@ public void SendTiltReset(){
     {
         if (myRoom == null || !sfs.IsConnected)
             return;
-        if (DroneSettings.droneType == 3)
+        if (DroneSettings.droneType == DroneSettings.DRONE_SIMULATOR)
         {
             sfs.Send(new PublicMessageRequest(msg, sfso, myRoom));
         }
@@ -1520,7 +1520,7 @@ public void SendTiltReset(){
 
     public void SendExtentionResponce(string msg, ISFSObject sfso, bool useUdp)
     {
-        if(DroneSettings.droneType == 3)
+        if(DroneSettings.droneType == DroneSettings.DRONE_SIMULATOR)
         {
             instance.sfs.Send(new ExtensionRequest(msg, sfso, myRoom, useUdp));
         }
@@ -2131,7 +2131,7 @@ public void SendTiltReset(){
     {
         Debug.Log("emission");
         var sender = (User)evt.Params["sender"];
-        if (sender.Id == sfs.MySelf.Id && DroneSettings.droneType == 3)
+        if (sender.Id == sfs.MySelf.Id && DroneSettings.droneType == DroneSettings.DRONE_SIMULATOR)
         {
             CockpitLoader.simulationManager.EndMission();
             return;

@@ -83,7 +83,7 @@ namespace Network
                 return;
             // droneType 3 names myRoom as the target explicitly; other types leave the target room
             // to the API default.
-            if (DroneSettings.droneType == 3)
+            if (DroneSettings.droneType == DroneSettings.DRONE_SIMULATOR)
                 SmartfoxManager.instance.sfs.Send(new PublicMessageRequest(msg, null, SmartfoxManager.instance.myRoom));
             else
                 SmartfoxManager.instance.sfs.Send(new PublicMessageRequest(msg));
@@ -93,7 +93,7 @@ namespace Network
         {
             if (SmartfoxManager.instance.myRoom == null)
                 return;
-            if (DroneSettings.droneType == 3)
+            if (DroneSettings.droneType == DroneSettings.DRONE_SIMULATOR)
                 SmartfoxManager.instance.sfs.Send(new PublicMessageRequest(msg, sfso, SmartfoxManager.instance.myRoom));
             else
                 SmartfoxManager.instance.sfs.Send(new PublicMessageRequest(msg, sfso));
@@ -214,7 +214,7 @@ namespace Network
         {
             if (SmartfoxManager.instance.myRoom == null)
                 return;
-            if (DroneSettings.droneType == 3)
+            if (DroneSettings.droneType == DroneSettings.DRONE_SIMULATOR)
                 SmartfoxManager.instance.sfs.Send(new ExtensionRequest(msg, sfso, SmartfoxManager.instance.myRoom));
             else
                 SmartfoxManager.instance.sfs.Send(new ExtensionRequest(msg, sfso));
