@@ -779,18 +779,18 @@ public class GameStateManager : MonoBehaviour
 				mapData.mapYFactor = (MapData.mapImageHeight / (mapData.bottomRightLatitude - mapData.topLeftLatitude));
 				Debug.Log("length breadth " + length.ToString() + "   " + breadth.ToString());
 
-				float random = 0;
-				float.TryParse(resultData["info"][0]["magnetic_declination"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out random);
-				Debug.Log("magnetic_declination " + random.ToString());
-				DroneSettings.magnetic_declination = random;
-				random = 0;
-				float.TryParse(resultData["info"][0]["magnetic_declination_follower"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out random);
-				DroneSettings.magnetic_declination_follower = random;
-				random = 0;
-				float.TryParse(resultData["info"][0]["ground_level"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out random);
+				float parsedValue = 0;
+				float.TryParse(resultData["info"][0]["magnetic_declination"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out parsedValue);
+				Debug.Log("magnetic_declination " + parsedValue.ToString());
+				DroneSettings.magnetic_declination = parsedValue;
+				parsedValue = 0;
+				float.TryParse(resultData["info"][0]["magnetic_declination_follower"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out parsedValue);
+				DroneSettings.magnetic_declination_follower = parsedValue;
+				parsedValue = 0;
+				float.TryParse(resultData["info"][0]["ground_level"].str, NumberStyles.Float, CultureInfo.InvariantCulture, out parsedValue);
 
 				// Ground level is truncated to a whole number, so 12.9 becomes 12.
-				DroneSettings.groundLevel = (int)random;
+				DroneSettings.groundLevel = (int)parsedValue;
 
 				if (resultData["info"][0]["missions"].Count > 0)
 				{
