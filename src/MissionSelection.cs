@@ -224,7 +224,7 @@ public class MissionSelection : MonoBehaviour
                             {
                                 // Copies for the click closure. Capturing i or j directly would
                                 // hand every listener the final loop values.
-                                int template = j;
+                                int missionIndexTemp = j;
                                 int scanModeIndexTemp = i;
                                 MissionItem missionItem = Instantiate(missionItemPrefab, parents[i]).GetComponent<MissionItem>();
 
@@ -243,7 +243,7 @@ public class MissionSelection : MonoBehaviour
                                     .AddListener(
                                         () =>
                                         {
-                                            MissionItemClicked(scanModeIndexTemp, template);
+                                            MissionItemClicked(scanModeIndexTemp, missionIndexTemp);
                                         }
                                     );
 
