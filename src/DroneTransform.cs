@@ -156,8 +156,8 @@ public class DroneTransform : MonoBehaviour
     /// </summary>
     float equirectangular(float lon1, float lat1, float lon2, float lat2)
     {
-        float radius = Mathf.Cos(lat1 * 3.1415926535f / 180);
-        float dis1 = (lon2 - lon1) * radius;
+        float coslat = Mathf.Cos(lat1 * 3.1415926535f / 180);
+        float dis1 = (lon2 - lon1) * coslat;
         float dis2 = (lat2 - lat1);
 
         Debug.Log("equi  "  + (dis1*364173).ToString() + "   " + (dis2 * 364173).ToString());
