@@ -72,9 +72,9 @@ public class VideoVolume : MonoBehaviour
     }
 
     void OnRemoteVideoVolume (BaseEvent evt) {
-        float vibVal = (evt.Params["data"] as SFSObject).GetFloat("val");
-        SetVolume(vibVal);
-        slider.value = vibVal;
+        float volume = (evt.Params["data"] as SFSObject).GetFloat("val");
+        SetVolume(volume);
+        slider.value = volume;
     }
 
 }
