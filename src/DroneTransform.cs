@@ -140,10 +140,10 @@ public class DroneTransform : MonoBehaviour
     float haversine(float lon1, float lat1, float lon2, float lat2) 
     {
         float R = 20902230f; // Radius of the earth in feet
-        float rad1 = lat1 / 180 * 3.1415926535f;
-        float rad2 = lat2 / 180 * 3.1415926535f;
-        float lat = (lat2 - lat1) / 180 * 3.1415926535f;
-        float lon = (lon2 - lon1) / 180 * 3.1415926535f;
+        float rad1 = lat1 / 180 * Mathf.PI;
+        float rad2 = lat2 / 180 * Mathf.PI;
+        float lat = (lat2 - lat1) / 180 * Mathf.PI;
+        float lon = (lon2 - lon1) / 180 * Mathf.PI;
         float a = Mathf.Sin(lat / 2) * Mathf.Sin(lat / 2) +
                   Mathf.Cos(rad1) * Mathf.Cos(rad2) * Mathf.Sin(lon / 2) * Mathf.Sin(lon / 2);
         float c = 2 * Mathf.Asin(Mathf.Sqrt(a));
@@ -156,7 +156,7 @@ public class DroneTransform : MonoBehaviour
     /// </summary>
     float equirectangular(float lon1, float lat1, float lon2, float lat2)
     {
-        float coslat = Mathf.Cos(lat1 * 3.1415926535f / 180);
+        float coslat = Mathf.Cos(lat1 * Mathf.PI / 180);
         float dis1 = (lon2 - lon1) * coslat;
         float dis2 = (lat2 - lat1);
 
