@@ -249,7 +249,7 @@ public class ARMarkerManager : MonoBehaviour
                 newMapYScale = (float)(latitude - DroneSettings.mapData.centerLatitude) * 364173f;
             }
 
-            Vector3 position = new Vector3((float)newMapXScale, (float)DroneSettings.arAltitude, (float)newMapYScale);
+            Vector3 position = new Vector3(newMapXScale, (float)DroneSettings.arAltitude, newMapYScale);
 
             if (groundUnits.ContainsKey(sfsxId))
             {
@@ -328,7 +328,7 @@ public class ARMarkerManager : MonoBehaviour
             newMapYScale = (float)(latitude - DroneSettings.mapData.centerLatitude) * 364173f;
         }
 
-        Vector3 position = new Vector3((float)newMapXScale, (float)DroneSettings.arAltitude, (float)newMapYScale);
+        Vector3 position = new Vector3(newMapXScale, (float)DroneSettings.arAltitude, newMapYScale);
 
         instance.AddMarker(position, longitude, latitude, 2, 0);
     }
@@ -359,7 +359,7 @@ public class ARMarkerManager : MonoBehaviour
         }
 
 
-        Vector3 position = new Vector3((float)newMapXScale, (float)DroneSettings.arAltitude, (float)newMapYScale);
+        Vector3 position = new Vector3(newMapXScale, (float)DroneSettings.arAltitude, newMapYScale);
 
         return instance.AddMarker(position, longitude, latitude, 2, 0, makerName);
     }

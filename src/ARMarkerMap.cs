@@ -69,7 +69,7 @@ public class ARMarkerMap : MonoBehaviour, IPointerClickHandler
             float newMapXScale = (float)((DroneSettings.mapData.centerLongitude - marker.longitude) * DroneSettings.mapData.mapXFactor);
             float newMapYScale = (float)((DroneSettings.mapData.centerLatitude - marker.latitude) * DroneSettings.mapData.mapYFactor);
 
-            list[key].GetComponent<RectTransform>().anchoredPosition = new Vector2((float)newMapXScale, (float)newMapYScale);
+            list[key].GetComponent<RectTransform>().anchoredPosition = new Vector2(newMapXScale, newMapYScale);
         }
     }
 
@@ -93,7 +93,7 @@ public class ARMarkerMap : MonoBehaviour, IPointerClickHandler
          list.Add(marker.id, item);
         float newMapXScale  = (float)((DroneSettings.mapData.centerLongitude - marker.longitude) * DroneSettings.mapData.mapXFactor);
         float newMapYScale = (float)((DroneSettings.mapData.centerLatitude - marker.latitude) * DroneSettings.mapData.mapYFactor);
-        gameObject.GetComponent<RectTransform>().anchoredPosition = new Vector2((float)newMapXScale, (float)newMapYScale);
+        gameObject.GetComponent<RectTransform>().anchoredPosition = new Vector2(newMapXScale, newMapYScale);
 
 
     }
@@ -161,7 +161,7 @@ public class ARMarkerMap : MonoBehaviour, IPointerClickHandler
             float newMapXScale = (float)((DroneSettings.mapData.centerLongitude - lon) * DroneSettings.mapData.mapXFactor);
             float newMapYScale = (float)((DroneSettings.mapData.centerLatitude - lat) * DroneSettings.mapData.mapYFactor);
 
-            referencePoint.anchoredPosition = new Vector2((float)newMapXScale, (float)newMapYScale);
+            referencePoint.anchoredPosition = new Vector2(newMapXScale, newMapYScale);
         }
         else
         {

@@ -39,7 +39,7 @@ public class ARObjects3DList : MonoBehaviour
                 y = (float)(lat - DroneSettings.mapData.centerLatitude) * 364173;
             }
 
-            Vector3 pos = new Vector3((float)x, (float)DroneSettings.arAltitude, (float)y);
+            Vector3 pos = new Vector3(x, (float)DroneSettings.arAltitude, y);
 
             GameObject arMarker3D = Instantiate(arMakerPrefab, transform);
             arMarker3D.transform.localPosition = pos;

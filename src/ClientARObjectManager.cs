@@ -424,7 +424,7 @@ public class ClientARObjectManager : MonoBehaviour
 
 
             //missions 
-            ProceesARObject(jobject, obj, id,fire_rate,(float)detection_distance);
+            ProceesARObject(jobject, obj, id,fire_rate,detection_distance);
 
 
         }
@@ -590,7 +590,7 @@ public class ClientARObjectManager : MonoBehaviour
 
             if (detection_distance != 0)
             {
-                arObject.detection_distance = (float)detection_distance;
+                arObject.detection_distance = detection_distance;
             }
 
             //check if this object is already destroyed in this session

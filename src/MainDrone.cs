@@ -174,14 +174,14 @@ public class MainDrone : DroneTransform
         {
             float posx = (float)((DroneSettings.mapData.centerLongitude - longitude) * DroneSettings.mapData.arXFactor);
             float posy = (float)((DroneSettings.mapData.centerLatitude - latitude) * DroneSettings.mapData.arYFactor);
-            pos = new Vector3(posx, (float)altitude, posy);
+            pos = new Vector3(posx, altitude, posy);
         }
         else
         {
             float selfangle = Mathf.Cos((float)DroneSettings.mapData.centerLatitude * Mathf.Deg2Rad);
             float posx = (float)((longitude - DroneSettings.mapData.centerLongitude) * selfangle) * 364173f;
             float posy = (float)(latitude - DroneSettings.mapData.centerLatitude) * 364173f;
-            pos = new Vector3(posx, (float)(altitude), posy);
+            pos = new Vector3(posx, altitude, posy);
         }
 
         transform.localPosition = pos;

@@ -1069,7 +1069,7 @@ public class PilotCockpitUI : MonoBehaviour
 
     public void OnReceiveMoveSlider(ISFSObject sfso)
     {
-        forwardSlider.value = (float)sfso.GetFloat("move");
+        forwardSlider.value = sfso.GetFloat("move");
     }
 
     public void OnSendMoveSlider()

@@ -296,8 +296,8 @@ public class SmartfoxManager : MonoBehaviour
         else
         {
             sfso.PutByte("Codec", (byte)1);
-            sfso.PutInt("FrameSize", (int)1);
-            sfso.PutInt("SampleRate", (int)1);
+            sfso.PutInt("FrameSize", 1);
+            sfso.PutInt("SampleRate", 1);
         }
         UserVariable userVariable = new SFSUserVariable("us", sfso);
 		sfs.MySelf.SetVariable (userVariable);
@@ -1711,7 +1711,7 @@ public void SendTiltReset(){
             }
             if (!GameStateManager.IsDiscoveryMode && droneAltitude != null)
             {
-                droneAltitude((float)current_altitude);
+                droneAltitude(current_altitude);
             }
 
         }
@@ -1966,8 +1966,8 @@ public void SendTiltReset(){
             float y = getFloatValue(positionData, 1);
             float z = getFloatValue(positionData, 2);
             
-            float newX = -(float)y;
-            float newY = (float)x;
+            float newX = -y;
+            float newY = x;
             screenPosition(newX, z, newY);
                         prev_tilt = roll;
                         prev_actualpan = actualpan;
