@@ -94,7 +94,7 @@ public class ClientARObjectManager : MonoBehaviour
     /// </summary>
     void Update()
     {
-        if (GameStateManager.gameMode == "6")
+        if (GameStateManager.gameMode == GameStateManager.DiscoveryMode)
         {
             arParent.gameObject.SetActive(true);
             return;
@@ -144,11 +144,11 @@ public class ClientARObjectManager : MonoBehaviour
     {
         
         defenceObjectsDestroyed = 0;
-        if (GameStateManager.gameMode == "3")
+        if (GameStateManager.gameMode == GameStateManager.TourismMode)
         {
             LoadTourismObjects();
         }
-        else if (GameStateManager.gameMode == "0")
+        else if (GameStateManager.gameMode == GameStateManager.MissionMode)
         {
             // Cleared before loading because ProceesARObject inserts into the existing list, and
             // stale rings would mix into the sequence order.

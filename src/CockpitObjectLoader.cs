@@ -63,12 +63,12 @@ public class CockpitObjectLoader : MonoBehaviour
         {
             Instantiate(publicObserverSeat, transform, true);
         }
-        if (GameStateManager.gameMode == "3")
+        if (GameStateManager.gameMode == GameStateManager.TourismMode)
         {
             var m  = Instantiate(placeListObject, root, false);
             Instantiate(audienceResponce, root, false);
         }
-        if (!DroneSettings.basicMode && GameStateManager.gameMode == "1")
+        if (!DroneSettings.basicMode && GameStateManager.gameMode == GameStateManager.FreeFlightMode)
         {
             Instantiate(userListPrefab, root, false);
         }

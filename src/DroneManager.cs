@@ -260,7 +260,7 @@ public class DroneManager : MonoBehaviour
             GameObject newRemoteDrone;
             // Game mode "0" uses the same prefab as remote drones; any other mode uses the local
             // prefab.
-            if(GameStateManager.gameMode=="0")
+            if(GameStateManager.gameMode==GameStateManager.MissionMode)
             {
                 newRemoteDrone = Instantiate(dronePrefab, transform, false);
             }

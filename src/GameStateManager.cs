@@ -28,7 +28,7 @@ public class GameStateManager : MonoBehaviour
 	/// <summary>
 	/// The Current  Game Mode
 	/// </summary>
-	public static String gameMode = "1";
+	public static String gameMode = FreeFlightMode;
 	public const String MissionMode = "0";
 	public const String FreeFlightMode = "1";
 	public const String CollectionMode = "2";
@@ -725,7 +725,7 @@ public class GameStateManager : MonoBehaviour
 				{
 					SoundManager.instance.SetValume(0f);
 				}
-				if (gameMode == "1")
+				if (gameMode == FreeFlightMode)
 				{
 					DroneSettings.freeFlight = true;
 					SoundManager.instance.SetValume(0f);

@@ -32,11 +32,11 @@ public class HelpControl : MonoBehaviour
         // Picks the help image by mode: "1" or robot mode shows free flight, "3" shows gimbal or
         // tourism depending on the drone, and discovery mode shows the gimbal image. Any other
         // mode keeps the sprite set in the scene.
-        if (GameStateManager.gameMode == "1"||GameStateManager.IsRobotMode)
+        if (GameStateManager.gameMode == GameStateManager.FreeFlightMode||GameStateManager.IsRobotMode)
         {
             helpImage.sprite = freeFlightSprite;
         }
-        else if (GameStateManager.gameMode == "3")
+        else if (GameStateManager.gameMode == GameStateManager.TourismMode)
         {
             if (DroneSettings.isGimbal)
             {

@@ -101,7 +101,7 @@ public class InputCommands : MonoBehaviour
     {
         Debug.Log("Controls " + enable);
 
-        if (GameStateManager.gameMode != "6" && !isRaceStarted &&
+        if (GameStateManager.gameMode != GameStateManager.DiscoveryMode && !isRaceStarted &&
             SmartfoxManager.instance.isTakeOff && !DroneSettings.isCrew)
         {
             isRaceStarted = true;

@@ -254,7 +254,7 @@ public class LoadLeaderBoard : MonoBehaviour
             GameObject prefab;
             // Game mode "2" uses the collection header and prefab, which show items collected and
             // a completion status.
-            if (GameStateManager.gameMode == "2")
+            if (GameStateManager.gameMode == GameStateManager.CollectionMode)
             {
                 headerLeaderboard.SetActive(false);
                 headerLeaderboardCollection.SetActive(true);
@@ -288,7 +288,7 @@ public class LoadLeaderBoard : MonoBehaviour
                     newObj.transform.SetParent(listParent, false);
                     
                     
-                    if(GameStateManager.gameMode == "2")
+                    if(GameStateManager.gameMode == GameStateManager.CollectionMode)
                     {
                         item.score.text = obj["info"][i]["items_collected"].n.ToString() ?? "";
                         if((int)obj["info"][i]["raceSuccess"].n == 1)

@@ -504,14 +504,14 @@ public class MainMenu : MonoBehaviour {
 			switch (resultData["info"]["Mode"].str)
 			{
 				case "Race":
-					GameStateManager.gameMode = "0";
+					GameStateManager.gameMode = GameStateManager.MissionMode;
 					break;
 				case "Tour":
-					GameStateManager.gameMode = "3";
+					GameStateManager.gameMode = GameStateManager.TourismMode;
 					break;
 				case "Enterprise":
 				{
-					GameStateManager.gameMode = "1";
+					GameStateManager.gameMode = GameStateManager.FreeFlightMode;
 					if (resultData["info"].HasField("enterprise_mode"))
 					{
 						DroneSettings.basicMode = (resultData["info"]["enterprise_mode"].str == "BASIC");
@@ -521,13 +521,13 @@ public class MainMenu : MonoBehaviour {
 					break;
 				case "Robot":
 				{
-					GameStateManager.gameMode = "9";
+					GameStateManager.gameMode = GameStateManager.RobotMode;
 				}
 
 					break;
 				case "Gimbal":
 				{
-					GameStateManager.gameMode = "6";
+					GameStateManager.gameMode = GameStateManager.DiscoveryMode;
 					DroneSettings.isGimbal = true;
 					if (resultData["info"].HasField("enterprise_mode"))
 					{
@@ -538,7 +538,7 @@ public class MainMenu : MonoBehaviour {
 					break;
 				case "GroundVehicle":
 					// Gimbal and GroundVehicle share mode "6"; only GroundVehicle sets IsRvr.
-					GameStateManager.gameMode = "6";
+					GameStateManager.gameMode = GameStateManager.DiscoveryMode;
 					GameStateManager.IsRvr = true;
 					break;
 			}
@@ -598,7 +598,7 @@ public class MainMenu : MonoBehaviour {
 					DroneSettings.micEnabled = true;
 					DroneSettings.isObserver = false;
 					DroneSettings.isMainPilot = true;
-					GameStateManager.gameMode = "6";
+					GameStateManager.gameMode = GameStateManager.DiscoveryMode;
 					SmartfoxManager.instance.isTakeOff = true;
 					SmartfoxManager.instance.isControlsEnabled = true;
 					break;

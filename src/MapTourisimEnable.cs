@@ -8,7 +8,7 @@ public class MapTourisimEnable : MonoBehaviour
     {
         // Mode "3" swaps in the tourism map. In any other mode both objects keep their scene
         // state.
-        if(GameStateManager.gameMode == "3")
+        if(GameStateManager.gameMode == GameStateManager.TourismMode)
         {
             mapTourisim.SetActive(true);
             mapNormal.SetActive(false);

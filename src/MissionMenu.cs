@@ -59,11 +59,11 @@ public class MissionMenu : MonoBehaviour
         {
             headerText.text = "RVR";
         }
-        else if (GameStateManager.gameMode == "3")
+        else if (GameStateManager.gameMode == GameStateManager.TourismMode)
         {
             headerText.text = "TOUR";
         }
-        else if (GameStateManager.gameMode == "1")
+        else if (GameStateManager.gameMode == GameStateManager.FreeFlightMode)
         {
             headerText.text = "FLIGHT";
         }
@@ -219,7 +219,7 @@ public class MissionMenu : MonoBehaviour
 
         // Game mode "3" (tour) adds the place list; in 3D it is placed in the scene at a fixed
         // pose and small scale.
-        if (GameStateManager.gameMode == "3")
+        if (GameStateManager.gameMode == GameStateManager.TourismMode)
         {
             GameObject placeListObj = Instantiate(placeListObject, root, false);
             if (!DroneSettings.is2d)

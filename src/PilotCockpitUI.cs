@@ -376,7 +376,7 @@ public class PilotCockpitUI : MonoBehaviour
         // The alarm is skipped after the mission ends or before takeoff, and alarms apply only in
         // mode "0"; in other modes a low shield never disables the controls.
         if (GameStateManager.instace.isMissionCompleted || !SmartfoxManager.instance.isTakeOff) return;
-        if (GameStateManager.gameMode != "0") return;
+        if (GameStateManager.gameMode != GameStateManager.MissionMode) return;
 
         // If any one shield drops below 10%, controls are locked until every shield is back at 0.1
         // or above. The sound and message repeat at most once every five seconds, but the lock is
@@ -501,7 +501,7 @@ public class PilotCockpitUI : MonoBehaviour
     {
         Debug.Log("Controls "+enable);
         
-        if (GameStateManager.gameMode != "6")
+        if (GameStateManager.gameMode != GameStateManager.DiscoveryMode)
         {
             // Any control change after takeoff marks the race as started, except in mode "6".
             if(!isRaceStarted && SmartfoxManager.instance.isTakeOff) 
@@ -708,7 +708,7 @@ public class PilotCockpitUI : MonoBehaviour
         int seconds = mTime % 60;
         // Modes "1" and "3" never show the result panel, but the mission still ends locally for
         // every client. Only the main pilot goes on to send results.
-        if (!(GameStateManager.gameMode == "1" || GameStateManager.gameMode == "3"))
+        if (!(GameStateManager.gameMode == GameStateManager.FreeFlightMode || GameStateManager.gameMode == GameStateManager.TourismMode))
         {
 
             raceEndResults.status.text = status == 1 ? "COMPLETED" : "FAILED - TIMEOUT";
@@ -747,12 +747,12 @@ public class PilotCockpitUI : MonoBehaviour
         pResponseParams.PutInt("ssc", shieldScore);
         pResponseParams.PutInt("sfr", 31);
         pResponseParams.PutInt("ode", 4);
-        if (GameStateManager.gameMode == "2" )
+        if (GameStateManager.gameMode == GameStateManager.CollectionMode )
         {
             pResponseParams.PutInt("ict", ClientARObjectManager.instance.totalRingCount + ClientARObjectManager.instance.totalDiskCount);
             pResponseParams.PutInt("ic", droneMissionState.RingsCollected + disks);
         }
-        if(GameStateManager.gameMode == "0")
+        if(GameStateManager.gameMode == GameStateManager.MissionMode)
         {
             List<RemoteDroneData> data1 = GameStateManager.instace.droneManager.dronesList;
             ISFSArray sfsArray1 = new SFSArray();
@@ -829,7 +829,7 @@ public class PilotCockpitUI : MonoBehaviour
             // Disks are counted only on this client through DiskCollected, while rings may also
             // arrive from other clients through RingCollectedRemote.
             int rcoll = droneMissionState.RingsCollected + disks;
-            if (GameStateManager.gameMode == "0" || GameStateManager.gameMode == "2")
+            if (GameStateManager.gameMode == GameStateManager.MissionMode || GameStateManager.gameMode == GameStateManager.CollectionMode)
             {
                 if (rcoll < (ClientARObjectManager.instance.totalRingCount + ClientARObjectManager.instance.totalDiskCount))
                 {

@@ -34,7 +34,7 @@ public class PlaceARObject : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        if (!SmartfoxManager.instance.isTakeOff || GameStateManager.instace.isMissionCompleted || GameStateManager.gameMode == "3" ||
+        if (!SmartfoxManager.instance.isTakeOff || GameStateManager.instace.isMissionCompleted || GameStateManager.gameMode == GameStateManager.TourismMode ||
            DroneSettings.isObserver
             )
         {

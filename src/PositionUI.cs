@@ -7,7 +7,7 @@ public class PositionUI : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        if(GameStateManager.gameMode!="0")
+        if(GameStateManager.gameMode!=GameStateManager.MissionMode)
         {
             this.gameObject.SetActive(false);
             return;
@@ -17,7 +17,7 @@ public class PositionUI : MonoBehaviour
 
     private void OnDestroy()
     {
-        if (GameStateManager.gameMode == "0")
+        if (GameStateManager.gameMode == GameStateManager.MissionMode)
         {
             DroneManager.PositionUpdate -= OnPositionChanged;
         }

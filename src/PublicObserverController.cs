@@ -26,12 +26,12 @@ public class PublicObserverController : MonoBehaviour
             // nothing and are checked again next frame.
             if (!isActive && DroneSettings.userType == UserType.PUBLIC_OBSERVER)
             {
-                if (GameStateManager.gameMode == "0")
+                if (GameStateManager.gameMode == GameStateManager.MissionMode)
                 {
                     ControllerPanelRace.SetActive(true);
                     isActive = true;
                 }
-                else if (GameStateManager.gameMode == "3")
+                else if (GameStateManager.gameMode == GameStateManager.TourismMode)
                 {
                     ControllerPanelTour.SetActive(true);
                     isActive = true;

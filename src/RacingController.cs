@@ -76,7 +76,7 @@ public class RacingController : MonoBehaviour
     {
         if(SmartfoxManager.instance.isTakeOff)
         {
-            if (GameStateManager.gameMode == "0" || GameStateManager.gameMode=="2")
+            if (GameStateManager.gameMode == GameStateManager.MissionMode || GameStateManager.gameMode==GameStateManager.CollectionMode)
             {
                 // Warned once: SendMissionComplete ends the mission only on the main pilot, so on
                 // other clients isMissionCompleted stays false until the "emission" message.
@@ -264,7 +264,7 @@ public class RacingController : MonoBehaviour
         {
             return;
         }
-        if(GameStateManager.gameMode != "0")
+        if(GameStateManager.gameMode != GameStateManager.MissionMode)
         {
             return;
         }
@@ -439,7 +439,7 @@ public class RacingController : MonoBehaviour
         int seconds = missionTime % 60;          // Calculate remaining seconds
 
         // Modes "1" and "3" skip the local results panel but still send both messages.
-        if (GameStateManager.gameMode != "1" && GameStateManager.gameMode != "3" && RaceEndResults.Instance != null)
+        if (GameStateManager.gameMode != GameStateManager.FreeFlightMode && GameStateManager.gameMode != GameStateManager.TourismMode && RaceEndResults.Instance != null)
         {
             RaceEndResults r = RaceEndResults.Instance;
             r.status.text = status == 1 ? "COMPLETED" : "FAILED - TIMEOUT";
@@ -471,11 +471,11 @@ public class RacingController : MonoBehaviour
         sfso2.PutInt("sfr", 31);
         sfso2.PutInt("ode", 4);
         // Only mode "2" reports the item total (rings plus disks) and the rings collected.
-        if (GameStateManager.gameMode == "2") {
+        if (GameStateManager.gameMode == GameStateManager.CollectionMode) {
             sfso2.PutInt("ict", ClientARObjectManager.instance.totalRingCount + ClientARObjectManager.instance.totalDiskCount);	
             sfso2.PutInt("ic", droneMissionState.RingsCollected);
         }
-        if (GameStateManager.gameMode == "0")
+        if (GameStateManager.gameMode == GameStateManager.MissionMode)
         {
             List<RemoteDroneData> dronesList = GameStateManager.instace.droneManager.dronesList;
             ISFSArray pilots = new SFSArray();

@@ -59,7 +59,7 @@ public class ShootTargets : MonoBehaviour
     {
         // Hand-trigger shooting only works in gameMode "0", after takeoff, before mission
         // completion and not for observers.
-        if (!SmartfoxManager.instance.isTakeOff || GameStateManager.instace.isMissionCompleted || GameStateManager.gameMode != "0" || DroneSettings.isObserver)
+        if (!SmartfoxManager.instance.isTakeOff || GameStateManager.instace.isMissionCompleted || GameStateManager.gameMode != GameStateManager.MissionMode || DroneSettings.isObserver)
             return;
 
         // If both triggers go down in the same frame, the left hand is used.
@@ -170,7 +170,7 @@ public class ShootTargets : MonoBehaviour
         Debug.Log("missile shoot");
         // Gamepad shots are also blocked in free flight and gameMode "3", but allowed in other
         // game modes.
-        if (!SmartfoxManager.instance.isTakeOff || GameStateManager.instace.isMissionCompleted || DroneSettings.freeFlight || GameStateManager.gameMode == "3" || DroneSettings.isObserver)
+        if (!SmartfoxManager.instance.isTakeOff || GameStateManager.instace.isMissionCompleted || DroneSettings.freeFlight || GameStateManager.gameMode == GameStateManager.TourismMode || DroneSettings.isObserver)
             return;
 
         if (!WeaponSelection.instance.GetMissile())
@@ -188,7 +188,7 @@ public class ShootTargets : MonoBehaviour
 
     void ShootFlares()
     {
-        if (!SmartfoxManager.instance.isTakeOff || GameStateManager.instace.isMissionCompleted || DroneSettings.freeFlight || GameStateManager.gameMode == "3" || DroneSettings.isObserver)
+        if (!SmartfoxManager.instance.isTakeOff || GameStateManager.instace.isMissionCompleted || DroneSettings.freeFlight || GameStateManager.gameMode == GameStateManager.TourismMode || DroneSettings.isObserver)
             return;
 
         if (!WeaponSelection.instance.GetFlare())
@@ -204,7 +204,7 @@ public class ShootTargets : MonoBehaviour
 
     void ShootLasers()
     {
-        if (!SmartfoxManager.instance.isTakeOff || GameStateManager.instace.isMissionCompleted || DroneSettings.freeFlight || GameStateManager.gameMode == "3" || DroneSettings.isObserver)
+        if (!SmartfoxManager.instance.isTakeOff || GameStateManager.instace.isMissionCompleted || DroneSettings.freeFlight || GameStateManager.gameMode == GameStateManager.TourismMode || DroneSettings.isObserver)
             return;
 
         Vector3 targetDir = GetDirection(GamePadCursor.CursorPosition);

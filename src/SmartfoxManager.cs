@@ -2099,7 +2099,7 @@ public void SendTiltReset(){
 
             DroneModelManager.instance.AnimateRemoteUserJoystics(receivedData, IsLeft);
         }
-        if (GameStateManager.gameMode != "6")
+        if (GameStateManager.gameMode != GameStateManager.DiscoveryMode)
         {
             if (DroneSoundManager.instace != null)
             {

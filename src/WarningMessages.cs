@@ -106,7 +106,7 @@ public class WarningMessages : MonoBehaviour
             
                 // Modes 3 and 1 use flight wording; any other mode uses race wording. Update
                 // checks the same.
-                if (GameStateManager.gameMode == "3" || GameStateManager.gameMode == "1")
+                if (GameStateManager.gameMode == GameStateManager.TourismMode || GameStateManager.gameMode == GameStateManager.FreeFlightMode)
                 {
                     messageData.message = "Start Flight";
                 }
@@ -142,7 +142,7 @@ public class WarningMessages : MonoBehaviour
                 messageData.type = MessageBoxType.GREEN;
                 break;
             case DroneMessage.RaceFailed:
-                if (GameStateManager.gameMode == "3" || GameStateManager.gameMode == "1")
+                if (GameStateManager.gameMode == GameStateManager.TourismMode || GameStateManager.gameMode == GameStateManager.FreeFlightMode)
                 {
                     messageData.message = "Flight Ended";
                     messageData.type = MessageBoxType.GREEN;
@@ -331,7 +331,7 @@ public class WarningMessages : MonoBehaviour
                     SoundManager.instance.PlaySingle(TakeoffErrorClip,true);
                     break;
                 case DroneMessage.StartRacing:
-                    if (GameStateManager.gameMode == "3" || GameStateManager.gameMode == "1")
+                    if (GameStateManager.gameMode == GameStateManager.TourismMode || GameStateManager.gameMode == GameStateManager.FreeFlightMode)
                     {
                         SoundManager.instance.PlaySingle(startFlightClip,true);
                     }
@@ -358,7 +358,7 @@ public class WarningMessages : MonoBehaviour
                     SoundManager.instance.PlaySingle(RaceCompletedClip,true);
                     break;
                 case DroneMessage.RaceFailed:
-                    if (GameStateManager.gameMode == "3" || GameStateManager.gameMode == "1")
+                    if (GameStateManager.gameMode == GameStateManager.TourismMode || GameStateManager.gameMode == GameStateManager.FreeFlightMode)
                     {
                         SoundManager.instance.PlaySingle(FlightEndedClip,true);
                     }

@@ -50,7 +50,7 @@ public class ZoomControl : MonoBehaviour
     {
         // Zoom is only used in modes "1", "3" and "6"; in other modes nothing is subscribed, and
         // OnDestroy must use the same test.
-        if(GameStateManager.gameMode!="1" && GameStateManager.gameMode!="3" && GameStateManager.gameMode!="6")
+        if(GameStateManager.gameMode!=GameStateManager.FreeFlightMode && GameStateManager.gameMode!=GameStateManager.TourismMode && GameStateManager.gameMode!=GameStateManager.DiscoveryMode)
         {
             zoomParent.SetActive(false); return;
         }
@@ -86,7 +86,7 @@ public class ZoomControl : MonoBehaviour
 
     void OnDestroy()
     {
-        if(GameStateManager.gameMode=="1" || GameStateManager.gameMode=="3" || GameStateManager.gameMode=="6")
+        if(GameStateManager.gameMode==GameStateManager.FreeFlightMode || GameStateManager.gameMode==GameStateManager.TourismMode || GameStateManager.gameMode==GameStateManager.DiscoveryMode)
         {
             NetworkManager.Instance.RemoveMessageListener("zoom",OnZoomUpdate);
             SmartfoxManager.instance.zoomLevel-=UpdateZoomLevel;
