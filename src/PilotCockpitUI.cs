@@ -988,32 +988,32 @@ public class PilotCockpitUI : MonoBehaviour
         {
             thumbPos.localPosition = dirR * 31;
         }
-        int _rotZ = (int)(strafem * 150);
-        int _movesZ = (int)(movem * 150);
+        int strafeValue = (int)(strafem * 150);
+        int moveValue = (int)(movem * 150);
         // Values under 20 out of 100 are cut to zero as a dead zone and the rest are capped at
         // plus or minus 100.
-        if (Mathf.Abs(_rotZ) < 20) _rotZ = 0;
-        if (Mathf.Abs(_movesZ) < 20) _movesZ = 0;
-        if (_rotZ > 100) _rotZ = 100;
-        if (_rotZ < -100) _rotZ = -100;
-        if (_movesZ > 100) _movesZ = 100;
-        if (_movesZ < -100) _movesZ = -100;
+        if (Mathf.Abs(strafeValue) < 20) strafeValue = 0;
+        if (Mathf.Abs(moveValue) < 20) moveValue = 0;
+        if (strafeValue > 100) strafeValue = 100;
+        if (strafeValue < -100) strafeValue = -100;
+        if (moveValue > 100) moveValue = 100;
+        if (moveValue < -100) moveValue = -100;
 
         int moveSend = (int)(localP.x / 5f);
-        int rotationSend = -_movesZ;
-        int strafeSend = _rotZ;
+        int rotationSend = -moveValue;
+        int strafeSend = strafeValue;
         int upSend = (int)(localP.y / 5f);
-        int lmovesZ = (int)(this.left.x * 100);
-        int lrotZ = (int)(this.left.y * 100);
-        int rmovesZ = (int)(this.right.x * 100);
-        int rrotZ = (int)(this.right.y * 100);
+        int leftX = (int)(this.left.x * 100);
+        int leftY = (int)(this.left.y * 100);
+        int rightX = (int)(this.right.x * 100);
+        int rightY = (int)(this.right.y * 100);
 
         // For each axis the larger of the on-screen stick and the gamepad wins, keeping its sign.
         // For example, a screen value of 30 and a stick value of -80 send -80.
-        if (Mathf.Abs(lmovesZ) > Mathf.Abs(moveSend)) moveSend = lmovesZ;
-        if (Mathf.Abs(lrotZ) > Mathf.Abs(upSend)) upSend = lrotZ;
-        if (Mathf.Abs(rmovesZ) > Mathf.Abs(strafeSend)) strafeSend = rmovesZ;
-        if (Mathf.Abs(rrotZ) > Mathf.Abs(rotationSend)) rotationSend = rrotZ;
+        if (Mathf.Abs(leftX) > Mathf.Abs(moveSend)) moveSend = leftX;
+        if (Mathf.Abs(leftY) > Mathf.Abs(upSend)) upSend = leftY;
+        if (Mathf.Abs(rightX) > Mathf.Abs(strafeSend)) strafeSend = rightX;
+        if (Mathf.Abs(rightY) > Mathf.Abs(rotationSend)) rotationSend = rightY;
 
         if (DroneSettings.canControl && SmartfoxManager.instance.myRoom != null)
         {
