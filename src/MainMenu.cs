@@ -745,7 +745,7 @@ public class MainMenu : MonoBehaviour {
 		SmartfoxManager.instance.OnLoginButtonClick();
 	}
 
-	private IEnumerator ReplayProcess1(string flightId,string code) {
+	private IEnumerator StartReplayFlight(string flightId,string code) {
 		connectingStatus.text = "Connecting..";
 		// A flight id that fails to parse becomes 0.
 		int.TryParse(flightId, out DroneSettings.replayFlightId);
@@ -768,7 +768,7 @@ public class MainMenu : MonoBehaviour {
 				if (success == 1) {
 					Debug.Log("replay flight id" + resultData["flightID"].str);
 
-					StartCoroutine(ReplayProcess1(resultData["flightID"].str,resultData["passcode"].str));
+					StartCoroutine(StartReplayFlight(resultData["flightID"].str,resultData["passcode"].str));
 				} else {
 					StartCoroutine(ReplayError());
 				}
