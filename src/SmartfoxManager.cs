@@ -1287,17 +1287,17 @@ public void SendTiltReset(){
         alertsstatus();
         GimbalUpdate();
         StartCoroutine(CheckRoomVariable());
-        RoomVariable fvalString = myRoom.GetVariable("isFullCommands");
-        if (fvalString != null)
+        RoomVariable fullCommandsVar = myRoom.GetVariable("isFullCommands");
+        if (fullCommandsVar != null)
         {
             ISFSObject data = new SFSObject();
-            data.PutInt("s", fvalString.GetIntValue());
-            isFullCommands = fvalString.GetIntValue() == 1;
+            data.PutInt("s", fullCommandsVar.GetIntValue());
+            isFullCommands = fullCommandsVar.GetIntValue() == 1;
             if(isFullCommands && onControlStatus!=null )
             {
                 onControlStatus.Invoke(data);
             }
-            Debug.Log(" Room full commadnds  " + fvalString.GetIntValue());
+            Debug.Log(" Room full commadnds  " + fullCommandsVar.GetIntValue());
         }
 
 
