@@ -445,13 +445,14 @@ namespace Game.Tests
         {
             DroneClient drone = JoinCockpit("1001");
             TakeOffAndAim(drone);
+            Vector3 eye = GameStateManager.instace.mainDrone.position, look = GameStateManager.instace.virtualCamera.transform.forward;
             Press(XRDevices.Connect("right controller", UnityEngine.XR.InputDeviceCharacteristics.Right));
 
             ISFSObject shared = drone.WaitFor("locAdres").Data;
             Assert.Equal("1 Valley Road", shared.GetUtfString("add"));
             // The click was at the middle of the video: the address is for the ground straight ahead of the camera.
             Vector3 ground = ClientARObjectManager.instance.arParent.TransformPoint(new Vector3(shared.GetFloat("x"), shared.GetFloat("y"), shared.GetFloat("z")));
-            Assert.True(Vector3.Angle(ground - GameStateManager.instace.mainDrone.position, GameStateManager.instace.virtualCamera.transform.forward) < 2f, "ground point " + ground);
+            Assert.True(Vector3.Angle(ground - eye, look) < 2f, "ground point " + ground + " from " + eye + " along " + look);
             Assert.Contains(Server.WebRequests, r => r.Contains("action=getLatLngAddress&lat=46.9"));
             AddressLabel label = Find<LocationAddress>().addressLabel;
             Assert.True(label.gameObject.activeSelf);
