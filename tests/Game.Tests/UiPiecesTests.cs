@@ -133,7 +133,9 @@ namespace Game.Tests
             Assert.InRange(pivot.eulerAngles.y, 10 * (Time.time - t0) - 0.5f, 10 * (Time.time - t0) + 0.5f);
             Transform drone = Find<FlyingDrone>().transform;
             Assert.True(drone.position.x > 0.01f && drone.position.x < 10 && drone.position.y == 5 && drone.position.z == 0, "drone at " + drone.position);
-            Assert.True(drone.Find("propellorFL").localEulerAngles.y > 1f, "propellers still");
+            Transform propeller = drone.Find("propellorFL");
+            float turned = propeller.localEulerAngles.y;
+            Assert.True(RunUntil(() => Mathf.Abs(Mathf.DeltaAngle(turned, propeller.localEulerAngles.y)) > 1f, 1f), "propellers still");
             Transform looker = Find<LookAtMainCamera>().transform;
             Assert.True(Vector3.Distance(looker.forward, Vector3.forward) < 0.001f, "facing " + looker.forward);
             camera.position = new Vector3(10, 0, 0);
