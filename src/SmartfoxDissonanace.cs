@@ -622,7 +622,7 @@ public class SmartfoxDissonanace : MonoBehaviour
             ByteArray voiceData = messageData.GetByteArray("da");
             int code = messageData.GetInt("code");
             int userId = messageData.GetInt("sfsUserId");
-            
+            commsNetwork.OnReceiveEvent(code, voiceData.Bytes, userId);
         }
 
         if (user.Id == sfs.MySelf.Id)

@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Text;
 using Dissonance;
 using Sfs2X.Entities.Data;
+using Sfs2X.Requests;
 using Sfs2X.Util;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -208,7 +209,8 @@ namespace Game.Tests
             Assert.True(RunUntil(() => client.commsNetwork.Mode == Dissonance.Networking.NetworkMode.Host, 5f));
             drone.Clear();
             drone.SendExtension("$Udp.au", Wrap(drone, ToServer, Handshake("peer")));
-            Received answer = drone.WaitFor("$Udp.au", 5f, DroneClient.Extension);
+            // the host answers the peer alone
+            Received answer = drone.WaitFor("audiop", 5f, DroneClient.Private);
             Assert.NotNull(answer);
             Assert.Equal(ToClient, answer.Data.GetInt("code"));
             Assert.Equal(client.myID, answer.Data.GetInt("sfsUserId"));
@@ -224,13 +226,29 @@ namespace Game.Tests
             Received voice = null;
             Assert.True(RunUntil(() =>
             {
-                voice = drone.All("$Udp.au", DroneClient.Extension).FirstOrDefault(r => r.Data.GetByteArray("da").Bytes.Length > 1 && r.Data.GetByteArray("da").Bytes[1] == 5);
+                voice = drone.All("audiop", DroneClient.Private).FirstOrDefault(r => r.Data.GetByteArray("da").Bytes.Length > 1 && r.Data.GetByteArray("da").Bytes[1] == 5);
                 return voice != null;
             }, 5f));
             byte[] packet = voice.Data.GetByteArray("da").Bytes;
             Assert.Equal(ToClient, voice.Data.GetInt("code"));
             Assert.Equal(said, packet.Skip(packet.Length - said.Length).ToArray());
             Assert.Equal(said.Length, BitConverter.ToInt32(packet, packet.Length - said.Length - 4));
+
+            // not the main pilot: the client joins the drone's voice session, which answers it alone
+            DroneSettings.isMainPilot = false;
+            Received request = null;
+            Assert.True(RunUntil(() => (request = drone.All("$Udp.au", DroneClient.Extension).LastOrDefault(r => r.Data.GetInt("code") == ToServer)) != null, 5f));
+            Assert.Equal(1, request.Data.GetByteArray("da").Bytes[1]);
+            drone.Sfs.Send(new PrivateMessageRequest("audiop", client.myID, Wrap(drone, ToClient, Packet(2, w =>
+            {
+                w.Write(1);
+                w.Write("host");
+                w.Write((byte)1);
+                w.Write(960u);
+                w.Write(48000);
+            }))));
+            drone.Sfs.Send(new PrivateMessageRequest("audiop", client.myID, Wrap(drone, ToClient, VoiceFrame("host", 0, heard))));
+            Assert.True(RunUntil(() => comms.FindPlayer("host")?.IsSpeaking == true, 5f));
             AssertNoErrors();
         }
     }

@@ -176,6 +176,14 @@ namespace Dissonance.Integrations.Smartfox
 
             SmartfoxDissonanace.instance.SendAudioData(eventCode,data.ToArray(),reliable);
         }
+
+        /// <summary>
+        /// Send a packet to one client, the Smartfox user of that id
+        /// </summary>
+        internal void Send(int connection, int eventCode, ArraySegment<byte> data, bool reliable)
+        {
+            SmartfoxDissonanace.instance.SendAudioPrivate(connection, eventCode, data.ToArray(), reliable);
+        }
         #endregion
 
         #region callback interfaces

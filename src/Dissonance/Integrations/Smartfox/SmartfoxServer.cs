@@ -40,16 +40,16 @@ namespace Dissonance.Integrations.Smartfox
         protected override void SendReliable(int connection, ArraySegment<byte> packet)
         {
             UnityEngine.Debug.Log("Server  SendReliable " + connection);
-            // Transmit packet to the clients, in a reliable fashion
-            _network.Send(_network.EventCodeToClient, packet, true);
+            // Transmit packet to that client, in a reliable fashion
+            _network.Send(connection, _network.EventCodeToClient, packet, true);
         }
 
         protected override void SendUnreliable(int connection, ArraySegment<byte> packet)
         {
             UnityEngine.Debug.Log("Server  SendUnreliable " + connection);
 
-            // Transmit packet to the clients, in an unreliable fashion
-            _network.Send(_network.EventCodeToClient, packet, false);
+            // Transmit packet to that client, in an unreliable fashion
+            _network.Send(connection, _network.EventCodeToClient, packet, false);
         }
     }
 }
