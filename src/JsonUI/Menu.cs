@@ -202,7 +202,10 @@ namespace JsonUI
             string state = ((ButtonItem)item).isClicked ? "Clicked" : "";
             // The state is written into the shared menuSFSO entry before Send, so the outgoing
             // object carries the change.
-            button.PutUtfString("state", state);
+            if (button != null)
+            {
+                button.PutUtfString("state", state);
+            }
             menuNetwork.Send();
         }
 
@@ -242,13 +245,12 @@ namespace JsonUI
             ISFSArray options = menuSFSO.GetSFSArray("items");
             ISFSObject obj = null;
 
-            // If no id matches, the last item seen is returned; with an empty array, null is
-            // returned.
+            // If no id matches, null is returned.
             for (int i = 0; i < options.Count; i++)
             {
-                obj = options.GetSFSObject(i);
-                if (obj.GetUtfString("id") == key)
+                if (options.GetSFSObject(i).GetUtfString("id") == key)
                 {
+                    obj = options.GetSFSObject(i);
                     break;
                 }
             }

@@ -43,6 +43,25 @@ namespace Game.Tests
             Assert.False(((JsonUI.ButtonItem)menu.menuItems["light"]).isClicked);
             Assert.False(Option(menu, "mode", "Night").GetComponent<Toggle>().isOn);
 
+            // The admin side drops the button, then every item, under the same title: a click on the
+            // button still shown changes no other item and is still sent.
+            SFSObject dropped = new SFSObject();
+            dropped.PutUtfString("title", "Flight");
+            SFSArray rest = new SFSArray();
+            rest.AddSFSObject(MenuItem("mode", "select", "Mode", new[] { "Day", "Night" }, "Day"));
+            dropped.PutSFSArray("items", rest);
+            foreach (int count in new[] { 1, 0 })
+            {
+                drone.SetRoomVariable("jsonMenu", dropped);
+                Assert.True(RunUntil(() => JsonUI.Menu.menuSFSO.GetSFSArray("items").Count == count, 2f));
+                drone.Clear();
+                Click(menu.menuItems["light"].gameObject);
+                Received sent = drone.WaitFor("jsonMenu", 5f, DroneClient.RoomVar);
+                Assert.NotNull(sent);
+                if (count == 1) Assert.Equal(new[] { "Day" }, States(Item(sent, 0)));
+                dropped.PutSFSArray("items", new SFSArray());
+            }
+
             Gamepads.Press(menu.activateButton.action);
             Assert.DoesNotContain("Landing light", Show("Menu"));
             AssertNoErrors();
