@@ -30,14 +30,15 @@ public class LastRaceDisplay : MonoBehaviour
 
     IEnumerator LoadLastRace()
     {
-        // Old rows are cleared before the request so a reload never duplicates entries.
+        WWW myWWW = new WWW(DroneSettings.GetUrl("LastRace", DroneSettings.passcode + "&missionId=" + DroneSettings.missionData.missionId));
+        yield return myWWW;
+
+        // Old rows are cleared once the answer is in, so reloads that overlap never duplicate
+        // entries.
         foreach (Transform n in listParent)
         {
             GameObject.Destroy(n.gameObject);
         }
-
-        WWW myWWW = new WWW(DroneSettings.GetUrl("LastRace", DroneSettings.passcode + "&missionId=" + DroneSettings.missionData.missionId));
-        yield return myWWW;
 
         if (string.IsNullOrEmpty(myWWW.error))
         {

@@ -238,14 +238,15 @@ public class LoadLeaderBoard : MonoBehaviour
     }
     IEnumerator LoadBoard(string url, Transform listParent)
     {
-        // Clearing before the request keeps a retry or reload from adding duplicate rows.
+        WWW myWWW = new WWW(url);
+        yield return myWWW;
+        Debug.Log("mission " + url);
+        // Clearing once the answer is in keeps a retry or a reload that overlaps another from
+        // adding duplicate rows.
         foreach (Transform n in listParent)
         {
             GameObject.Destroy(n.gameObject);
         }
-        WWW myWWW = new WWW(url);
-        yield return myWWW;
-        Debug.Log("mission " + url);
 
         if (string.IsNullOrEmpty(myWWW.error))
         {
@@ -334,13 +335,13 @@ public class LoadLeaderBoard : MonoBehaviour
 
     IEnumerator LoadBoardPilot(string url, Transform listParent)
     {
+        WWW myWWW = new WWW(url);
+        yield return myWWW;
+        Debug.Log("mission " + url);
         foreach (Transform n in listParent)
         {
             GameObject.Destroy(n.gameObject);
         }
-        WWW myWWW = new WWW(url);
-        yield return myWWW;
-        Debug.Log("mission " + url);
 
         if (string.IsNullOrEmpty(myWWW.error))
         {

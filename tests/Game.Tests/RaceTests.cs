@@ -54,6 +54,29 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheLeftPilotsArrivalLoadsTheBoardsAgainWithoutDoubledRows()
+        {
+            DroneClient drone = JoinMission("1007");
+            LoadLeaderBoard boards = Find<LoadLeaderBoard>();
+            Assert.True(RunUntil(() => Rows<LeaderBoardItem>(boards.leaderBoardParent).Length == 2, 10f), "boards not filled");
+            int loads = Server.WebRequests.Count(r => r.Contains("getleftpilotsraceleaderboard"));
+            // the left seat is told twice (its pilot, then their avatar), and both reach the program before its next frame
+            ISFSObject left = CrewTests.CrewInfo("Lee");
+            left.PutBool("isLeft", true);
+            left.PutInt("sid", 0);
+            drone.SetRoomVariable("pilotsLeftAv", left);
+            left.PutInt("avatarId", 2);
+            drone.SetRoomVariable("pilotsLeftAv", left);
+            System.Threading.Thread.Sleep(300);
+            Assert.True(RunUntil(() => Server.WebRequests.Count(r => r.Contains("getleftpilotsraceleaderboard")) >= loads + 2, 5f), "the boards were not loaded again");
+            Engine.RunFor(1f);
+            Assert.Equal(2, Rows<LeaderBoardItem>(boards.leaderBoardParent).Length);
+            Assert.Single(Rows<LeaderBoardPilotItem>(boards.leaderBoardPilotParent));
+            Assert.Single(Rows<LastRaceItem>(Part<Transform>(Find<LastRaceDisplay>(), "listParent")));
+            AssertNoErrors();
+        }
+
+        [Fact]
         public void AFailedLeaderboardLoadIsRetried()
         {
             StartAtMenu();
