@@ -95,7 +95,10 @@ public class SenseGloveManager : MonoBehaviour
             leftHand.HandModelEnabled = isConnected;
             if (isConnected)
             {
-                if (leftSenseGlove.GetSensorData(out SG_SensorData data))
+                // A glove that connected after Awake is looked up once its hand reports it.
+                if (leftSenseGlove == null)
+                    leftSenseGlove = GetSeseGlove(false);
+                if (leftSenseGlove != null && leftSenseGlove.GetSensorData(out SG_SensorData data))
                     encoderReadingsLeft = data.SensorAngles;
 
                 leftHand.GetNormalizedFlexion(out flexionLeft);
@@ -108,7 +111,9 @@ public class SenseGloveManager : MonoBehaviour
             rightHand.HandModelEnabled = isConnected;
             if (isConnected)
             {
-                if (rightSenseGlove.GetSensorData(out SG_SensorData data))
+                if (rightSenseGlove == null)
+                    rightSenseGlove = GetSeseGlove(true);
+                if (rightSenseGlove != null && rightSenseGlove.GetSensorData(out SG_SensorData data))
                     encoderReadingsRight = data.SensorAngles;
 
                 rightHand.GetNormalizedFlexion(out flexionRight);

@@ -76,6 +76,23 @@ namespace Game.Tests
             AssertNoErrors();
         }
 
+        [Fact]
+        public void GlovesConnectedAfterTheCockpitOpensGiveTheirHandData()
+        {
+            JoinCockpit("1001");
+            SenseGloveManager manager = Find<SenseGloveManager>();
+            SenseGlove left = Gloves.Connect(false), right = Gloves.Connect(true);
+            Gloves.SetSensorAngles(left, Angles(1f));
+            Gloves.SetSensorAngles(right, Angles(-1f));
+            Gloves.Attach(manager.leftHand, left);
+            Gloves.Attach(manager.rightHand, right);
+            Assert.True(RunUntil(() => manager.leftSenseGlove != null && manager.rightSenseGlove != null, 5f));
+            ISFSObject hands = manager.GetData();
+            Assert.Equal(Angles(1f)[0], hands.GetFloatArray("fingersLeft").Skip(4));
+            Assert.Equal(Angles(-1f)[0], hands.GetFloatArray("fingersRight").Skip(4));
+            AssertNoErrors();
+        }
+
         // ---------------- haptics ----------------
 
         [Fact]
