@@ -4,6 +4,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Net.Sockets;
+using System.Text;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Networking;
@@ -34,6 +35,8 @@ namespace TwitchChat
 
 		private Dictionary<string, Texture> emojiTextureChache = new Dictionary<string, Texture>();
 		private Queue<ChatMessage> messages = new Queue<ChatMessage>();
+		private Decoder decoder;
+		private string received = "";
 
 
 
@@ -106,6 +109,8 @@ namespace TwitchChat
 
 			reader = new StreamReader(networkStream);
 			writer = new StreamWriter(networkStream);
+			decoder = Encoding.UTF8.GetDecoder();
+			received = "";
 
 
 
@@ -128,15 +133,24 @@ namespace TwitchChat
 		private void ReadChat()
 		{
 			float startTime = Time.time;
-			string message = reader.ReadLine();
+			// Only the bytes that have come in are read, so the frame never waits. Every whole line
+			// among them is handled now; a line still arriving waits in received for its end.
+			byte[] bytes = new byte[twitchClient.Available];
+			int count = networkStream.Read(bytes, 0, bytes.Length);
+			char[] chars = new char[Encoding.UTF8.GetMaxCharCount(count)];
+			received += new string(chars, 0, decoder.GetChars(bytes, 0, count, chars, 0));
+			int end;
+			while ((end = received.IndexOf('\n')) >= 0)
+			{
+				string message = received.Substring(0, end).TrimEnd('\r');
+				received = received.Substring(end + 1);
+
+				float processTime = Time.time;
+				ProcessMessage(message);
 
 
-
-			float processTime = Time.time;
-			ProcessMessage(message);
-
-
-			print("readTime  " + (processTime - startTime) + " process " + (Time.time - processTime) + "total    " + (Time.time - startTime) + " " + message);
+				print("readTime  " + (processTime - startTime) + " process " + (Time.time - processTime) + "total    " + (Time.time - startTime) + " " + message);
+			}
 		}
 
 		/// <summary>

@@ -128,13 +128,14 @@ namespace Game.Tests
                 Server.IrcPing();
                 Assert.True(RunUntil(() => Server.IrcReceived.Contains("justinfan12345: PONG :tmi.twitch.tv"), 5f));
 
-                // 15 lines are kept
+                // lines that come in together all show; 15 lines are kept
                 for (int i = 2; i <= 17; i++)
                 {
-                    // one line at a time: the client reads a line when new data has come in
                     viewer.Say("dronechan", "line " + i);
-                    Assert.True(RunUntil(() => ChatLines().LastOrDefault() == "<color=#3391B7ff>viewer1:</color> line " + i, 5f));
                 }
+                // no frame runs while they come in
+                System.Threading.Thread.Sleep(300);
+                Assert.True(RunUntil(() => ChatLines().LastOrDefault() == "<color=#3391B7ff>viewer1:</color> line 17", 5f));
                 Engine.Frame();
                 Assert.Equal(15, ChatLines().Length);
                 Assert.Equal("<color=#3391B7ff>viewer1:</color> line 3", ChatLines()[0]);
