@@ -38,6 +38,11 @@ public class AvatarManager : MonoBehaviour
         Instance = this;
         Network.NetworkManager.Instance.AddMessageListener("crewseatupdate", OnCrewSeatUpdate);
     }
+
+    void OnDestroy()
+    {
+        Network.NetworkManager.Instance.RemoveMessageListener("crewseatupdate", OnCrewSeatUpdate);
+    }
     
     /// <summary>
     /// Keeps seat assignments and remote avatars in sync. The sender's own echo is ignored because
