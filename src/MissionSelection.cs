@@ -65,6 +65,11 @@ public class MissionSelection : MonoBehaviour
     public static event Action groundCameraUpdated = () => { };
     private MissionItem[] groundCameraItems;
     /// <summary>
+    /// The cameraInfo of the mission whose camera list is shown, which a remote confirmation
+    /// does not replace.
+    /// </summary>
+    private JSONObject groundCameraInfo;
+    /// <summary>
     /// When this is set before loading, no list is built. The mission named by its scanMode and mId
     /// is opened directly.
     /// </summary>
@@ -109,13 +114,16 @@ public class MissionSelection : MonoBehaviour
     }
 
     /// <summary>
-    /// Applies a remote tab and row choice locally without sending it back. It needs the list items
-    /// for that mode to exist.
+    /// Applies a remote tab and row choice locally without sending it back. The row needs the list
+    /// items for that mode to exist.
     /// </summary>
     private void ScanMissionSync(int scanMode , int missionIndex)
     {
         Debug.Log("scan mission "+scanMode+" "+missionIndex);
         tabControlScanMode.SetTabSelected(scanMode);
+        // The row is left alone while that mode's list has no such row: an empty mode, a list
+        // still loading, or a mission opened directly, which builds none.
+        if (!missions[scanModes[scanMode]].ContainsKey(missionIndex)) { return; }
         missions[scanModes[scanMode]][missionIndex].GetComponent<Button>().Select();
 
         // The old row is cleared before the new one is set, so re-selecting the same row leaves it
@@ -347,6 +355,7 @@ public class MissionSelection : MonoBehaviour
             }
 
             groundCameraItems = new MissionItem[cameraCount];
+            groundCameraInfo = data["info"][scaneMode][missionIndex]["cameraInfo"];
             for (int i = 0; i < cameraCount; i++)
             {
                 // Copy for the click closure.
@@ -377,6 +386,7 @@ public class MissionSelection : MonoBehaviour
     /// </summary>
     static List<int> markersAdded = new List<int>();
     static string markersLoadedFormission = "";
+    private Coroutine addingMarkers;
     private void LoadMarkers(string scaneMode, int missionIndex)
     {
         if (!DroneSettings.isMainPilot)
@@ -390,7 +400,12 @@ public class MissionSelection : MonoBehaviour
         }
         markersLoadedFormission = scaneMode + missionIndex;
 
-        // Markers from the previous mission are removed before new ones are added.
+        // Markers from the previous mission are removed, and those still to come stopped, before
+        // new ones are added.
+        if (addingMarkers != null)
+        {
+            StopCoroutine(addingMarkers);
+        }
         foreach (int id in markersAdded)
         {
             ARMarkerManager.Instance.RemoveMarker(id);
@@ -399,7 +414,7 @@ public class MissionSelection : MonoBehaviour
         markersAdded.Clear();
         if (data["info"][scaneMode][missionIndex]["markers"].Count > 0)
         {
-            StartCoroutine(AddMarkers(scaneMode, missionIndex ));
+            addingMarkers = StartCoroutine(AddMarkers(scaneMode, missionIndex ));
         }
 
     }
@@ -428,14 +443,14 @@ public class MissionSelection : MonoBehaviour
     }
 
     /// <summary>
-    /// Plays the chosen camera's publish_url and stores its data. It reads from missionData, so
-    /// that must be the mission whose camera list was built.
+    /// Plays the chosen camera's publish_url and stores its data, from the mission whose camera
+    /// list was built.
     /// </summary>
     public void CameraSelected(int id)
     {
-        CockpitLoader.instance.LoadGroundCameraPlayer(missionData["cameraInfo"][id]["publish_url"].str);
+        CockpitLoader.instance.LoadGroundCameraPlayer(groundCameraInfo[id]["publish_url"].str);
         
-        groundCameraData = missionData["cameraInfo"][id];
+        groundCameraData = groundCameraInfo[id];
         int hFOV = 75;
         int vFOV = 42;
 

@@ -14,10 +14,11 @@ namespace Game.Tests
     /// and the observers' seats, each from the passcode on.</summary>
     public class MissionTests : SessionTest
     {
-        // Two circle missions and one panorama; the second mission of each list has its own marker, waypoints and camera.
+        // Two circle missions and one panorama; the first circle and the panorama have their own markers, waypoints and camera.
         private const string ScanMissions = @"{""success"":1,""info"":{
             ""CIRCLE"":[
-              {""missionId"":""21"",""mission_name"":""Tower Circle"",""markers"":[{""latitude"":""46.957"",""longitude"":""7.442"",""short_name"":""T""}],
+              {""missionId"":""21"",""mission_name"":""Tower Circle"",""markers"":[{""latitude"":""46.957"",""longitude"":""7.442"",""short_name"":""T""},
+               {""latitude"":""46.958"",""longitude"":""7.443"",""short_name"":""T2""},{""latitude"":""46.959"",""longitude"":""7.444"",""short_name"":""T3""}],
                ""sequence_points"":[{""latitude"":""46.956"",""longitude"":""7.441""},{""latitude"":""46.958"",""longitude"":""7.443""}],""cameraInfo"":[]},
               {""missionId"":""22"",""mission_name"":""River Circle"",""markers"":[],""sequence_points"":[],""cameraInfo"":[]}],
             ""PANORAMA"":[
@@ -156,6 +157,8 @@ namespace Game.Tests
             Assert.Equal("Bridge Pano", Rows(selection.panoParent)[0].missionNameText.text);
             Time.timeScale = 5f;
             Assert.True(RunUntil(() => MarkerNames().Contains("T"), 3f), "the chosen mission's markers did not load");
+            // the mission's other markers come one each half second: another mission is chosen before they are in
+            Time.timeScale = 1f;
 
             Do("call TabControl.OnTabSelected 1");
             Assert.Equal(1, drone.WaitFor("scanmissionsync", 5f, DroneClient.Public)?.Data.GetInt("scanMode"));
@@ -171,10 +174,17 @@ namespace Game.Tests
             Assert.Equal(31, chosen.Data.GetInt("mId"));
             Assert.True(RunUntil(() => Find<MapWaypoints>().transform.Find("Root")?.childCount == 5, 2f), "the waypoints are not drawn");
             Assert.True(RunUntil(() => MarkerNames().Contains("B"), 3f), "the chosen mission's markers did not load");
-            Assert.DoesNotContain("T", MarkerNames());
+            UnityEngine.StandIn.Engine.RunFor(1.5f);
+            Assert.Empty(MarkerNames().Intersect(new[] { "T", "T2", "T3" }));
 
             Assert.True(selection.groundCameraTab.activeSelf);
             Find<GroundCameraButtonEnabler>().transform.GetChild(0).gameObject.SetActive(false);
+            // another seat confirms a mission without cameras: the list shown still plays its own
+            ISFSObject other = new SFSObject();
+            other.PutUtfString("scanMode", "CIRCLE");
+            other.PutInt("mId", 22);
+            drone.SendPublic("scanmission", other);
+            Assert.True(RunUntil(() => MissionSelection.missionData["mission_name"].str == "River Circle", 5f));
             Rows(selection.groundCamerasParent)[0].GetComponent<Button>().onClick.Invoke();
             Assert.Equal("rtmp://127.0.0.1/live/gate", CockpitLoader.instance.groundCameraPlayer.m_strFileName);
             Assert.Equal(80, DroneSettings.groundCamera_hFOV);
@@ -194,7 +204,12 @@ namespace Game.Tests
             MissionSelection selection = Find<MissionSelection>();
             Assert.True(RunUntil(() => selection.panoParent.childCount == 1, 5f));
 
+            // the crew opens the empty waypoint tab, then picks a circle row
             ISFSObject sync = new SFSObject();
+            sync.PutInt("scanMode", 2);
+            sync.PutInt("mId", 0);
+            crew.SendPublic("scanmissionsync", sync);
+            Assert.True(RunUntil(() => Find<TabControl>().TabSelectedId == 2, 5f), "the crew's tab is not shown");
             sync.PutInt("scanMode", 0);
             sync.PutInt("mId", 1);
             crew.SendPublic("scanmissionsync", sync);
