@@ -144,8 +144,8 @@ namespace Game.Tests
             // another channel: the first is left
             channel.PutUtfString("twitchchannelname", "otherchan");
             drone.SendPublic("chatchannel", channel);
-            Assert.True(RunUntil(() => Server.IrcReceived.Contains("justinfan12345: JOIN #otherchan"), 5f));
-            Assert.Contains("justinfan12345: PART #dronechan", Server.IrcReceived);
+            // the old connection's PART and the new one's JOIN reach the server on two connections, in either order
+            Assert.True(RunUntil(() => Server.IrcReceived.Contains("justinfan12345: JOIN #otherchan") && Server.IrcReceived.Contains("justinfan12345: PART #dronechan"), 5f), string.Join("\n", Server.IrcReceived));
             AssertNoErrors();
         }
 
